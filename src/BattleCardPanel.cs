@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Intentionally has no members.
+/// </summary>
+public class BattleCardPanel : MonoBehaviour
+{
+}
