@@ -124,7 +124,7 @@ public class BattleAi : Singleton<BattleAi>
                 return true;
             }
         }
-        else if (card.cardType.Equals(CARD_TYPE.BUILD))
+        else if (card.cardType.Equals(CARD_TYPE.BUILDING))
         {
             spawnBuilding = PoolManager.PeekObject(card.id).GetComponent<BuildingUnit>();
 

@@ -387,7 +387,7 @@ public class CombatUtils
         public BounderyPoint(Vector2 point)
         {
             this.point = point;
-            canMove = MapManager.Instance.map.PointIsValid(point);
+            canMove = MapManager.Instance.groundMap.PointIsValid(point);
         }
     }
 

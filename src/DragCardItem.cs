@@ -100,7 +100,7 @@ public class DragCardItem : UIDragDropItem
 			GeneratorManager.Instance.spawnDisplay.entityLevel = cardLevel;
 			GeneratorManager.Instance.spawnDisplay.DisplayMode();
 			GeneratorManager.Instance.spawnDisplay.gameObject.SetActive(value: false);
-			MapManager.Instance.DisplaySpawnMap(view: true);
+			MapManager.Instance.DisplaySpawnMap(flag: true);
 			MapManager.Instance.spawnRangeRenderer.materials[0].color = new Color(0f, 1f, 0f, 0.5f);
 			break;
 		}

@@ -61,7 +61,7 @@ public class Sally : Unit
             GameObject missileGo2 = PoolManager.SpawnObject(missileName, skillFirePos[missileCount].position, Quaternion.identity);
             Projectile projectile2 = ComponentPool.Instance.TryGetComponent<Projectile>(missileGo2);
             Vector2 pos = new Vector2(Random.Range(minPosX, maxPosX), Random.Range(minPosY, maxPosY));
-            projectile2.Fire(this, pos);
+            projectile2.Fire(this, pos, null);
         }
         missileCount++;
     }

@@ -16,6 +16,7 @@ public class SoundManager : MonoBehaviour
 	#endregion
 
     private static SoundManager instance = null;
+	public enum CheckMode { ON = 0, OFF = 1 }						//stored "effectSound"/"backgroundSound": 0 plays, 1 mutes
 
 	public static SoundManager Instance
 	{

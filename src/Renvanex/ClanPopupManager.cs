@@ -63,7 +63,7 @@ namespace Renvanex
                         RequestClanDataToWebServer();
                         // Only a master loads join requests. They are merged into the same member
                         // list as the members.
-                        if (GameData.userDataInfo.userData.clanRank == CLAN_RANK_STATE.MASTER) {
+                        if (GameData.userDataInfo.userData.clanRank == CLAN_RANK.MASTER) {
                             RequestClanJoinWaitListToWebServer();
                         } 
                     }

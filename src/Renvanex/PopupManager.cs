@@ -21,6 +21,7 @@ namespace Renvanex
         private string prevPopup = "";
 
         public UISprite background;
+        public enum PopupName { ConfirmPopup, CheckPopup } // Resources "Popup/" names
 
         public static PopupManager Instance
         {

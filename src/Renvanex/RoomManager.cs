@@ -158,7 +158,7 @@ namespace Renvanex
 
             // isResource is set whatever the camera mode. The effect is built and shown only in
             // NORMAL mode.
-            if (ShelterCamera.Instance.cameraMode == ShelterCamera.CameraMode.NORMAL)
+            if (ShelterCamera.Instance.cameraMode == ShelterCamera.SHELTER_CAMERA_MODE.NOMAL)
             {
                 if (roomResourcesObject == null)
                 {

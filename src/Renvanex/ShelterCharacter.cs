@@ -381,7 +381,7 @@ namespace Renvanex
 
             Debug.Log(wwwStr);
             WebResult webResult = JsonUtility.FromJson<WebResult>(wwwStr);
-            string resultCode = webResult.resultCode;
+            int resultCode = webResult.resultCode;
         }
     }
 

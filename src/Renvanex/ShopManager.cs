@@ -704,7 +704,7 @@ namespace Renvanex
                     }
 
                     CubeOpenEffect.Instance.Setting(openCubeId, openCardDataList, newUserCardDataList, cubeRankTypeIndex);
-                    MissionDataManager.Instance.MissionDataMessage(tempList);
+                    MissionDataManager.Instance.MissionDataMessage(tempList, null);
                 }
 
                 for (i = 0; i < count; i++)

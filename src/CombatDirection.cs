@@ -1,0 +1,6 @@
+public enum CombatDirection
+{
+    Left,
+    Right,
+    None
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Kind of number CombatText shows.
+/// </summary>
+public enum DamageType
+{
+    Damage,
+    Crit,
+    Heal,
+    Miss,
+    Invincible
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Area kind a DetectTarget is made with; the code names no member.
+/// </summary>
+public enum DetectArea
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Value DetectTarget compares targets by.
+/// </summary>
+public enum DetectConditionValue
+{
+    Distance,
+    HealthPoint,
+    HealthRatio
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether DetectTarget prefers the nearest or the farthest targets.
+/// </summary>
+public enum DistanceType
+{
+    Near,
+    Far
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A unit whose skill can be asked for by touch.
+/// </summary>
+public interface ITouchCaster
+{
+    void UseSkill();
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Tab a mission is listed under.
+/// </summary>
+public enum MISSION_TYPE
+{
+    DAILY_MISSION,
+    MISSION,
+    ACHIEVEMENTS
+}

@@ -1,0 +1,5 @@
+public enum SortType
+{
+    Asc,
+    Desc
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of target a detection keeps: units, buildings or both.
+/// </summary>
+public enum TargetType
+{
+    Unit,
+    Building,
+    All
+}
