@@ -17,6 +17,7 @@ public static class Program
             else if (args[i] == "--seconds") seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
         }
         Engine.EchoLog = true;
+        Engine.FrameSleepMilliseconds = 2;
         Engine.Reset(Path.Combine(Path.GetTempPath(), "player-data"));
         SceneTable.Register();
         Engine.LoadScene(scene);

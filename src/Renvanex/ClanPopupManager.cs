@@ -152,7 +152,7 @@ namespace Renvanex
         private void CallbackClanDataToWebServer(string wwwStr)
         {
             Debug.Log(wwwStr);
-            WebResult data = JsonUtility.FromJson<Renvanex.WebResult>(wwwStr);
+            WebResult data = JsonUtility.FromJson<WebResult>(wwwStr);
             if (data.resultCode == 1)
             {
                 //정상               
@@ -219,7 +219,7 @@ namespace Renvanex
         private void CallbackClanJoinWaitListToWebServer(string wwwStr)
         {
             Debug.Log(wwwStr);
-            WebResult data = JsonUtility.FromJson<Renvanex.WebResult>(wwwStr);
+            WebResult data = JsonUtility.FromJson<WebResult>(wwwStr);
             if(data.resultCode == 1)
             {
                 // Only the first response entry is read, and its type is not checked.

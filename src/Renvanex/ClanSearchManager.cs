@@ -228,7 +228,7 @@ namespace Renvanex
         private void CallbackSearchClanToWebServer(string wwwStr)
         {
             Debug.Log(wwwStr);
-            WebResult data = JsonUtility.FromJson<Renvanex.WebResult>(wwwStr);
+            WebResult data = JsonUtility.FromJson<WebResult>(wwwStr);
             if (data.resultCode == 1)
             {
                 // Only the first response entry is read. If it is not "ClanData", the list is set

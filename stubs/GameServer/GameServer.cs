@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -72,7 +71,7 @@ namespace GameServer
 
         // ---- switches for the tests ----
 
-        /// <summary>The next `times` requests to path ("*" = any path) answer `code` with no data (2 = server error; the client retries).</summary>
+        /// <summary>The next `times` requests to path ("*" = any path) answer `code` with no data (2 = server error; the client retries); the CDN check answers that resultCode and the download HTTP 500.</summary>
         public void Fail(string path, int times = int.MaxValue, int code = 2)
         {
             lock (State.Sync) State.Failures[path] = new[] { code, times };

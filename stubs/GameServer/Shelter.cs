@@ -307,9 +307,11 @@ namespace GameServer
         {
             UserRoomData room = q.Account?.Room(q["roomId"]);
             if (room == null || room.level < 1 || q["itemId"] == "" || room.productName != "") return new Reply(Enums.WebCode("REQ_PARAMETER_ERROR"));
+            // The lab's level row gives the production time in valuse[0] when it has one.
+            RoomUpgradeCostData row = State.RoomRow(room);
             room.productName = q["itemId"];
             room.productCnt = 1;
-            room.productTimerData = State.NewTimer(room.id, State.BuffProduceSeconds);
+            room.productTimerData = State.NewTimer(room.id, row != null && row.valuse.Count > 0 ? row.valuse[0] : State.BuffProduceSeconds);
             return new Reply(Enums.WebCode("SUCCESS")).Add("UserRoomData", room);
         }
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 
 namespace GameServer
 {
@@ -122,8 +121,8 @@ namespace GameServer
         /// <summary>Records a push message for the player: Data["cmd"] and Data["responseData"] as FcmManager reads them (tests may deliver it).</summary>
         void PushTo(Account to, string cmd, string type, string data)
         {
-            var entry = new JsonArray { new JsonObject { ["type"] = type, ["data"] = data } };
-            State.Pushes.Add(new Push { ToUserId = to.Id, Cmd = cmd, ResponseData = entry.ToJsonString(Json.Options) });
+            var entry = new List<WebResponseData> { new WebResponseData { type = type, data = data } };
+            State.Pushes.Add(new Push { ToUserId = to.Id, Cmd = cmd, ResponseData = Json.Write(entry) });
         }
 
         Clan MasteredClan(Request q)

@@ -295,7 +295,15 @@ namespace GameServer
             // The seeded player.
             UserDataInfo info = Json.Read<UserDataInfo>(Asset("UserDataInfo")?["scriptObject"]) ?? new UserDataInfo();
             if (string.IsNullOrEmpty(info.userData.id)) info.userData.id = "player1";
+            // A new player owns only the coin rooms: the first-run tutorial builds energyStorage, energyProduction and itemStorage.
             NewPlayer = Json.Clone(info);
+            NewPlayer.userRoomDataList.RemoveAll(r => r.id != "coinProduction" && r.id != "coinStorage");
+            foreach (UserRoomData room in NewPlayer.userRoomDataList)
+            {
+                room.level = 1;
+                room.upgradeTimerData = new TimerData();
+                room.productTimerData = new TimerData();
+            }
             Account player = FromInfo(info, Json.Clone(NewPlayerMail));
             foreach (var pair in DictOf<UserMissionData>("UserMissionDataDictionary"))
             {
@@ -306,10 +314,15 @@ namespace GameServer
             MapPlatform(player.Info.googleId, player.Id);
             MapPlatform(player.Info.appleId, player.Id);
 
-            // Other players (friend search, ranking, clan members).
+            // Other players (friend search, ranking, clan members); they hold a new player's rooms and cards, so they can log in too.
             foreach (UserData other in ListOf<UserData>("UserDataList"))
-                if (!string.IsNullOrEmpty(other.id) && !Accounts.ContainsKey(other.id))
-                    Accounts[other.id] = new Account { User = other, Info = new UserAccountData { id = other.id } };
+            {
+                if (string.IsNullOrEmpty(other.id) || Accounts.ContainsKey(other.id)) continue;
+                UserDataInfo holdings = Json.Clone(NewPlayer);
+                holdings.userData = other;
+                holdings.userAccountData = new UserAccountData { id = other.id };
+                Accounts[other.id] = FromInfo(holdings, new List<MailData>());
+            }
 
             // Clans, with their members and applicants taken from the players' clan fields.
             var clans = ListOf<ClanData>("ClanDataList");

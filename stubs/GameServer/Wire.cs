@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -63,6 +62,7 @@ namespace GameServer
     public class StageData { public int chapterId; public int stageId; public int difficultyValue; public int getExp; public int getCoin; public bool isLobbyBeforeStory; public bool isBattleBeforeStory; public bool isBattleAfterStory; public bool isLobbyAfterStory; }
     public class ChapterData { public string id = ""; public string color = ""; public string outLineColor = ""; public string bgColor = ""; public List<StageData> stageDataList = new List<StageData>(); }
     public class BasecampLevelData { public int level; public int attackPoint; public int attackPointPrice; public int healthPoint; public int healthPointPrice; public float coreProduceSpeed; public int coreProduceSpeedPrice; }
+    public class ChattingSocketData { public string userId = ""; public int protocol; public string data = ""; public string time = ""; }
     public class BundleData { public string bundleName = ""; public int bundleVersion; public string bundlePath = ""; public string bundleFileName = ""; public long bundleFileSize; }
     public class BundleList { public int version; public List<BundleData> bundleDataList = new List<BundleData>(); }
     public class BundleCheckResult { public int resultCode; public int version; public List<BundleData> updateBundleList = new List<BundleData>(); public List<BundleData> removeBundleList = new List<BundleData>(); public long updateBundleSize; }
@@ -160,11 +160,14 @@ namespace GameServer
 
         public string ToJson()
         {
-            var array = new JsonArray();
-            foreach (var entry in Data) array.Add(new JsonObject { ["type"] = entry.Key, ["data"] = entry.Value });
-            return new JsonObject { ["resultCode"] = Code, ["responseData"] = array }.ToJsonString(Json.Options);
+            var result = new WebResult { resultCode = Code };
+            foreach (var entry in Data) result.responseData.Add(new WebResponseData { type = entry.Key, data = entry.Value });
+            return Json.Write(result);
         }
     }
+
+    public class WebResponseData { public string type = ""; public string data = ""; }
+    public class WebResult { public int resultCode; public List<WebResponseData> responseData = new List<WebResponseData>(); }
 
     /// <summary>
     /// Numbers of the scripts' enums (result codes, REWARD_TYPE, CLAN_*, CHATTING_PROTOCOL, ...). They are read from the

@@ -29,6 +29,8 @@ namespace UnityEngine
 
         // ---- clock (virtual time) ----
         public static float FrameDelta = 1f / 30f;
+        /// <summary>Real milliseconds each frame waits after it ran, so that network replies can arrive between frames.</summary>
+        public static int FrameSleepMilliseconds;
         internal static float s_Time, s_UnscaledTime, s_DeltaTime, s_UnscaledDeltaTime, s_TimeScale = 1f, s_FixedDeltaTime = 0.02f, s_SceneLoadTime;
         internal static int s_FrameCount;
 
@@ -139,6 +141,7 @@ namespace UnityEngine
             RunCoroutines(typeof(WaitForEndOfFrame));
             s_InEndOfFrame = false;
             ProcessDestroys();
+            if (FrameSleepMilliseconds > 0) System.Threading.Thread.Sleep(FrameSleepMilliseconds);
             if (s_PendingScene != null)
             {
                 string name = s_PendingScene; AsyncOperation op = s_PendingOp;
@@ -535,6 +538,7 @@ namespace UnityEngine
             Application.s_PersistentDataPath = persistentDataPath;
             Application.s_OpenedUrls.Clear();
             PlayerPrefs.Forget();
+            Social.Forget();
             Resources.Forget();
             Input.ResetState();
             Random.InitState(12345);

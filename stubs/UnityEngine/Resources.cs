@@ -151,24 +151,41 @@ namespace UnityEngine
 
         internal static Type Find(string name)
         {
-            return s_Cache.GetOrAdd(name, n =>
+            if (s_Cache.TryGetValue(name, out Type found)) return found;
+            Type t = Search(name);
+            if (t == null) { LoadReferences(); t = Search(name); }
+            if (t != null) s_Cache[name] = t;
+            return t;
+        }
+
+        static Type Search(string n)
+        {
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies()
+                .OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1).ToList();
+            foreach (var a in assemblies)
             {
-                var assemblies = AppDomain.CurrentDomain.GetAssemblies()
-                    .OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1).ToList();
-                foreach (var a in assemblies)
-                {
-                    Type t = a.GetType(n, false);
-                    if (t != null) return t;
-                }
-                foreach (var a in assemblies)
-                {
-                    Type[] types;
-                    try { types = a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                    Type t = types.FirstOrDefault(x => x.Name == n && typeof(Object).IsAssignableFrom(x));
-                    if (t != null) return t;
-                }
-                return null;
-            });
+                Type t = a.GetType(n, false);
+                if (t != null) return t;
+            }
+            foreach (var a in assemblies)
+            {
+                Type[] types;
+                try { types = a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                Type t = types.FirstOrDefault(x => x.Name == n && typeof(Object).IsAssignableFrom(x));
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        // The scripts' and stand-ins' assemblies load lazily; a view may name a type before any code touched it.
+        static void LoadReferences()
+        {
+            var seen = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+            var queue = new Queue<System.Reflection.Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            while (queue.Count > 0)
+                foreach (var r in queue.Dequeue().GetReferencedAssemblies())
+                    if (seen.Add(r.Name))
+                        try { queue.Enqueue(System.Reflection.Assembly.Load(r)); } catch (Exception) { }
         }
     }
 }

@@ -3,7 +3,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -16,10 +18,17 @@ public static class Game
     /// <summary>A fresh start of the app: every static of the scripts and stand-ins back to its first value.</summary>
     public static void Reset()
     {
+        Engine.AssetsRoot = Path.Combine(RepositoryRoot(), "Assets");
         ResetStatics();
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Engine.Reset(data);
+        Engine.FrameSleepMilliseconds = 2;
         SceneTable.Register();
+    }
+
+    static string RepositoryRoot([CallerFilePath] string thisFile = "")
+    {
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", ".."));
     }
 
     /// <summary>Starts a scene the way the player does.</summary>
@@ -29,20 +38,55 @@ public static class Game
         Engine.LoadScene(scene);
     }
 
+    // The first values of every static field, taken before any test ran; each reset restores a copy of them.
+    static List<(FieldInfo field, object value)> s_FirstValues;
+
     static void ResetStatics()
     {
-        var types = AppDomain.CurrentDomain.GetAssemblies()
-            .Where(a => s_Assemblies.Contains(a.GetName().Name))
-            .SelectMany(a => a.GetTypes()).ToList();
-        var closed = types.SelectMany(t => Bases(t)).Where(t => t.IsGenericType && !t.ContainsGenericParameters);
-        var all = types.Where(t => !t.ContainsGenericParameters).Concat(closed).Distinct().ToList();
-        foreach (Type t in all)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-        foreach (Type t in all) t.TypeInitializer?.Invoke(null, null);
+        if (s_FirstValues == null)
+        {
+            var types = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => s_Assemblies.Contains(a.GetName().Name))
+                .SelectMany(a => a.GetTypes()).ToList();
+            var closed = types.SelectMany(t => Bases(t)).Where(t => t.IsGenericType && !t.ContainsGenericParameters);
+            var all = types.Where(t => !t.ContainsGenericParameters).Concat(closed).Distinct().ToList();
+            foreach (Type t in all) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            s_FirstValues = all
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                .Select(f => (f, Copy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))))
+                .ToList();
+        }
+        foreach (var (field, value) in s_FirstValues)
+            field.SetValue(null, Copy(value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
     }
 
-    static System.Collections.Generic.IEnumerable<Type> Bases(Type t)
+    // A deep copy of collections and of the scripts' own objects; anything else is shared.
+    static object Copy(object value, Dictionary<object, object> map)
+    {
+        if (value == null || value is string || value is Delegate || value is Type) return value;
+        Type t = value.GetType();
+        if (t.IsPrimitive || t.IsEnum) return value;
+        if (map.TryGetValue(value, out object done)) return done;
+        bool ours = s_Assemblies.Contains(t.Assembly.GetName().Name) || t.Namespace == "System.Collections.Generic" || t.IsArray;
+        if (!ours) return value;
+        if (value is Array a)
+        {
+            Array copy = (Array)a.Clone();
+            map[value] = copy;
+            if (!t.GetElementType().IsPrimitive)
+                for (int i = 0; i < a.Length; i++) copy.SetValue(Copy(a.GetValue(i), map), i);
+            return copy;
+        }
+        object result = t.IsValueType ? value : RuntimeHelpers.GetUninitializedObject(t);
+        map[value] = result;
+        for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
+            foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                f.SetValue(result, Copy(f.GetValue(value), map));
+        return result;
+    }
+
+    static IEnumerable<Type> Bases(Type t)
     {
         for (Type b = t.BaseType; b != null; b = b.BaseType) yield return b;
     }

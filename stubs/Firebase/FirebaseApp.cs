@@ -1,0 +1,17 @@
+// Stand-in for the Firebase app core (Firebase): the dependency check, always available.
+using System.Threading.Tasks;
+
+namespace Firebase
+{
+    public enum DependencyStatus { Available, UnavailableOther }
+
+    public class FirebaseApp
+    {
+        /// <summary>A completed task: the dependencies are available. Also readies the messaging delivery on this (main) thread.</summary>
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
+        {
+            Messaging.FirebaseMessaging.Ready();
+            return Task.FromResult(DependencyStatus.Available);
+        }
+    }
+}

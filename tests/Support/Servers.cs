@@ -1,0 +1,77 @@
+// Test support: the stand-in servers on 127.0.0.1, and the step that begins behind the hidden certificate
+// (DESIGN.md §7): WebManager and ChattingTcpClientManager get a certificate this test makes and the servers'
+// addresses. Their Awake stops at the hidden certificate (Resources "SSL/ssl" through AES.AESDecrypt256, which
+// is not decoded here); what it would have set after that line is set the same way.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using UnityEngine;
+
+public sealed class Servers : IDisposable
+{
+    public readonly GameServer.GameServer Server;
+    public readonly X509Certificate2 Certificate;
+
+    public GameServer.ServerState State { get { return Server.State; } }
+
+    Servers()
+    {
+        Certificate = MakeCertificate();
+        Server = GameServer.GameServer.Start(Path.Combine(Engine.AssetsRoot, "Resources"), Certificate);
+    }
+
+    /// <summary>A fresh app and fresh servers, with the client behind the certificate.</summary>
+    public static Servers Start()
+    {
+        Game.Reset();
+        var servers = new Servers();
+        servers.BehindCertificate();
+        return servers;
+    }
+
+    /// <summary>Starts a scene of the app behind the certificate.</summary>
+    public static Servers Start(string scene)
+    {
+        Servers servers = Start();
+        Engine.LoadScene(scene);
+        return servers;
+    }
+
+    static X509Certificate2 MakeCertificate()
+    {
+        using (RSA rsa = RSA.Create(2048))
+        {
+            var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using (X509Certificate2 cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30)))
+                return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
+        }
+    }
+
+    void BehindCertificate()
+    {
+        WebManager web = WebManager.Instance;
+        Set(web, "certFile", Certificate);
+        Set(web, "webServerURL", Server.WebUrl);
+        Set(web, "cdnServerURL", Server.CdnUrl);
+        Set(web, "cdnServerURLUsingSSL", Server.CdnUrl);
+
+        ChattingTcpClientManager chat = ChattingTcpClientManager.Instance;
+        Set(chat, "trustedServerCertificate", new X509Certificate2(Certificate.Export(X509ContentType.Cert)));
+        Set(chat, "serverIP", Server.ChatHost);
+        Set(chat, "serverPort", Server.ChatPort);
+        Set(chat, "processNow", true);
+        Set(chat, "waitForEndOfFrame", new WaitForEndOfFrame());
+        Set(chat, "waitForSecondsBySendLife", new WaitForSeconds(300f));
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        Type type = target.GetType();
+        FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+        f.SetValue(f.IsStatic ? null : target, value);
+    }
+
+    public void Dispose() { Server.Dispose(); }
+}
