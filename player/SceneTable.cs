@@ -1,75 +1,32 @@
-// The player's scene table: for each scene the scripts load, its root objects (a component type, or a view under
-// Assets/Scenes where the root needs inspector values). Index order is the build order.
-using Renvanex;
+// The player's scene table: for each scene the scripts load, its root objects, each a view under Assets/Scenes
+// (Assets/Scenes/<scene>/<root>.prefab.json) holding the inspector values the root needs. Index order is the build order.
 using UnityEngine;
 
 public static class SceneTable
 {
     public static void Register()
     {
-        Engine.RegisterScene("Intro", () =>
-        {
-            Common();
-            Engine.SceneRoot("IntroManager", typeof(IntroManager));
-            Engine.SceneRoot("BundleManager", typeof(BundleManager));
-        });
-        Engine.RegisterScene("Lobby", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneView("Scenes/Lobby/GameSettingValue");
-            Engine.SceneView("Scenes/Lobby/ShelterCamera");
-            Engine.SceneView("Scenes/Lobby/ShelterManager");
-            Engine.SceneView("Scenes/Lobby/LobbyManager");
-        });
-        Engine.RegisterScene("Shop", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("ShopManager", typeof(ShopManager));
-        });
-        Engine.RegisterScene("BattlePreparation", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("StageManager", typeof(StageManager));
-            Engine.SceneRoot("DeckManager", typeof(DeckManager));
-        });
-        Engine.RegisterScene("BattleScene", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("BattleSceneManager", typeof(BattleSceneManager));
-        });
-        Engine.RegisterScene("Friend", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("FriendManager", typeof(FriendManager));
-        });
-        Engine.RegisterScene("Ranking", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("RankingManager", typeof(RankingManager));
-        });
-        Engine.RegisterScene("Mission", () =>
-        {
-            Common();
-            Engine.SceneView("Scenes/Lobby/DataLoadManager");
-            Engine.SceneRoot("MissionManager", typeof(MissionManager));
-        });
-        Engine.RegisterScene("TempIntro", () =>
-        {
-            Common();
-            Engine.SceneRoot("TempIntroManager", typeof(TempIntroManager));
-        });
+        Scene("Intro", "IntroManager", "BundleManager");
+        Scene("Lobby", "GameSettingValue", "ShelterCamera", "ShelterManager", "LobbyManager");
+        Scene("Shop", "ShopManager");
+        Scene("BattlePreparation", "StageManager", "DeckManager");
+        Scene("BattleScene", "BattleSceneManager");
+        Scene("Friend", "FriendManager");
+        Scene("Ranking", "RankingManager");
+        Scene("Mission", "MissionManager");
+        Scene("TempIntro", "TempIntroManager");
     }
 
-    // Every scene's UI camera and popup layer.
-    static void Common()
+    // Every scene has the UI camera and the popup layer; every scene but Intro and TempIntro starts with
+    // DataLoadManager, which fills GameData when the scene is played without a login.
+    static void Scene(string name, params string[] roots)
     {
-        Engine.SceneView("Scenes/UI Root");
-        Engine.SceneView("Scenes/PopupManager");
+        Engine.RegisterScene(name, () =>
+        {
+            Engine.SceneView("Scenes/UI Root");
+            Engine.SceneView("Scenes/PopupManager");
+            if (name != "Intro" && name != "TempIntro") Engine.SceneView("Scenes/DataLoadManager");
+            foreach (string root in roots) Engine.SceneView("Scenes/" + name + "/" + root);
+        });
     }
 }
