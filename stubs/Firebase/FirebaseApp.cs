@@ -7,10 +7,9 @@ namespace Firebase
 
     public class FirebaseApp
     {
-        /// <summary>A completed task: the dependencies are available. Also readies the messaging delivery on this (main) thread.</summary>
+        /// <summary>A completed task: the dependencies are available.</summary>
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
-            Messaging.FirebaseMessaging.Ready();
             return Task.FromResult(DependencyStatus.Available);
         }
     }

@@ -35,7 +35,6 @@ namespace Firebase.Messaging
         static readonly object s_Lock = new object();
         static EventHandler<TokenReceivedEventArgs> s_TokenReceived;
         static EventHandler<MessageReceivedEventArgs> s_MessageReceived;
-        static readonly List<EventHandler<TokenReceivedEventArgs>> s_AwaitingToken = new List<EventHandler<TokenReceivedEventArgs>>();
         static readonly List<string> s_Topics = new List<string>();
 
         /// <summary>Test hook: the registration token this device is given.</summary>
@@ -43,8 +42,12 @@ namespace Firebase.Messaging
 
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived
         {
-            add { lock (s_Lock) { s_TokenReceived += value; s_AwaitingToken.Add(value); } }
-            remove { lock (s_Lock) { s_TokenReceived -= value; s_AwaitingToken.Remove(value); } }
+            add
+            {
+                lock (s_Lock) s_TokenReceived += value;
+                Engine.NextFrame(() => { if (s_TokenReceived != null && Array.IndexOf(s_TokenReceived.GetInvocationList(), value) >= 0) value(null, new TokenReceivedEventArgs(StandInToken)); });
+            }
+            remove { lock (s_Lock) s_TokenReceived -= value; }
         }
 
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived
@@ -88,43 +91,9 @@ namespace Firebase.Messaging
             lock (s_Lock)
             {
                 s_TokenReceived = null; s_MessageReceived = null;
-                s_AwaitingToken.Clear(); s_Topics.Clear();
+                s_Topics.Clear();
             }
             StandInToken = "standin-fcm-token-1";
-        }
-
-        /// <summary>Makes sure the token hand-over runs in the frame loop; called on the main thread.</summary>
-        internal static void Ready() { TokenDesk.Get(); }
-
-        sealed class TokenDesk : MonoBehaviour
-        {
-            static TokenDesk s_Desk;
-
-            internal static TokenDesk Get()
-            {
-                if (s_Desk == null)
-                {
-                    var go = new GameObject("FirebaseMessaging");
-                    DontDestroyOnLoad(go);
-                    s_Desk = go.AddComponent<TokenDesk>();
-                }
-                return s_Desk;
-            }
-
-            void Update()
-            {
-                EventHandler<TokenReceivedEventArgs>[] awaiting;
-                lock (s_Lock)
-                {
-                    awaiting = s_AwaitingToken.ToArray();
-                    s_AwaitingToken.Clear();
-                }
-                foreach (var handler in awaiting)
-                {
-                    try { handler(null, new TokenReceivedEventArgs(StandInToken)); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            }
         }
     }
 }

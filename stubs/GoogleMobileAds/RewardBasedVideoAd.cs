@@ -53,7 +53,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            AdView.Get().Add(() =>
+            Engine.NextFrame(() =>
             {
                 m_Loaded = true;
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
@@ -68,41 +68,11 @@ namespace GoogleMobileAds.Api
             m_Loaded = false;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            AdView.Get().Add(() =>
+            Engine.NextFrame(() =>
             {
                 OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             });
-        }
-
-        sealed class AdView : MonoBehaviour
-        {
-            [NonSerialized] List<(int frame, Action action)> m_Queue = new List<(int, Action)>();
-            static AdView s_View;
-
-            internal static AdView Get()
-            {
-                if (s_View == null)
-                {
-                    var go = new GameObject("GoogleMobileAdsView");
-                    DontDestroyOnLoad(go);
-                    s_View = go.AddComponent<AdView>();
-                }
-                return s_View;
-            }
-
-            internal void Add(Action action) { m_Queue.Add((Time.frameCount, action)); }
-
-            void Update()
-            {
-                foreach (var item in m_Queue.ToArray())
-                {
-                    if (item.frame >= Time.frameCount) continue;
-                    m_Queue.Remove(item);
-                    try { item.action(); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            }
         }
     }
 }

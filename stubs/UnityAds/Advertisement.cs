@@ -22,37 +22,7 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions options)
         {
             Debug.Log("Advertisement: showing " + placementId);
-            AdView.Get().Add(() => options?.resultCallback?.Invoke(ShowResult.Finished));
-        }
-
-        sealed class AdView : MonoBehaviour
-        {
-            [NonSerialized] List<(int frame, Action action)> m_Queue = new List<(int, Action)>();
-            static AdView s_View;
-
-            internal static AdView Get()
-            {
-                if (s_View == null)
-                {
-                    var go = new GameObject("UnityAdsView");
-                    DontDestroyOnLoad(go);
-                    s_View = go.AddComponent<AdView>();
-                }
-                return s_View;
-            }
-
-            internal void Add(Action action) { m_Queue.Add((Time.frameCount, action)); }
-
-            void Update()
-            {
-                foreach (var item in m_Queue.ToArray())
-                {
-                    if (item.frame >= Time.frameCount) continue;
-                    m_Queue.Remove(item);
-                    try { item.action(); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            }
+            Engine.NextFrame(() => options?.resultCallback?.Invoke(ShowResult.Finished));
         }
     }
 }

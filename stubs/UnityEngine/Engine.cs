@@ -15,6 +15,7 @@ namespace UnityEngine
         internal static readonly List<Behaviour> s_PendingStart = new List<Behaviour>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
+        static readonly List<(int frame, Action action)> s_NextFrame = new List<(int, Action)>();
         internal static readonly List<(Object obj, float time)> s_DestroyQueue = new List<(Object, float)>();
         internal static int s_SilentDepth;
         internal static readonly List<GameObject> s_SilentBuilt = new List<GameObject>();
@@ -132,6 +133,7 @@ namespace UnityEngine
             RunStarts();
             CallAll("Update");
             RunInvokes();
+            RunNextFrameActions();
             RunCoroutines(null);
             ProcessDestroys();
             RunStarts();
@@ -497,6 +499,24 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Runs an action inside the frame loop on the next frame (what a stand-in SDK answers later).</summary>
+        public static void NextFrame(Action action) { lock (s_NextFrame) s_NextFrame.Add((s_FrameCount, action)); }
+
+        static void RunNextFrameActions()
+        {
+            (int frame, Action action)[] due;
+            lock (s_NextFrame)
+            {
+                due = s_NextFrame.Where(a => a.frame < s_FrameCount).ToArray();
+                s_NextFrame.RemoveAll(a => a.frame < s_FrameCount);
+            }
+            foreach (var item in due)
+            {
+                try { item.action(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
         // ================= application events =================
         static void SendToAll(string message, params object[] args)
         {
@@ -530,6 +550,7 @@ namespace UnityEngine
                 }
             s_Roots.Clear(); s_Behaviours.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
             s_DestroyQueue.Clear(); s_SilentBuilt.Clear(); s_SilentDepth = 0;
+            lock (s_NextFrame) s_NextFrame.Clear();
             s_ActiveScene = ""; s_PendingScene = null; s_PendingOp = null;
             s_Time = s_UnscaledTime = s_DeltaTime = s_UnscaledDeltaTime = s_SceneLoadTime = s_FixedAccumulator = 0f;
             s_TimeScale = 1f; s_FixedDeltaTime = 0.02f; s_FrameCount = 0; s_FixedStep = 0;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -83,7 +84,13 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace); }
+        public static void LogException(Exception exception)
+        {
+            // The script's own frames, without the engine's reflection frames below them.
+            string stack = string.Join("\n", (exception.StackTrace ?? "").Split('\n')
+                .TakeWhile(l => !l.Contains(" System.Reflection.") && !l.Contains(" UnityEngine.Messages.")));
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + stack);
+        }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }

@@ -94,36 +94,6 @@ namespace UnityEngine.Purchasing
         }
 
         // ---- the store's answers, one frame later, inside the frame loop ----
-        internal static void Later(Action action) { Runner.Get().Add(action); }
-
-        sealed class Runner : MonoBehaviour
-        {
-            [NonSerialized] List<(int frame, Action action)> m_Queue = new List<(int, Action)>();
-            static Runner s_Runner;
-
-            internal static Runner Get()
-            {
-                if (s_Runner == null)
-                {
-                    var go = new GameObject("StandInStore");
-                    DontDestroyOnLoad(go);
-                    s_Runner = go.AddComponent<Runner>();
-                }
-                return s_Runner;
-            }
-
-            internal void Add(Action action) { m_Queue.Add((Time.frameCount, action)); }
-
-            void Update()
-            {
-                foreach (var item in m_Queue.ToArray())
-                {
-                    if (item.frame >= Time.frameCount) continue;
-                    m_Queue.Remove(item);
-                    try { item.action(); }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
-            }
-        }
+        internal static void Later(Action action) { Engine.NextFrame(action); }
     }
 }
