@@ -7,10 +7,11 @@ public static class SceneTable
     public static void Register()
     {
         Scene("Intro", "IntroManager", "BundleManager");
-        Scene("Lobby", "GameSettingValue", "ShelterCamera", "ShelterManager", "LobbyManager");
+        Scene("Lobby", "ShelterManager", "LobbyManager", "ClanPopupManager");
         Scene("Shop", "ShopManager");
         Scene("BattlePreparation", "StageManager", "DeckManager");
-        Scene("BattleScene", "BattleSceneManager");
+        Scene("BattleScene", "MapManager", "ComponentPool", "BattleUIMaster", "ScreenHandler", "GeneratorManager", "BattleSkillManager",
+            "PoolManager", "BattleSceneManager", "BattleAi");
         Scene("Friend", "FriendManager");
         Scene("Ranking", "RankingManager");
         Scene("Mission", "MissionManager");

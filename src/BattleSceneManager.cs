@@ -701,19 +701,16 @@ public class BattleSceneManager : MonoBehaviour
 
     public void PlaySpeedUp()
     {
-        // While paused, speed-up is blocked only if the battle has also stopped.
+        // While paused, speed-up is blocked.
         if (isPause)
         {
-            if (!isPlay)
-            {
-                return;
-            }
+            return;
         }
 
         if (playSpeedUp == false)
         {
-            // This changes Time.timeScale directly. Pausing sets it to 0, and unpausing resets it
-            // to 1, which drops double speed without resetting playSpeedUp.
+            // This changes Time.timeScale directly. Pausing sets it to 0, and unpausing restores
+            // the speed playSpeedUp holds.
             Time.timeScale = 2;
             playSpeedUp = true;
 
@@ -764,7 +761,7 @@ public class BattleSceneManager : MonoBehaviour
             BattleUIMaster.Instance.SetActivePauseUI(false);
 
             SoundManager.Instance.MusicSoundPause(false);
-            Time.timeScale = 1;
+            Time.timeScale = playSpeedUp ? 2 : 1;
             ScreenHandler.Instance.CanMove = true;
             isPause = false;
 

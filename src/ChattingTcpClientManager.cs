@@ -31,6 +31,7 @@ public class ChattingTcpClientManager : MonoBehaviour
 
     private NetworkStat networkStat; //network Status
     private byte[] dataArray; //received bytes from server
+    private string tempStr = string.Empty; // text read so far, kept across the chained reads until no data is pending
 
     private const int BUFFER_SIZE = 8300;
 
@@ -581,7 +582,7 @@ public class ChattingTcpClientManager : MonoBehaviour
 
     static X509Certificate CertificateSelectionCallback(object sender, string targetHost, X509CertificateCollection localCertificates, X509Certificate remoteCertificate, string[] acceptableIssuers)
     {
-        return localCertificates[0];
+        return localCertificates.Count > 0 ? localCertificates[0] : null; // no client certificate is offered (the collection is empty)
     }
 
     // Disconnect
@@ -666,7 +667,6 @@ public class ChattingTcpClientManager : MonoBehaviour
     void CallBackReceiveMessageToTcpServer(IAsyncResult asyncResult)
     {
         SslStream tempStream = (SslStream)asyncResult.AsyncState;
-        string tempStr = string.Empty;
 
         int readLength = tempStream.EndRead(asyncResult);
         tempStr += Encoding.UTF8.GetString(dataArray, 0, readLength);  //시간이 걸리므로
@@ -683,6 +683,7 @@ public class ChattingTcpClientManager : MonoBehaviour
         if (!networkStream.DataAvailable)
         {
             AddReceiveDataToQueue(tempStr);
+            tempStr = string.Empty;
         }
     }
 

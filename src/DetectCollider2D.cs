@@ -67,10 +67,10 @@ public class DetectCollider2D : MonoBehaviour
         center = origin + off;
         float angle = 0;
 
-        if (colliderType == ColliderType.Circle)
+        if (colliderType == ColliderType.Circle || colliderType == ColliderType.Ellipse)
         {
             // This radiusY is 0.3 of radiusX, e.g. half-axes 10 and 3; 21 points at 18° steps, the
-            // last repeating the first.
+            // last repeating the first. SetEllipse draws the same outline.
             float radiusY = radiusX * 0.3f;
             for (int i = 0; i <= smoothness; i++)
             {

@@ -506,8 +506,10 @@ public class Entity : MonoBehaviour
             if (this is Unit)
                 BattleSceneManager.DieAlly++;
         }
+        else if (this is Unit)
+            BattleSceneManager.DieEnemy++;
 
-        // Removes the entity from the generator's team list; ally unit deaths also bump DieAlly.
+        // Removes the entity from the generator's team list; unit deaths also bump DieAlly or DieEnemy.
         if ((int)team == (int)Team.Ally)
             GeneratorManager.Instance.allys.Remove(this);
         else if (team == Team.Enemy)

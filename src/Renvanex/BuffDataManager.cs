@@ -211,6 +211,8 @@ namespace Renvanex
                     }
                 }
 
+                // Saved: a later send (the battle's exit) must not report the same buffs again.
+                useBuffDataList.Clear();
                 callbackAction?.Invoke();
             }
             else

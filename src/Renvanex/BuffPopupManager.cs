@@ -100,7 +100,7 @@ namespace Renvanex
                     if (GameData.userDataInfo.userResourceData.gem < CommonUtility.GemForRemainderTime(roomManager.remainTime))
                     {
                         PopupManager.Instance.OpenPopup("CheckPopup").GetComponent<CheckPopupManager>()
-                            .ShowCheckPopup(REWARD_TYPE.GEM.ToString(), NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopCoin);
+                            .ShowCheckPopup(REWARD_TYPE.GEM.ToString(), NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopGem);
                     }
                     else
                     {

@@ -216,15 +216,16 @@ namespace Renvanex
                 GameData.chatDataList = new List<ChatData>();
             }
 
-            // At most ten are shown at first. With 25 messages this gives 10, with 4 it gives 3,
-            // and with an empty list it gives -1, so the loop below never runs.
-            minChatCnt = GameData.chatDataList.Count - 1;
+            // At most ten are shown at first. With 25 messages this gives 10, with 4 it gives 4,
+            // and with an empty list it gives 0, so the loop below never runs.
+            minChatCnt = GameData.chatDataList.Count;
 
             if (minChatCnt > minChatMaxCnt)
                 minChatCnt = minChatMaxCnt;
 
-            // minChatCnt never exceeds Count - 1, so j always starts at minChatCnt.
-            var j = GameData.chatDataList.Count < minChatCnt ? GameData.chatDataList.Count - 1 : minChatCnt;
+            // j walks from the newest message back, in step with topIndex, so each bubble shows the
+            // message its style was chosen for.
+            var j = GameData.chatDataList.Count - 1;
             bool duty = false;
             topIndex = bottomIndex = GameData.chatDataList.Count - 1;
             var chatContentsSize = 0;

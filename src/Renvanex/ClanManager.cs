@@ -562,9 +562,9 @@ namespace Renvanex
 
                 int index = GameData.clanMemberList.FindIndex(tempData => tempData.id.Equals(resultUserData.id));
 
-                // Only the data entry is removed; the applicant row stays visible until the lists
-                // are rebuilt.
+                // The data entry is removed and the tapped applicant row hidden, as eject does.
                 GameData.clanMemberList.RemoveAt(index);
+                clanManagerMemberPanel.gameObject.SetActive(false);
             }
             else
             {

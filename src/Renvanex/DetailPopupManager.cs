@@ -265,7 +265,7 @@ namespace Renvanex
                     UnitStat("CharacterData", GameData.characterDataDictionary[gameCardDataInfo.cardData.id]);
                     // The stat row is chosen by the card's level, so characterStatDataList needs
                     // an entry for each level the card can reach.
-                    UnitStat("CharacterStatData", GameData.characterStatDataInfoDictionary[gameCardDataInfo.cardData.id].characterStatDataList[gameCardDataInfo.userCardData.level]);
+                    UnitStat("CharacterStatData", GameData.characterStatDataInfoDictionary[gameCardDataInfo.cardData.id].characterStatDataList[gameCardDataInfo.userCardData.level - 1]);
 
                     characterStoryLabel.text = NGUILocalization.GetValue(new StringBuilder(gameCardDataInfo.cardData.id).Append("Story").ToString());
                     storyPanelObject.SetActive(true);
@@ -282,7 +282,7 @@ namespace Renvanex
                     cardTypeLabel.text = NGUILocalization.GetValue("building");
 
                     UnitStat("BuildingData", GameData.buildingDataDictionary[gameCardDataInfo.cardData.id]);
-                    UnitStat("BuildingStatData", GameData.buildingStatDataInfoDictionary[gameCardDataInfo.cardData.id].buildingStatDataList[gameCardDataInfo.userCardData.level]);
+                    UnitStat("BuildingStatData", GameData.buildingStatDataInfoDictionary[gameCardDataInfo.cardData.id].buildingStatDataList[gameCardDataInfo.userCardData.level - 1]);
 
                     illustTexture.gameObject.SetActive(false);
                     storyPanelObject.SetActive(false);
@@ -296,7 +296,7 @@ namespace Renvanex
                     cardTypeLabel.text = NGUILocalization.GetValue("technology");
 
                     UnitStat("ScienceData", GameData.scienceDataDictionary[gameCardDataInfo.cardData.id]);
-                    UnitStat("ScienceStatData", GameData.scienceStatDataInfoDictionary[gameCardDataInfo.cardData.id].scienceStatDataList[gameCardDataInfo.userCardData.level]);
+                    UnitStat("ScienceStatData", GameData.scienceStatDataInfoDictionary[gameCardDataInfo.cardData.id].scienceStatDataList[gameCardDataInfo.userCardData.level - 1]);
 
                     illustTexture.gameObject.SetActive(false);
                     storyPanelObject.SetActive(false);

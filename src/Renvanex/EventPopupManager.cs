@@ -276,15 +276,6 @@ namespace Renvanex
                     // The new list replaces the old one, so the Clear only empties the list that
                     // is dropped.
                     GameData.dailyingAttendanceEventDataList = dailyList;
-
-                    // 갱신된 일일 보상 유저 데이타에 일일보상 체크 여부 false로 갱신
-                    int i = 0;
-                    int endPoint = GameData.userDataInfo.userDailyingDataList.Count;
-                    for (i = 0; i < endPoint; i++)
-                    {
-                        // After the reward list is replaced, every day is shown as not received.
-                        GameData.userDataInfo.userDailyingDataList[i].rewardCheck = false;
-                    }
                 }
 
                 rewardDataTryCount = 0;

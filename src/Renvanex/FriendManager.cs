@@ -134,9 +134,9 @@ namespace Renvanex {
         public void ReReposition()
         {
             // Rebuilds both lists from cached GameData without a server round trip, for example
-            // after a local removal.
+            // after a local removal; the requests grid from the same list as its first fill.
             SettingFriendList(GameData.friendDataList);
-            SettingRequestedFriendList(GameData.friendRequestDataList);
+            SettingRequestedFriendList(GameData.friendResponseDataList);
         }
 
         //친구 리스트 셋팅 함수
@@ -299,8 +299,8 @@ namespace Renvanex {
                 GameData.friendResponseDataList = friendResponseDataList;   //게임 데이터쪽에 친구 요청 데이터 리스트 셋팅
                 GameData.friendRequestDataList = friendRequestedDataList;   //게임 데이타쪽에 요청 받은 데이터 리스트 셋팅
                 SettingFriendList(GameData.friendDataList);
-                // The requests grid is filled from the list of requests this user sent, not from
-                // the ones received.
+                // The requests grid is filled from the requests this user received (accept and
+                // reject work on this list).
                 SettingRequestedFriendList(GameData.friendResponseDataList);
             }
             else

@@ -30,8 +30,9 @@ namespace Renvanex {
             nameLabel.text = userData.name; //이름 셋팅
             pointLabel.text = userData.rankingPoint.ToString(); //포인트 셋팅
             lastDateLabel.text = userData.lastConnectionTime.ToString();    //마지막 접속 시간
-            // Listeners pile up on each Setting call, and this handler does not check the global
-            // busy flag.
+            // The listener is replaced on each Setting call (a reused row taps once), and this
+            // handler does not check the global busy flag.
+            addButton.onClick.Clear();
             addButton.onClick.Add(new EventDelegate(() =>
             {
                 if (SoundManager.Instance != null)
@@ -97,8 +98,7 @@ namespace Renvanex {
                 {
                     GameData.friendRequestDataList = new List<UserData>();  //리스트 초기화
                 }
-                // Appends to friendRequestDataList, which FriendManager.ReReposition uses for the
-                // requests grid.
+                // Appends to friendRequestDataList, the requests this user sent.
                 GameData.friendRequestDataList.Add(userData);   //리스트에 추가
             }
             else

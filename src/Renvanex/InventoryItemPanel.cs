@@ -98,9 +98,7 @@ namespace Renvanex {
                     }
                     break;
                 case REWARD_TYPE.ENERGY:
-                    // The energy branch compares coin against coinStorageMax, the same test as the
-                    // coin case.
-                    if (GameData.coinStorageMax < (GameData.userDataInfo.userResourceData.coin + userInventoryData.rewardCnt))
+                    if (GameData.energyStorageMax < (GameData.userDataInfo.userResourceData.energy + userInventoryData.rewardCnt))
                     {
                         //자원저장소 부족
                         PopupManager.Instance.OpenPopup(PopupManager.PopupName.ConfirmPopup.ToString()).
@@ -280,7 +278,7 @@ namespace Renvanex {
                     {
                         //데이터가 일치하는 카드
                         if (GameData.gameCardDataInfoList[count].cardData.id.Equals(usercardDataList[count].id)) {
-                            GameData.gameCardDataInfoList[count].userCardData.CopyUserCardData(usercardDataList[count]);    //카드 정보 셋팅
+                            GameData.gameCardDataInfoList[count].userCardData?.CopyUserCardData(usercardDataList[count]);    //카드 정보 셋팅
                         }
                     }
 

@@ -316,9 +316,9 @@ namespace Renvanex
 
         void Start()
         {
-            // This branch runs only when Instance is null, so the call inside it goes through a
-            // null reference.
-            if (FcmManager.Instance == null)
+            // Push starts once: on the first Lobby start no FcmManager exists yet, and Instance
+            // creates the persistent one.
+            if (FindObjectOfType<FcmManager>() == null)
             {
                 FcmManager.Instance.InitializeFirebase();
             }

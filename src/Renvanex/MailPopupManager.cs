@@ -243,10 +243,9 @@ namespace Renvanex
         /// <param name="mailId">mailId</param>
         public void RequestMailboxRewardReceiveToWebServer(int mailId)
         {
-            // Set before the retry check, so the flag stays set when the retry limit is reached.
-            GameData.isCheckWebMessage = true;
             if (this.mailboxRewardReceiveTryCount < 5)
             {
+                GameData.isCheckWebMessage = true;
                 // Remembered alongside the try count for this claim attempt.
                 this.reqeustRewardMailId = mailId;
                 this.mailboxRewardReceiveTryCount++;

@@ -53,9 +53,9 @@ namespace Renvanex
         //모든 방에 대한 Notification 제거
         public void CancelAllNotification()
         {
-            // Ids are room indexes, so this cancels one id per current room; a room list that
-            // shrank since registering leaves the higher ids scheduled.
-            for (int i = 0; i < GameData.userDataInfo.userRoomDataList.Count; i++)
+            // Production ids are room indexes and upgrade ids follow them, so this cancels two ids
+            // per current room; a room list that shrank since registering leaves some scheduled.
+            for (int i = 0; i < GameData.userDataInfo.userRoomDataList.Count * 2; i++)
             {
                 LocalNotification.CancelNotification(i);
             }
@@ -96,16 +96,15 @@ namespace Renvanex
                     //업그레이드 시간이 아직 남아있을 시
                     if (checkTimeSpan.TotalSeconds > 0)
                     {
-                        Notification(i, NGUILocalization.GetValue("roomUpgradeComplete"), checkTimeSpan);
+                        Notification(i + GameData.userDataInfo.userRoomDataList.Count, NGUILocalization.GetValue("roomUpgradeComplete"), checkTimeSpan);
                     }
                 }
 
                 //각 방의 자원획득에 대한 시간 체크
                 if (!string.IsNullOrEmpty(userRoomData.productTimerData.endTime))
                 {
-                    // Upgrade and production share the room index as their id, so when both are
-                    // pending the production alert is sent last, with the same id as the upgrade
-                    // alert.
+                    // Production uses the room index as its id, apart from the upgrade ids, so a
+                    // room can have both alerts pending.
                     checkTimeSpan = (Convert.ToDateTime(userRoomData.productTimerData.endTime) - TimerManager.nowDateTime);
 
                     //생산 시간이 아직 남아있을 시

@@ -54,9 +54,9 @@ namespace Renvanex
             {
                 NGUITools.AddChild(globalUIGrid.gameObject, personalRankingListPrefab).GetComponent<PersonalRankingPanel>().Setting(userDataList[index], index);
             }
-            // The rank is passed with 1 added because Setting treats its index as 0-based; a rank
-            // of 0 would show the medal for second place.
-            globalUserRankingPanel.Setting(GameData.userDataInfo.userData, userRanking + 1);
+            // The rank is passed as it is because Setting treats its index as 0-based, like the
+            // server's rank: a rank of 0 shows the medal for first place.
+            globalUserRankingPanel.Setting(GameData.userDataInfo.userData, userRanking);
             globalUIGrid.Reposition();
         }
 
@@ -66,7 +66,7 @@ namespace Renvanex
             {
                 NGUITools.AddChild(localUIGrid.gameObject, personalRankingListPrefab).GetComponent<PersonalRankingPanel>().Setting(userDataList[index], index);
             }
-            localUserRankingPanel.Setting(GameData.userDataInfo.userData, userRanking + 1);
+            localUserRankingPanel.Setting(GameData.userDataInfo.userData, userRanking);
             localUIGrid.Reposition();
         }
 

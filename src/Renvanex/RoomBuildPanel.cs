@@ -49,10 +49,9 @@ namespace Renvanex
                     // and may answer NotEnoughGoods.
                     if (GameData.userDataInfo.userResourceData.gem < roomDataInfo.needGem)
                     {
-                        // Both the gem and the coin shortfall popups lead to GoShopCoin.
                         PopupManager.Instance.OpenPopup("CheckPopup").GetComponent<CheckPopupManager>()
                             .ShowCheckPopup("GEM", NGUILocalization.GetValue("DNHEG"),
-                                TopMenuManager.Instance.GoShopCoin);
+                                TopMenuManager.Instance.GoShopGem);
                     }
                     else
                     {
@@ -303,7 +302,7 @@ namespace Renvanex
                 else if (buyCostType.Equals(REWARD_TYPE.GEM.ToString()))
                 {
                     PopupManager.Instance.OpenPopup("CheckPopup").GetComponent<CheckPopupManager>().ShowCheckPopup(
-                        "GEM", NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopCoin);
+                        "GEM", NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopGem);
                 }
             }
             else

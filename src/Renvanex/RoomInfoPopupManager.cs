@@ -89,9 +89,8 @@ namespace Renvanex
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }
                     Debug.Log("보석 업그레이드 버튼");
-                    // Equal gems also count as too few: with 50 gems and a 50 gem cost, the shop
-                    // prompt opens instead of the upgrade.
-                    if (GameData.userDataInfo.userResourceData.gem <= gemCnt)
+                    // Fewer gems than the cost open the shop prompt; an exact balance is enough.
+                    if (GameData.userDataInfo.userResourceData.gem < gemCnt)
                     {
                         PopupManager.Instance.OpenPopup("CheckPopup")
                             .GetComponent<CheckPopupManager>().ShowCheckPopup(
@@ -114,9 +113,9 @@ namespace Renvanex
                     }
                     Debug.Log("코인 업그레이드 버튼");
 
-                    // The coin check is also strict: coins must exceed the upgrade cost, so an
-                    // exact match opens the shop prompt.
-                    if (GameData.userDataInfo.userResourceData.coin <= roomManager.gameRoomDataInfo.roomUpgradeCostData.coin)
+                    // Fewer coins than the upgrade cost open the shop prompt; an exact balance is
+                    // enough.
+                    if (GameData.userDataInfo.userResourceData.coin < roomManager.gameRoomDataInfo.roomUpgradeCostData.coin)
                     {
                         PopupManager.Instance.OpenPopup("CheckPopup")
                             .GetComponent<CheckPopupManager>().ShowCheckPopup(

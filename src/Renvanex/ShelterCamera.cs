@@ -501,9 +501,6 @@ namespace Renvanex
             if (cameraMode == SHELTER_CAMERA_MODE.ZOOM)
                 yield break;
 
-            // 방에 들어가 볼 경우 클리어 체크창을 다시 실행 시킴
-            GameData.isCheckWebMessage = true;
-
             SHELTER_CAMERA_MODE beforecameraMode = cameraMode;
             // Stores the mode before switching to ZOOM. It decides whether this call zooms in,
             // from NOMAL, or zooms out, from OBSERVE.
@@ -522,6 +519,9 @@ namespace Renvanex
                 {
                     ShelterManager.Instance.GetResources(roomManager);
                 }
+                // 방에 들어가 볼 경우 클리어 체크창을 다시 실행 시킴
+                // Raised after the collect above: GetResources skips its request while it is set.
+                GameData.isCheckWebMessage = true;
 
                 // The scroll position is remembered so zooming out returns to the same spot in the
                 // tower.
@@ -566,6 +566,9 @@ namespace Renvanex
             }
             else if (beforecameraMode == SHELTER_CAMERA_MODE.OBSERVE)
             {
+                // Cleared on zoom-out before the collect, which GetResources would skip while it is
+                // set.
+                GameData.isCheckWebMessage = false;
                 if (roomManager.isResource == true)
                 {
                     ShelterManager.Instance.GetResources(roomManager);
@@ -579,10 +582,6 @@ namespace Renvanex
 
                 minPosition = GameSettingValue.Instance.MinPosition();
                 maxPosition = GameSettingValue.Instance.MaxPosition();
-
-                // Clears the flag set at the start, but only on zoom-out, so it stays set for the
-                // whole time a room is observed.
-                GameData.isCheckWebMessage = false;
             }
         }
         #endregion

@@ -299,7 +299,7 @@ namespace Renvanex
                             PopupManager.Instance.OpenPopup("ConfirmPopup").GetComponent<ConfirmPopupManager>().ShowConfirmPopup(NGUILocalization.GetValue("maxStore"));
                             return;
                         }
-                        if (GameData.userDataInfo.userResourceData.gem < GameData.shopCoinDataList[index].price)
+                        if (GameData.userDataInfo.userResourceData.gem < GameData.shopCoinDataList[index].price + GameData.shopCoinDataList[index].addToPrice * GameData.gameRoomDataInfoList.Find(room => room.userRoomData != null && room.userRoomData.id.Equals("coinStorage")).userRoomData.level)
                         {
                             PopupManager.Instance.OpenPopup("CheckPopup").GetComponent<CheckPopupManager>().ShowCheckPopup("GEM", NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopGem);
                             return;
@@ -336,7 +336,7 @@ namespace Renvanex
                             PopupManager.Instance.OpenPopup("ConfirmPopup").GetComponent<ConfirmPopupManager>().ShowConfirmPopup(NGUILocalization.GetValue("maxStore"));
                             return;
                         }
-                        if (GameData.userDataInfo.userResourceData.gem < GameData.shopEnergyDataList[index].price)
+                        if (GameData.userDataInfo.userResourceData.gem < GameData.shopEnergyDataList[index].price + GameData.shopEnergyDataList[index].addToPrice * GameData.gameRoomDataInfoList.Find(room => room.userRoomData != null && room.userRoomData.id.Equals("energyStorage")).userRoomData.level)
                         {
                             PopupManager.Instance.OpenPopup("CheckPopup").GetComponent<CheckPopupManager>().ShowCheckPopup("GEM", NGUILocalization.GetValue("DNHEG"), TopMenuManager.Instance.GoShopGem);
                             return;
@@ -614,10 +614,8 @@ namespace Renvanex
                     }
                     else
                     {
-                        // Post-increment sends the count from before the increment while the local
-                        // dictionary goes up by one. A stored 3 sends 3 and leaves 4.
                         tempList.Add(new MissionMessageData("a_a_treasureHunter",
-                            GameData.useMissionDataDictionary["a_a_treasureHunter"].cnt++));
+                            1));
                     }
                     // 내가 가지고 있는 카드들력을 다시 초기화 시킨다.
                     for (i = 0; i < tempUserCardDataList.Count; i++)
@@ -627,7 +625,7 @@ namespace Renvanex
                         // longer than gameCardDataInfoList.
                         if (GameData.gameCardDataInfoList[i].cardData.id == tempUserCardDataList[i].id)
                         {
-                            GameData.gameCardDataInfoList[i].userCardData.CopyUserCardData(tempUserCardDataList[i]);
+                            GameData.gameCardDataInfoList[i].userCardData?.CopyUserCardData(tempUserCardDataList[i]);
                         }
                     }
                     // 어떤 등급의 카드가 몇개 나왔는지 배열로 표시한다.

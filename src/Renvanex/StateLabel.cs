@@ -10,11 +10,11 @@ namespace Renvanex
 		public TweenPosition labelPosition;
 
 		/// <summary>
-		/// Only the alpha and position tweens are played; the label shows whatever text uiLabel
-		/// already holds.
+		/// Shows the warning text and plays the alpha and position tweens.
 		/// </summary>
 		public void Setting(string warningText)
 		{
+			uiLabel.text = warningText;
 			labelAlpha.PlayForward();
 			labelPosition.PlayForward();
 		}

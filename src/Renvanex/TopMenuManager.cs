@@ -80,6 +80,8 @@ namespace Renvanex
 			coinLabel.text = userResourceData.coin.ToString("n0");
 			gemLabel.text = userResourceData.gem.ToString("n0");
 
+			// The bar outlives each Lobby, so its listeners and icons are made on the first call only.
+			if (shopButtons.Length > 0 && shopButtons[0].onClick.Count > 0) return;
 			for(int i = 0; i<shopButtons.Length; i++)
 			{
 				// Copies i so each handler keeps its own index; a captured loop variable would

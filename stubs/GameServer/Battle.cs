@@ -54,10 +54,10 @@ namespace GameServer
         {
             Account a = q.Account;
             if (a == null || FindStage(q.Int("chapterId"), q.Int("stageId")) == null) return new Reply(3);
-            int deck = q.Int("selectCardDeck");
-            if (deck < 0 || deck >= a.Decks.Count) return new Reply(3);
+            int deck = q.Int("selectCardDeck"); // 1-based, as DeckManager and BattleUIMaster read it
+            if (deck < 1 || deck > a.Decks.Count) return new Reply(3);
             int energy = 0;
-            foreach (string id in a.Decks[deck].cards.Distinct())
+            foreach (string id in a.Decks[deck - 1].cards.Distinct())
             {
                 UserCardData owned = a.Card(id);
                 CardUpgradeCost cost = owned == null ? null : State.CardCost(State.CardTable.FirstOrDefault(c => c.id == id), owned.level - 1);

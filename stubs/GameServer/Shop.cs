@@ -52,7 +52,8 @@ namespace GameServer
                 .Add("UserNewCardDataList", newCards);
         }
 
-        /// <summary>A share of a storage cap, as the shop panels compute it (no storage room, no cap, nothing).</summary>
+        /// <summary>A share of a storage cap, as the shop panels compute it (no storage room, no cap, nothing). A pack costs what its
+        /// panel shows: price + addToPrice × the storage room's level.</summary>
         static int Percent(int max, int percent) => max == int.MaxValue ? 0 : (int)((long)max * percent / 100);
 
         RewardResourceData Resource(string type, int change, int current) =>
@@ -74,7 +75,7 @@ namespace GameServer
                     int max = State.StorageMax(a, "coinStorage");
                     int amount = Percent(max, item.percent);
                     if ((long)a.Res.coin + amount > max) return new Reply(Enums.Shop("REQUEST_ERROR"));
-                    price = item.price;
+                    price = item.price + item.addToPrice * (a.Room("coinStorage")?.level ?? 0);
                     if (a.Res.gem < price) return new Reply(Enums.Shop("INSUFFICIENT_GEM"));
                     a.Res.coin += amount;
                     gained = Resource("COIN", amount, a.Res.coin);
@@ -87,7 +88,7 @@ namespace GameServer
                     int max = State.StorageMax(a, "energyStorage");
                     int amount = Percent(max, item.percent);
                     if ((long)a.Res.energy + amount > max) return new Reply(Enums.Shop("REQUEST_ERROR"));
-                    price = item.price;
+                    price = item.price + item.addToPrice * (a.Room("energyStorage")?.level ?? 0);
                     if (a.Res.gem < price) return new Reply(Enums.Shop("INSUFFICIENT_GEM"));
                     a.Res.energy += amount;
                     gained = Resource("ENERGY", amount, a.Res.energy);
@@ -118,7 +119,7 @@ namespace GameServer
             if (a == null) return new Reply(3);
             if (transactionId == "" || (apple ? q["receiptData"] : q["purchaseToken"]) == "") return new Reply(4).Add("PurchaseData", transactionId);
             if (State.UsedTransactions.Contains(transactionId)) return new Reply(6).Add("PurchaseData", transactionId);
-            ShopGemData pack = State.ShopGems.FirstOrDefault(g => g.gemId == q["productId"]);
+            ShopGemData pack = State.ShopGems.FirstOrDefault(g => StoreProductId(g.gemId) == q["productId"]);
             if (pack == null) return new Reply(4).Add("PurchaseData", transactionId);
             State.UsedTransactions.Add(transactionId);
             a.Res.gem += pack.cnt;
@@ -128,6 +129,9 @@ namespace GameServer
                 .Add("GetResourceData", Resource("GEM", pack.cnt, a.Res.gem))
                 .Add("UserSaveData", a.Save);
         }
+
+        /// <summary>The id the store sells a gem pack under: "gemPack01" is registered as "gem_pack01".</summary>
+        static string StoreProductId(string gemId) => System.Text.RegularExpressions.Regex.Replace(gemId, "([A-Z][a-z]+)", "_$&").ToLower();
 
         /// <summary>A finished rewarded ad: a cube, or coins, energy or gems; cube and energy ads then wait out their reset timer.</summary>
         Reply AdReward(Request q)

@@ -106,6 +106,8 @@ namespace GameServer
         /// <summary>A new account (/account/userCreate) starts as a copy of this, with its own id and no name, tutorial, clan or progress.</summary>
         public UserDataInfo NewPlayer = new UserDataInfo();
         public List<MailData> NewPlayerMail = new List<MailData>();
+        /// <summary>Coins a new player's workshop holds at first.</summary>
+        public const int NewPlayerCoinStock = 100;
 
         // CDN.
         public int BundleVersion = 1;
@@ -295,12 +297,17 @@ namespace GameServer
             // The seeded player.
             UserDataInfo info = Json.Read<UserDataInfo>(Asset("UserDataInfo")?["scriptObject"]) ?? new UserDataInfo();
             if (string.IsNullOrEmpty(info.userData.id)) info.userData.id = "player1";
-            // A new player owns only the coin rooms: the first-run tutorial builds energyStorage, energyProduction and itemStorage.
+            // A new player owns the five first rooms at roomIndex 0-4 (the first-run tutorial hides energyStorage,
+            // energyProduction and itemStorage and shows them as its three builds), with coins waiting in the workshop
+            // for the tutorial's first collect.
+            string[] firstRooms = { "coinProduction", "coinStorage", "energyStorage", "energyProduction", "itemStorage" };
             NewPlayer = Json.Clone(info);
-            NewPlayer.userRoomDataList.RemoveAll(r => r.id != "coinProduction" && r.id != "coinStorage");
+            NewPlayer.userRoomDataList.RemoveAll(r => Array.IndexOf(firstRooms, r.id) < 0);
             foreach (UserRoomData room in NewPlayer.userRoomDataList)
             {
                 room.level = 1;
+                room.roomIndex = Array.IndexOf(firstRooms, room.id);
+                room.productCnt = room.id == "coinProduction" ? NewPlayerCoinStock : 0;
                 room.upgradeTimerData = new TimerData();
                 room.productTimerData = new TimerData();
             }

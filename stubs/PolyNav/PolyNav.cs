@@ -28,11 +28,62 @@ namespace PolyNav
 
         public bool PointIsValid(Vector2 point)
         {
-            Collider2D outline = masterCollider != null ? masterCollider : GetComponent<Collider2D>();
+            Collider2D outline = Outline;
             if (outline != null && !outline.OverlapPoint(point)) return false;
             foreach (PolyNavObstacle o in obstacles)
                 if (o != null && o.isActiveAndEnabled && o.myCollider != null && o.myCollider.OverlapPoint(point)) return false;
             return true;
+        }
+
+        Collider2D Outline { get { return masterCollider != null ? masterCollider : GetComponent<Collider2D>(); } }
+
+        /// <summary>The valid point nearest to point: itself, or the closest point just inside the outline (a goal past the
+        /// edge of the map walks to the edge), then just outside an obstacle's bounds that holds it.</summary>
+        public Vector2 GetCloserEdgePoint(Vector2 point)
+        {
+            Collider2D outline = Outline;
+            Vector2[] path = WorldPath(outline);
+            if (path != null && !outline.OverlapPoint(point))
+            {
+                Vector2 best = point;
+                float bestDistance = float.MaxValue;
+                for (int i = 0; i < path.Length; i++)
+                {
+                    Vector2 a = path[i], ab = path[(i + 1) % path.Length] - a;
+                    float t = ab.sqrMagnitude > 0f ? Mathf.Clamp01(Vector2.Dot(point - a, ab) / ab.sqrMagnitude) : 0f;
+                    Vector2 c = a + ab * t;
+                    if ((c - point).sqrMagnitude < bestDistance) { bestDistance = (c - point).sqrMagnitude; best = c; }
+                }
+                Vector2 inward = (Vector2)outline.bounds.center - best;
+                point = best + (inward.sqrMagnitude > 0f ? inward.normalized * 0.05f : Vector2.zero);
+            }
+            foreach (PolyNavObstacle o in obstacles)
+            {
+                if (o == null || !o.isActiveAndEnabled || o.myCollider == null || !o.myCollider.OverlapPoint(point)) continue;
+                Bounds b = o.myCollider.bounds;
+                float left = point.x - b.min.x, right = b.max.x - point.x, down = point.y - b.min.y, up = b.max.y - point.y;
+                float least = Mathf.Min(Mathf.Min(left, right), Mathf.Min(down, up));
+                if (least == left) point.x = b.min.x - 0.05f;
+                else if (least == right) point.x = b.max.x + 0.05f;
+                else if (least == down) point.y = b.min.y - 0.05f;
+                else point.y = b.max.y + 0.05f;
+            }
+            return point;
+        }
+
+        static Vector2[] WorldPath(Collider2D outline)
+        {
+            Vector2[] local = null;
+            if (outline is PolygonCollider2D polygon) local = polygon.points;
+            else if (outline is BoxCollider2D box)
+            {
+                Vector2 h = box.size * 0.5f;
+                local = new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) };
+            }
+            if (local == null || local.Length == 0) return null;
+            var world = new Vector2[local.Length];
+            for (int i = 0; i < local.Length; i++) world[i] = outline.transform.TransformPoint(local[i] + outline.offset);
+            return world;
         }
     }
 
@@ -51,9 +102,11 @@ namespace PolyNav
         [NonSerialized] Vector2 goal;
         [NonSerialized] Action<bool> reached;
 
-        /// <summary>A goal off the map is refused (callback false, OnDestinationInvalid); reaching it calls back true and raises OnDestinationReached.</summary>
+        /// <summary>A goal off the map walks to the map's closest point; one that still is not valid is refused (callback
+        /// false, OnDestinationInvalid); reaching it calls back true and raises OnDestinationReached.</summary>
         public bool SetDestination(Vector2 goal, Action<bool> callback = null)
         {
+            if (map != null && !map.PointIsValid(goal)) goal = map.GetCloserEdgePoint(goal);
             if (map != null && !map.PointIsValid(goal))
             {
                 Stop();

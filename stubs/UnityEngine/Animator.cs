@@ -4,13 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>One event of a clip: method is sent as a message time seconds after its state starts (state "" = any state).</summary>
+    /// <summary>One event of a clip: method is sent as a message time seconds after its state starts (state "" = any state),
+    /// with intParameter when the method takes one (Unity's AnimationEvent.intParameter).</summary>
     [Serializable]
     public class ClipEvent
     {
         public float time;
         public string method = "";
         public string state = "";
+        public int intParameter;
     }
 
     /// <summary>A state machine behaviour told when a state starts (state "" = every state).</summary>
@@ -25,7 +27,8 @@ namespace UnityEngine
     /// Stands in for an Animator and its controller. A state plays when the Animator becomes enabled and active
     /// (defaultState) or on Play/CrossFade(name). Each state lasts length seconds (scaled time times speed), looping
     /// when loop; while it plays, its events are sent to the object's scripts (SendMessage) at their times, and at
-    /// its start the behaviours for it get OnStateEnter. A view sets events, behaviours, defaultState, length, loop.
+    /// its start the behaviours for it get OnStateEnter. A view sets events, behaviours, defaultState, length, loop, and
+    /// nextState: the state a state that does not loop goes on to when its length has played (a transition on exit time).
     /// </summary>
     public class Animator : Behaviour
     {
@@ -34,6 +37,7 @@ namespace UnityEngine
         public string defaultState = "";
         public float length = 1f;
         public bool loop;
+        public string nextState = "";
         [SerializeField] float m_Speed = 1f;
 
         [NonSerialized] string m_State;
@@ -87,9 +91,10 @@ namespace UnityEngine
                     if (e == null || m_Sent.Contains(e) || e.time > upTo) continue;
                     if (!string.IsNullOrEmpty(e.state) && e.state != m_State) continue;
                     m_Sent.Add(e);
-                    gameObject.SendMessage(e.method, SendMessageOptions.RequireReceiver);
+                    gameObject.SendMessage(e.method, e.intParameter != 0 ? (object)e.intParameter : null, SendMessageOptions.RequireReceiver);
                     if (!isActiveAndEnabled || m_Sent != sent) return;   // turned off, or a state (re)started
                 }
+                if (!loop && !string.IsNullOrEmpty(nextState) && nextState != m_State && m_Time >= length) { Enter(nextState); return; }
                 if (!(loop && length > 0 && m_Time >= length)) return;
                 m_Time -= length;
                 m_Sent.Clear();

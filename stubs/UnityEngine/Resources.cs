@@ -186,6 +186,10 @@ namespace UnityEngine
                 foreach (var r in queue.Dequeue().GetReferencedAssemblies())
                     if (seen.Add(r.Name))
                         try { queue.Enqueue(System.Reflection.Assembly.Load(r)); } catch (Exception) { }
+            // A host that names no script type (the player) has the scripts' assembly beside it, unreferenced.
+            foreach (string dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                if (seen.Add(System.IO.Path.GetFileNameWithoutExtension(dll)))
+                    try { System.Reflection.Assembly.LoadFrom(dll); } catch (Exception) { }
         }
     }
 }

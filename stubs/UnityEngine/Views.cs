@@ -25,9 +25,10 @@ namespace UnityEngine
                     Resolve = (string text, Type target, out object value) => Resolve(text, target, paths, file, out value),
                 };
                 options.Special = (e, t) => EventList(e, t, paths);
-                foreach (var (target, fields) in pending) Apply(target, fields, options);
+                var setNull = new HashSet<(Object, string)>();
+                foreach (var (target, fields) in pending) Apply(target, fields, options, setNull);
                 foreach (GameObject g in paths.Values.ToList())
-                    foreach (Component c in g.m_Components.ToArray()) FillPlaceholders(c);
+                    foreach (Component c in g.m_Components.ToArray()) FillPlaceholders(c, new HashSet<Type>(), setNull);
                 return root;
             }
         }
@@ -60,7 +61,7 @@ namespace UnityEngine
             return go;
         }
 
-        static void Apply(Object target, JsonElement fields, Serializer.ReadOptions options)
+        static void Apply(Object target, JsonElement fields, Serializer.ReadOptions options, HashSet<(Object, string)> setNull)
         {
             Type type = target.GetType();
             foreach (JsonProperty p in fields.EnumerateObject())
@@ -70,6 +71,7 @@ namespace UnityEngine
                 if (f == null && Serializer.IsProjectType(type)) f = Serializer.FindField(type, p.Name, false);
                 if (f != null)
                 {
+                    if (p.Value.ValueKind == JsonValueKind.Null) setNull.Add((target, f.Name));
                     if (Serializer.TryRead(p.Value, f.FieldType, f.GetValue(target), options, out object value)) f.SetValue(target, value);
                     else Debug.LogWarning("View value for " + type.Name + "." + p.Name + " does not fit " + f.FieldType.Name);
                     continue;
@@ -153,10 +155,11 @@ namespace UnityEngine
             return a;
         }
 
-        /// <summary>A null serialized field that holds a component or GameObject gets a blank child named after the field.</summary>
-        internal static void FillPlaceholders(Component c) { FillPlaceholders(c, new HashSet<Type>()); }
+        /// <summary>A null serialized field that holds a component or GameObject gets a blank child named after the field
+        /// (not one the view sets to null: a reference the prefab leaves empty).</summary>
+        internal static void FillPlaceholders(Component c) { FillPlaceholders(c, new HashSet<Type>(), null); }
 
-        static void FillPlaceholders(Component c, HashSet<Type> chain)
+        static void FillPlaceholders(Component c, HashSet<Type> chain, HashSet<(Object, string)> setNull)
         {
             Type type = c.GetType();
             if (!Serializer.IsProjectType(type) || !chain.Add(type)) return;
@@ -164,7 +167,8 @@ namespace UnityEngine
             {
                 Type ft = f.FieldType;
                 if (!(ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract))) continue;
-                if (Object.IsAlive(f.GetValue(c) as Object)) continue;
+                if (f.IsDefined(typeof(HideInInspector), false)) continue;   // no inspector fills these: they stay null
+                if (Object.IsAlive(f.GetValue(c) as Object) || (setNull != null && setNull.Contains((c, f.Name)))) continue;
                 var child = new GameObject(f.Name, false);
                 child.transform.m_Parent = c.transform;
                 c.transform.m_Children.Add(child.transform);
@@ -172,7 +176,7 @@ namespace UnityEngine
                 if (ft == typeof(Transform)) { f.SetValue(c, child.transform); continue; }
                 Component made = child.AddComponent(ft);
                 f.SetValue(c, made);
-                foreach (Component added in child.m_Components.ToArray()) FillPlaceholders(added, new HashSet<Type>(chain));
+                foreach (Component added in child.m_Components.ToArray()) FillPlaceholders(added, new HashSet<Type>(chain), null);
             }
             Serializer.FillSerializedDefaults(c, type, 0);
         }

@@ -45,6 +45,7 @@ public static class Game
     {
         if (s_FirstValues == null)
         {
+            foreach (string name in s_Assemblies) Assembly.Load(name);   // a test may not have touched them yet
             var types = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => s_Assemblies.Contains(a.GetName().Name))
                 .SelectMany(a => a.GetTypes()).ToList();

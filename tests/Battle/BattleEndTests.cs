@@ -1,0 +1,86 @@
+// J38 the end of a battle: a win (stage 1-2, a defence held until its timer runs out, chosen in BattlePreparation)
+// scores its stars, reports /battle/stageClear and the missions and shows the win screen; the exit goes back.
+using System.Linq;
+using Renvanex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static BattleInput;
+
+public class BattleEndTests
+{
+    [Fact]
+    public void J38_BattleEnd_AWinScoresTheStarsReportsAndShowsTheRewards()
+    {
+        using (Servers s = Servers.Start("BattlePreparation"))
+        {
+            StageSelectTests.OpenChapter(0);
+            Game.Click(StageSelectTests.Stage(1).battleButton);
+            TalkManager talk = null;
+            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
+            Game.Click(talk.skipButton);
+            WaitForStart();
+            BattleSceneManager battle = Battle;
+            Assert.False(battle.enemyBase.gameObject.activeSelf);
+            Assert.Equal("00:30", Hud.defenseTimerLabel.text);
+            int coins, played;
+            lock (s.State.Sync) { coins = s.State.Accounts["10001"].Res.coin; played = s.State.Accounts["10001"].Mission("d_a_playStoryMode").cnt; }
+
+            Assert.True(Game.Until(() => !battle.isPlay, 40f), "the defence never ended");
+            Assert.True(battle.isClear);
+            // Stage 1-2's after-battle story (J33, StoryTests) comes before the result.
+            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 10f), "no after-battle story");
+            Game.Click(talk.skipButton);
+            Assert.Equal("00:00", Hud.defenseTimerLabel.text);
+
+            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
+            Game.Seconds(4.5f);
+            BattleWinUI win = Hud.winResult.GetComponent<BattleWinUI>();
+            Assert.True(win.leftStar.activeSelf && win.cneterStar.activeSelf && win.rightStar.activeSelf);
+            Assert.Equal("Hold out until time runs out", win.oneStarLabel.text);
+            Assert.Equal("Defeat 5 enemies or more", win.twoStarLabel.text);
+            Assert.Equal("Keep base health at 50% or more", win.threeStarLabel.text);
+            Assert.Equal("250", win.goldValueLabel.text);
+            Assert.Equal("40", win.expValueLabel.text);
+            Assert.Equal("32%", win.expRatioLabel.text);
+            Assert.True(win.cubeResult.activeSelf);
+
+            lock (s.State.Sync)
+            {
+                GameServer.RequestRecord clear = s.State.Requests.Single(r => r.Cmd == "req_stage_clear_result");
+                Assert.Equal(("1", "2", "3"), (clear.Form["chapterId"], clear.Form["stageId"], clear.Form["acquiredStar"]));
+                var account = s.State.Accounts["10001"];
+                Assert.Equal(3, account.Clears.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
+                Assert.Equal(coins + 250, account.Res.coin);
+                Assert.Equal(played + 1, account.Mission("d_a_playStoryMode").cnt);
+                Assert.Equal(1, account.Mission("m_b_storyClear_sasha").cnt);
+            }
+            Assert.Equal(3, GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
+            Assert.Equal("CUBE_1", GameData.getCubeId);
+
+            Game.Click(Game.Object("BattleUIMaster/result/exitButton"));
+            Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "BattlePreparation", 10f), "the exit did not go back");
+            Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+        }
+    }
+
+    [Fact]
+    public void StageClear_AFailedReportIsSentAgain()
+    {
+        using (Servers s = Servers.Start("BattlePreparation"))
+        {
+            StageSelectTests.OpenChapter(0);
+            Game.Click(StageSelectTests.Stage(1).battleButton);
+            TalkManager talk = null;
+            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
+            Game.Click(talk.skipButton);
+            WaitForStart();
+            s.Server.Fail("/battle/stageClear", 1, 2);
+
+            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 50f), "no win screen " + Battle.isPlay + Time.time + string.Join(",", s.State.Requests.Select(r => r.Cmd + r.ResultCode)) + string.Join("\n", Game.LogText.Split('\n').TakeLast(20)));
+            lock (s.State.Sync)
+                Assert.Equal(new[] { 2, 1 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
+            Assert.Equal(3, GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
+        }
+    }
+}

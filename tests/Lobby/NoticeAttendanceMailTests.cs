@@ -1,0 +1,146 @@
+// J12 (notices), J13 (daily attendance) and J14 (mail): the lobby's server-fed popups.
+using System.Linq;
+using Renvanex;
+using UnityEngine;
+using Xunit;
+
+public class NoticeAttendanceMailTests
+{
+    [Fact]
+    public void J12_Notices_OneTabPerNoticeAndATabShowsItsText()
+    {
+        using (Servers s = Servers.Start("Lobby"))
+        {
+            lock (s.State.Sync)
+                s.State.Notices.Add(new GameServer.NoticeData { noticeId = 3, getTime = "2025-02-14 09:00:00", title = "Patch notes", contents = "Faster rooms." });
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/noticeButton"));
+            var notice = Game.Find<NoticePopupManager>();
+            Assert.True(Game.Until(() => notice.tabParentGameObject.transform.childCount == 3, 5), Game.LogText);
+
+            TabButton[] tabs = notice.tabParentGameObject.GetComponentsInChildren<TabButton>();
+            Assert.Equal(new[] { "01mo 02d", "01mo 05d", "02mo 14d" }, tabs.Select(t => t.buttonLabel.text));
+            Assert.Equal("Welcome, Commander", notice.noticeTitleLabel.text);
+            Assert.Equal("main_button_on", tabs[0].buttonSprite.spriteName);
+
+            Game.Click(tabs[2]);
+            Assert.Equal("Patch notes", notice.noticeTitleLabel.text);
+            Assert.Equal("Faster rooms.", notice.noticeContentsLabel.text);
+            Assert.Equal("main_button_on", tabs[2].buttonSprite.spriteName);
+            Assert.Equal("main_button_off", tabs[0].buttonSprite.spriteName);
+            Assert.Equal(1, GameData.userDataInfo.userSaveData.noticeVersion);
+        }
+    }
+
+    static bool[] Checks(EventPopupManager popup)
+    {
+        return popup.dailyingAttendanceListParent.GetComponentsInChildren<DailyingAttendancePanel>(true)
+            .Select(p => p.checkImageObject.activeSelf).ToArray();
+    }
+
+    [Fact]
+    public void J13_DailyAttendance_ClaimsTodayAndShowsTheChecks()
+    {
+        using (Servers s = Servers.Start("Lobby"))
+        {
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/eventButton"));
+            Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 510, 5), Game.LogText);
+            Game.Seconds(0.5f);
+            lock (s.State.Sync)
+            {
+                Assert.Equal(510, s.State.Accounts["10001"].Res.gem);
+                Assert.True(s.State.Accounts["10001"].Daily[2].rewardCheck);
+            }
+            var popup = Game.Find<EventPopupManager>();
+            DailyingAttendancePanel[] rows = popup.dailyingAttendanceListParent.GetComponentsInChildren<DailyingAttendancePanel>();
+            Assert.Equal(new[] { "01", "02", "03", "04", "05", "06", "07" }, rows.Select(r => r.listNumberLabel.text));
+            Assert.Equal(new[] { "COIN", "ENERGY", "GEM" }, rows.Take(3).Select(r => r.rewardSprite.spriteName));
+            Assert.Equal("X500", rows[0].rewardCntLabel.text);
+            Assert.Equal(new[] { true, true, false, false, false, false, false }, Checks(popup));
+            Assert.True(GameData.userDataInfo.userDailyingDataList[2].rewardCheck);
+
+            // Later the same day the list shows today's check, and nothing more is given.
+            Engine.LoadScene("Lobby");
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/eventButton"));
+            Game.Seconds(1);
+            Assert.Equal(new[] { true, true, true, false, false, false, false }, Checks(Game.Find<EventPopupManager>()));
+            Assert.Equal(510, GameData.userDataInfo.userResourceData.gem);
+            lock (s.State.Sync) Assert.Equal(510, s.State.Accounts["10001"].Res.gem);
+        }
+    }
+
+    static MailPanel[] Rows()
+    {
+        return Game.Find<MailPopupManager>().grid.GetComponentsInChildren<MailPanel>();
+    }
+
+    [Fact]
+    public void J14_Mail_FetchesNewMailAndAClaimAppliesItsRewardAndRemovesTheRow()
+    {
+        using (Servers s = Servers.Start("Lobby"))
+        {
+            lock (s.State.Sync)
+                s.State.Accounts["10001"].Mail.Add(new GameServer.MailData { mailId = 4, rewardType = 1, rewardCnt = 5, title = "Late gift", sender = "HQ" });
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/postButton"));
+            Assert.True(Game.Until(() => GameData.mailDataList.Any(m => m.mailId == 4), 5), Game.LogText);
+            MailPanel[] rows = Rows();
+            Assert.Equal(new[] { "Welcome gift", "Supply drop", "Weekend bonus" }, rows.Select(r => r.mailTitleLabel.text));
+            Assert.Equal("X50", rows[0].rewardCntLabel.text);
+            Assert.Equal("From.Shelter HQ", rows[0].fromLabel.text);
+            Assert.Equal("GEM", rows[0].rewardSprite.spriteName);
+
+            // A gem mail: the gems rise and the row goes.
+            Game.Click(rows[0].receiveButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 550, 5), Game.LogText);
+            Game.Seconds(1.2f);
+            Assert.False(rows[0].gameObject.activeSelf);
+            Assert.Equal(2, Rows().Length);
+            Assert.DoesNotContain(GameData.mailDataList, m => m.mailId == 1);
+            lock (s.State.Sync)
+            {
+                Assert.Equal(550, s.State.Accounts["10001"].Res.gem);
+                Assert.DoesNotContain(s.State.Accounts["10001"].Mail, m => m.mailId == 1);
+            }
+
+            // A coin mail becomes an inventory item.
+            Game.Click(rows[1].receiveButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userInventoryDataList.Any(i => i.rewardType == REWARD_TYPE.COIN && i.rewardCnt == 1000), 5));
+            Game.Seconds(1.2f);
+            Assert.Equal(new[] { "Weekend bonus" }, Rows().Select(r => r.mailTitleLabel.text));
+            Assert.Empty(LobbyTests.Errors());
+        }
+    }
+
+    [Fact]
+    public void Mail_FailedClaimsNeverLockTheScreen()
+    {
+        using (Servers s = Servers.Start("Lobby"))
+        {
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/postButton"));
+            Game.Seconds(1);
+            MailPanel row = Rows()[0];
+            s.Server.Fail("/mail/mailbox", 5, 2);
+            for (int i = 0; i < 5; i++)
+            {
+                Game.Click(row.receiveButton);
+                Assert.True(Game.Until(() => GameObject.Find("ConfirmPopup") != null, 5));
+                Assert.Equal(NGUILocalization.GetValue("serverResponseError"), Game.Find<ConfirmPopupManager>().descriptionLabel.text);
+                Game.Click(Game.Object("ConfirmPopup/confirmButton"));
+            }
+
+            // After five failures the next tap starts the count afresh without a request; the screen stays usable.
+            Game.Click(row.receiveButton);
+            Game.Seconds(0.5f);
+            Assert.False(GameData.isCheckWebMessage);
+            Game.Click(row.receiveButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 550, 5), Game.LogText);
+            Game.Click(Game.Object("MailPopup/closeButton"));
+            Game.Frames(1);
+            Assert.Null(GameObject.Find("MailPopup"));
+        }
+    }
+}

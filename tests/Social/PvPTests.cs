@@ -1,0 +1,75 @@
+// J46: the mode popup (Lobby's fight button) shows the PvP keys and chooses PvP or story; PvP matching waits,
+// shows the versus popup and loads BattleScene.
+using System.Linq;
+using Renvanex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PvPTests
+{
+    /// <summary>Watches the screen each frame (after the coroutines, before the scene load at the frame's end) for the versus popup.</summary>
+    class VersusWatch : MonoBehaviour
+    {
+        public bool seen;
+        void LateUpdate() { if (FindObjectOfType<MatchingPopup>() != null) seen = true; }
+    }
+
+    static SelectModePopup OpenModePopup()
+    {
+        Assert.True(Game.Until(() => LobbyManager.Instance != null && !GameData.isCheckWebMessage), Game.LogText);
+        Game.Frames(5);
+        Game.Click(LobbyManager.Instance.fightButton);
+        Game.Frames(2);
+        SelectModePopup popup = Game.Find<SelectModePopup>();
+        Assert.NotNull(popup);
+        return popup;
+    }
+
+    [Fact]
+    public void J46_PvP_KeysMatchingVersusAndBattleScene()
+    {
+        using (Servers servers = Servers.Start("Lobby"))
+        {
+            SelectModePopup popup = OpenModePopup();
+            PvPUIManager pvp = popup.GetComponentInChildren<PvPUIManager>();
+            Assert.Equal(new[] { "key_on", "key_on", "key_on", "key_off", "key_off" }, pvp.uiSpriteList.Select(s => s.spriteName));
+            Assert.Equal("box_off", pvp.cubeSprite.spriteName);
+            Assert.False(pvp.cubeOpenButton.enabled);
+
+            var watch = new GameObject("watch").AddComponent<VersusWatch>();
+            Object.DontDestroyOnLoad(watch.gameObject);
+            Game.Click(popup.pvpButton);
+            Game.Frames(1);
+            MatchingLoadingPopup matching = Game.Find<MatchingLoadingPopup>();
+            Assert.NotNull(matching);
+            Assert.Equal("no", matching.cancelButton.normalSprite);
+            Game.Seconds(0.9f);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+            Assert.False(watch.seen);
+
+            Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "BattleScene", 10f), Game.LogText);
+            Assert.True(watch.seen);
+        }
+    }
+
+    [Fact]
+    public void J46_ModePopup_StoryGoesToStagesAndMatchingCanBeCancelled()
+    {
+        using (Servers servers = Servers.Start("Lobby"))
+        {
+            SelectModePopup popup = OpenModePopup();
+            Game.Click(popup.pvpButton);
+            Game.Frames(1);
+            Game.Click(Game.Find<MatchingLoadingPopup>().cancelButton);
+            Game.Seconds(4f);
+            Assert.Null(Game.Find<MatchingLoadingPopup>());
+            Assert.Null(Game.Find<MatchingPopup>());
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+
+            popup = OpenModePopup();
+            Game.Click(popup.storyButton);
+            Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "BattlePreparation", 10f), Game.LogText);
+        }
+    }
+}

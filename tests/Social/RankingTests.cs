@@ -1,0 +1,36 @@
+// J44: the Ranking scene shows the global and the local (same country) lists and the player's own rank in each.
+using System.Linq;
+using Renvanex;
+using UnityEngine;
+using Xunit;
+
+public class RankingTests
+{
+    static string Rank(PersonalRankingPanel row)
+    {
+        return row.topRankingSprite.gameObject.activeSelf ? "medal " + row.topRankingSprite.spriteName : row.rankingLabel.text;
+    }
+
+    [Fact]
+    public void J44_Ranking_ShowsGlobalAndLocalListsAndThePlayersOwnRank()
+    {
+        using (Servers servers = Servers.Start("Ranking"))
+        {
+            RankingManager ranking = Game.Find<RankingManager>();
+            Assert.True(Game.Until(() => Social.Rows<PersonalRankingPanel>(ranking.globalUIGrid).Count == 7), Game.LogText);
+            var global = Social.Rows<PersonalRankingPanel>(ranking.globalUIGrid);
+            Assert.Equal(new[] { "Hana", "Yuri", "Commander", "Mina", "Jun", "Leo", "Kai" }, global.Select(r => r.nameLabel.text));
+            Assert.Equal(new[] { "medal 1", "medal 2", "medal 3", "4", "5", "6", "7" }, global.Select(Rank));
+            Assert.Equal("1500", global[0].rankingPointabel.text);
+
+            var local = Social.Rows<PersonalRankingPanel>(ranking.localUIGrid);
+            Assert.Equal(new[] { "Yuri", "Commander", "Mina", "Jun", "Kai" }, local.Select(r => r.nameLabel.text));
+
+            Assert.Equal("Commander", ranking.globalUserRankingPanel.nameLabel.text);
+            Assert.Equal("medal 3", Rank(ranking.globalUserRankingPanel));
+            Assert.Equal("medal 2", Rank(ranking.localUserRankingPanel));
+            Assert.Equal(2, GameData.userDataInfo.userData.rankingAll);
+            Assert.Empty(Social.Errors);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Test support for the social jobs: logging a player in through the developer login (so the Lobby loads the
+// player's clan the way a logged-in start does), and finding the rows a list shows.
+using System.Collections.Generic;
+using System.Linq;
+using Renvanex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+static class Social
+{
+    /// <summary>Fresh servers and app; the player types the id on the developer login and reaches the Lobby.</summary>
+    public static Servers LogIn(string userId, System.Action<Servers> before = null)
+    {
+        Servers servers = Servers.Start("TempIntro");
+        if (before != null) before(servers);
+        Game.Frames(2);
+        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = userId;
+        Game.Click(Game.Object("TempIntroManager/startButton"));
+        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && ClanPopupManager.Instance != null
+            && !GameData.isCheckWebMessage), Game.LogText);
+        Game.Frames(10);
+        return servers;
+    }
+
+    /// <summary>The active rows of type T under parent, in sibling order.</summary>
+    /// <summary>The errors logged but for the two the hidden certificate causes (DESIGN.md §7).</summary>
+    public static string[] Errors
+    {
+        get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake()") && !e.Contains("ChattingTcpClientManager.Awake()")).ToArray(); }
+    }
+
+    public static List<T> Rows<T>(Component parent) where T : Component
+    {
+        return Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i))
+            .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<T>()).Where(c => c != null).ToList();
+    }
+
+    /// <summary>Runs frames until the popup has started and its close button is enabled (its opening tween ran CheckAnimation).</summary>
+    public static void Opened(UIButton closeButton)
+    {
+        Game.Frames(2);
+        Assert.True(Game.Until(() => closeButton.enabled, 5f), "popup did not open\n" + Game.LogText);
+    }
+}
