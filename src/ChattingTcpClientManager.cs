@@ -536,7 +536,8 @@ public class ChattingTcpClientManager : MonoBehaviour
             tcpClient.ReceiveTimeout = 2500;
             networkStream = tcpClient.GetStream(); //네트워크 스트림 획득
             sslStream = new SslStream(networkStream, false, CertificateValidationCallback, CertificateSelectionCallback); // 서버와 인증 후 서버와 SSL스트림 사용
-            sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true);
+            try { sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true); }
+            catch (Exception) { networkStat = NetworkStat.DISCONNECTED; return; } // a failed handshake on this worker thread would end the process
             dataArray = new byte[BUFFER_SIZE];
             networkStat = NetworkStat.CONNECTED;
         }

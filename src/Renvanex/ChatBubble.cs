@@ -47,6 +47,7 @@ namespace Renvanex
             this.index = index; 
             
             userNameLabel.text = chatData.name;
+            masterMarkSprite.gameObject.SetActive(isMaster);
 
             string levelString = "-";
 

@@ -35,7 +35,7 @@ namespace Firebase.Messaging
         static readonly object s_Lock = new object();
         static EventHandler<TokenReceivedEventArgs> s_TokenReceived;
         static EventHandler<MessageReceivedEventArgs> s_MessageReceived;
-        static readonly List<string> s_Topics = new List<string>();
+        static List<string> s_Topics = new List<string>();   // not readonly: a fresh app (the tests' reset) starts with none
 
         /// <summary>Test hook: the registration token this device is given.</summary>
         public static string StandInToken = "standin-fcm-token-1";

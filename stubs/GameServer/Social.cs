@@ -242,7 +242,7 @@ namespace GameServer
             return new Reply(1).Add("UserData", target.User);
         }
 
-        /// <summary>Players by ranking point (0-based ranks, as the client adds 1), clans by clan point.</summary>
+        /// <summary>Players by ranking point (0-based ranks: the row index the client's ranking panel takes), clans by clan point.</summary>
         Reply Ranking(Request q)
         {
             Account me = q.Account;

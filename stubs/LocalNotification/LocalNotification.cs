@@ -19,8 +19,8 @@ public class LocalNotification
         public string channel;
     }
 
-    static readonly List<Scheduled> s_Pending = new List<Scheduled>();
-    static readonly List<int> s_Cancelled = new List<int>();
+    static List<Scheduled> s_Pending = new List<Scheduled>();   // not readonly: a fresh app (the tests' reset) starts with none
+    static List<int> s_Cancelled = new List<int>();
 
     /// <summary>Test hook: the notifications waiting to show, in the order sent; a new one with the same id replaces the old.</summary>
     public static IReadOnlyList<Scheduled> Pending { get { return s_Pending; } }

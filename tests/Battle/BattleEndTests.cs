@@ -9,30 +9,46 @@ using static BattleInput;
 
 public class BattleEndTests
 {
+    /// <summary>Waits for a story's line and taps its skip button.</summary>
+    static void SkipStory()
+    {
+        TalkManager talk = null;
+        Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
+        Game.Click(talk.skipButton);
+    }
+
+    /// <summary>Stage 1-2 chosen in BattlePreparation, its story before the battle skipped.</summary>
+    static void StartStage1_2()
+    {
+        StageSelectTests.OpenChapter(0);
+        Game.Click(StageSelectTests.Stage(1).battleButton);
+        SkipStory();
+        WaitForStart();
+    }
+
     [Fact]
     public void J38_BattleEnd_AWinScoresTheStarsReportsAndShowsTheRewards()
     {
         using (Servers s = Servers.Start("BattlePreparation"))
         {
-            StageSelectTests.OpenChapter(0);
-            Game.Click(StageSelectTests.Stage(1).battleButton);
-            TalkManager talk = null;
-            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
-            Game.Click(talk.skipButton);
-            WaitForStart();
+            StartStage1_2();
             BattleSceneManager battle = Battle;
             Assert.False(battle.enemyBase.gameObject.activeSelf);
             Assert.Equal("00:30", Hud.defenseTimerLabel.text);
+            // Two units hold the line before the ship.
+            Assert.True(Drag(Card("sasha"), new Vector2(-32f, 1f)));
+            Assert.True(Game.Until(() => Card("tracey").GetComponent<BoxCollider>().enabled, 10f));
+            Assert.True(Drag(Card("tracey"), new Vector2(-32f, -1f)));
             int coins, played;
             lock (s.State.Sync) { coins = s.State.Accounts["10001"].Res.coin; played = s.State.Accounts["10001"].Mission("d_a_playStoryMode").cnt; }
 
             Assert.True(Game.Until(() => !battle.isPlay, 40f), "the defence never ended");
             Assert.True(battle.isClear);
-            // Stage 1-2's after-battle story (J33, StoryTests) comes before the result.
-            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 10f), "no after-battle story");
-            Game.Click(talk.skipButton);
+            Assert.True(false, "ratio " + battle.allyBase.HealthPointRatio);
             Assert.Equal("00:00", Hud.defenseTimerLabel.text);
 
+            // Stage 1-2's after-battle story (J33, StoryTests) comes before the report and the win screen.
+            SkipStory();
             Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
             Game.Seconds(4.5f);
             BattleWinUI win = Hud.winResult.GetComponent<BattleWinUI>();
@@ -69,15 +85,12 @@ public class BattleEndTests
     {
         using (Servers s = Servers.Start("BattlePreparation"))
         {
-            StageSelectTests.OpenChapter(0);
-            Game.Click(StageSelectTests.Stage(1).battleButton);
-            TalkManager talk = null;
-            Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
-            Game.Click(talk.skipButton);
-            WaitForStart();
+            StartStage1_2();
             s.Server.Fail("/battle/stageClear", 1, 2);
 
-            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 50f), "no win screen " + Battle.isPlay + Time.time + string.Join(",", s.State.Requests.Select(r => r.Cmd + r.ResultCode)) + string.Join("\n", Game.LogText.Split('\n').TakeLast(20)));
+            Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
+            SkipStory();
+            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
             lock (s.State.Sync)
                 Assert.Equal(new[] { 2, 1 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
             Assert.Equal(3, GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);

@@ -57,9 +57,11 @@ public static class ShelterPlay
         Game.Seconds(2);
     }
 
-    /// <summary>The lobby's change button, then the fade, until the shelter camera takes touches.</summary>
+    /// <summary>The lobby's change button (unless the shelter is shown already), then the fade, until the shelter camera takes touches.</summary>
     public static void ShowShelter()
     {
+        Game.Frames(2);
+        if (ShelterCamera.Instance.shelterMode == ShelterCamera.SHELTER_MODE.SHELTER) return;   // the view kept from last time
         Game.Click(LobbyManager.Instance.changeButton);
         Assert.True(Game.Until(() => ShelterCamera.Instance.shelterMode == ShelterCamera.SHELTER_MODE.SHELTER, 5f));
         Game.Frames(2);
@@ -96,11 +98,10 @@ public static class ShelterPlay
         Assert.Fail(c.name + " stays off the screen at " + ScreenPoint(c));
     }
 
-    /// <summary>A finger down, held for the given seconds, then up.</summary>
-    public static void Tap(Vector2 at, float holdSeconds = 0f)
+    /// <summary>A finger down, then up.</summary>
+    public static void Tap(Vector2 at)
     {
         Touch(TouchPhase.Began, at);
-        if (holdSeconds > 0f) { Touch(TouchPhase.Stationary, at); Game.Seconds(holdSeconds); }
         Touch(TouchPhase.Ended, at);
         Input.touches = new UnityEngine.Touch[0];
         Game.Frames(1);

@@ -85,13 +85,7 @@ public class ShelterTests
             RoomManager from = ShelterPlay.Room("coinProduction"), to = ShelterPlay.Room("coinStorage");
             ShelterCharacter sasha = from.shelterCharacterList.Single();
 
-            ShelterPlay.Touch(TouchPhase.Began, ShelterPlay.ScreenPoint(sasha.transform.position + new Vector3(0, 0.4f, 0)));
-            ShelterPlay.Touch(TouchPhase.Stationary, ShelterPlay.ScreenPoint(sasha.transform.position + new Vector3(0, 0.4f, 0)));
-            Game.Seconds(0.5f);
-            Vector2 target = ShelterPlay.ScreenPoint(to);
-            ShelterPlay.Touch(TouchPhase.Moved, target);
-            ShelterPlay.Touch(TouchPhase.Ended, target);
-            Input.touches = new Touch[0];
+            Carry(sasha, to);                                     // a long press on her, then a drag into the vault
             Assert.True(Game.Until(() => !GameData.isCheckWebMessage, 5f));
 
             Assert.Same(to.transform, sasha.transform.parent);
@@ -100,6 +94,49 @@ public class ShelterTests
             var server = servers.State.Accounts["10001"];
             Assert.Equal(new[] { "sasha" }, server.Room("coinStorage").roomCharacterList);
             Assert.Empty(server.Room("coinProduction").roomCharacterList);
+            ShelterPlay.NoFaults();
+        }
+    }
+
+    static void Carry(ShelterCharacter who, Component to) { Carry(who, to.transform.position); }
+
+    static void Carry(ShelterCharacter who, Vector3 to)
+    {
+        Vector2 from = ShelterPlay.ScreenPoint(who.transform.position + new Vector3(0, 0.4f, 0));
+        ShelterPlay.Touch(TouchPhase.Began, from);
+        ShelterPlay.Touch(TouchPhase.Stationary, from);
+        Game.Seconds(0.5f);
+        Vector2 target = ShelterPlay.ScreenPoint(to);
+        ShelterPlay.Touch(TouchPhase.Moved, target);
+        ShelterPlay.Touch(TouchPhase.Ended, target);
+        Input.touches = new Touch[0];
+        Game.Seconds(1);
+    }
+
+    [Fact]
+    public void MoveRules_AFullRoomSendsHerBack_TheTopFloorTakesHerOut_AFreeOneMovesIn()
+    {
+        // The vault next door holds three residents already.
+        using (Servers servers = ShelterPlay.LogIn(a => a.Room("coinStorage").roomCharacterList.AddRange(new[] { "alice", "sena", "iris" })))
+        {
+            ShelterPlay.ShowShelter();
+            RoomManager workshop = ShelterPlay.Room("coinProduction"), vault = ShelterPlay.Room("coinStorage");
+            ShelterCharacter sasha = workshop.shelterCharacterList.Single();
+            Transform top = ShelterManager.Instance.shelterTopTrnasform;
+
+            Carry(sasha, vault);
+            Assert.Same(workshop.transform, sasha.transform.parent);
+            Assert.Equal(3, vault.shelterCharacterList.Count);
+
+            Carry(sasha, top.position + new Vector3(3.5f, 0, 0));     // the far end of the top floor
+            Assert.Same(top, sasha.transform.parent);
+            Assert.Empty(servers.State.Accounts["10001"].Room("coinProduction").roomCharacterList);
+
+            ShelterCharacter veronica = top.GetComponentsInChildren<ShelterCharacter>().Single(c => c.name.StartsWith("veronica"));
+            Carry(veronica, workshop);
+            Assert.Same(workshop.transform, veronica.transform.parent);
+            Assert.Equal(new[] { "veronica" }, servers.State.Accounts["10001"].Room("coinProduction").roomCharacterList);
+            Assert.Equal(2, servers.State.Requests.Count(r => r.Cmd == "save_deployed_character_in_room"));
             ShelterPlay.NoFaults();
         }
     }

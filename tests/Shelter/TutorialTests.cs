@@ -12,17 +12,9 @@ public class TutorialTests
     /// <summary>Waits for the line to be typed and the next button to come back, then taps it.</summary>
     static void Next()
     {
-        Assert.True(Game.Until(() => Talk.nextButton.enabled && Talk.nextObject.activeSelf, 10f), "next stays off: " + string.Join("\n", Game.Errors) + State());
+        Assert.True(Game.Until(() => Talk.nextButton.enabled && Talk.nextObject.activeSelf, 10f), "next stays off: " + string.Join("\n", Game.Errors));
         Game.Click(Talk.nextButton);
         Game.Frames(2);
-    }
-
-    static string State()
-    {
-        var t = UnityEngine.Object.FindObjectOfType<Tutorial01>();
-        var f = typeof(Tutorial01).GetField("index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        var g = typeof(Tutorial01).GetField("talkIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        return " index " + f.GetValue(t) + " talk " + g.GetValue(t) + " label " + Talk.talkLabel.text + " en " + Talk.nextButton.enabled + " obj " + Talk.nextObject.activeSelf + " popup " + GameData.isCheckWebMessage;
     }
 
     /// <summary>The tutorial's own tap target (UI/EmptyButton), once it is up and a player's moment has passed.</summary>
@@ -76,6 +68,34 @@ public class TutorialTests
             foreach (string built in new[] { "energyStorage", "energyProduction", "itemStorage" })
                 Assert.True(ShelterPlay.Room(built).gameObject.activeSelf);
             Assert.False(Talk.gameObject.activeSelf);
+            ShelterPlay.NoFaults();
+        }
+    }
+
+    [Fact]
+    public void TutorialName_TooLongIsNotSent_ATakenOneIsRefused_AFreeOneGoesOn()
+    {
+        using (Servers servers = ShelterPlay.LogInNewPlayer(out string userId))
+        {
+            for (int i = 0; i < 6; i++) Next();
+            NamePopup name = Talk.GetComponentInChildren<NamePopup>();
+
+            name.nameInput.value = "Commander";                       // nine letters
+            Assert.False(name.confirmButton.enabled);
+            Assert.Equal("Up to 8 characters", name.guideLabel.text);
+            Game.Click(name.confirmButton);
+            Assert.DoesNotContain(servers.State.Requests, r => r.Cmd == "req_change_user_name");
+
+            name.nameInput.value = "Mina";                            // another player's
+            Game.Click(name.confirmButton);
+            Assert.True(Game.Until(() => name.guideLabel.text == "That name is already taken.", 5f));
+            Assert.Equal("", servers.State.Accounts[userId].User.name ?? "");
+
+            name.nameInput.value = "Nova";
+            Game.Click(name.confirmButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userData.name == "Nova", 5f));
+            Next();                                                   // the tutorial goes on
+            Assert.Equal("Nova", servers.State.Accounts[userId].User.name);
             ShelterPlay.NoFaults();
         }
     }

@@ -28,9 +28,12 @@ public class ClanChatTests
             Social.Opened(chat.closeButton);
             Assert.True(Game.Until(() => Shown(chat).Length == 3), Game.LogText);
             Assert.Equal(new[] { "Mina: morning", "Commander: hi Mina", "Jun: raid at nine" }, Shown(chat));
-            Assert.True(Social.Rows<ChatBubble>(chat.chatTableTransform).Single(b => b.bubbleChatLabel.text == "hi Mina").isPlayer);
+            ChatBubble mine = Social.Rows<ChatBubble>(chat.chatTableTransform).Single(b => b.bubbleChatLabel.text == "hi Mina");
+            Assert.True(mine.isPlayer);
+            Assert.True(mine.masterMarkSprite.gameObject.activeSelf);
+            Assert.False(Social.Rows<ChatBubble>(chat.chatTableTransform).Single(b => b.bubbleChatLabel.text == "morning").masterMarkSprite.gameObject.activeSelf);
 
-            Assert.True(Game.Until(() => servers.State.Find("10001").ClientAddress != null), Game.LogText);
+            Social.ChatLoggedIn(servers, "10001");
             chat.chatInput.value = "on my way";
             Game.Click(chat.sendButton);
             Assert.True(Game.Until(() => Shown(chat).Length == 4), Game.LogText);

@@ -6,12 +6,13 @@ using Xunit;
 
 public class ClanManagementTests
 {
-    static ClanManager OpenManagement()
+    static ClanManager OpenManagement(Servers servers)
     {
         Game.Click(ClanPopupManager.Instance.clanOpenButton);
         Game.Frames(1);
         ClanChatManager chat = ClanChatManager.Instance;
         Social.Opened(chat.closeButton);
+        Social.ChatLoggedIn(servers, GameData.userDataInfo.userData.id);
         Game.Click(chat.detailPopupOpenButton);
         Game.Frames(1);
         ClanManager manager = ClanManager.Instance;
@@ -27,7 +28,7 @@ public class ClanManagementTests
         using (Servers servers = Social.LogIn("10001", s => s.Server.HandleWeb("/clan/join", "cmd=req_clan_join&userId=10005&clanId=clan001")))
         {
             Assert.True(Game.Until(() => GameData.clanMemberList.Count == 5), Game.LogText);
-            ClanManager manager = OpenManagement();
+            ClanManager manager = OpenManagement(servers);
             Assert.Equal("Iron Shelter", manager.clanNameLabel.text);
             Assert.Equal(new[] { "Commander", "Mina", "Jun" }, Names(manager.clanMemberListObject));
             Assert.Equal(new[] { "Kai", "Leo" }, Names(manager.clanJoinListObject));
@@ -49,7 +50,7 @@ public class ClanManagementTests
             Assert.True(Game.Until(() => Names(manager.clanJoinListObject).Length == 0), Game.LogText);
             Assert.Empty(servers.State.FindClan("clan001").Applicants);
 
-            ClanManagerMemberPanel commander = Social.Rows<ClanManagerMemberPanel>(manager.clanMemberListObject.transform)[0];
+            ClanManagerMemberPanel commander = Social.Rows<ClanManagerMemberPanel>(manager.clanMemberListObject.transform).Single(r => r.nameLabel.text == "Commander");
             Assert.False(commander.secessionButton.gameObject.activeSelf);
             ClanManagerMemberPanel jun = Social.Rows<ClanManagerMemberPanel>(manager.clanMemberListObject.transform).Single(r => r.nameLabel.text == "Jun");
             Game.Click(jun.secessionButton);
@@ -65,7 +66,7 @@ public class ClanManagementTests
         using (Servers servers = Social.LogIn("10006"))
         {
             Assert.True(Game.Until(() => GameData.clanMemberList.Count == 1), Game.LogText);
-            ClanManager manager = OpenManagement();
+            ClanManager manager = OpenManagement(servers);
             Assert.True(manager.deleteButton.enabled);
 
             Game.Click(manager.deleteButton);

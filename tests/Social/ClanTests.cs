@@ -66,6 +66,7 @@ public class ClanTests
             GameServer.Clan made = servers.State.Clans.Single(c => c.Data.clanName == "Red Dawn");
             Assert.Equal(new[] { "10005" }, made.Members);
             Assert.Equal("mark_2", made.Data.clanIconName);
+            Social.ChatLoggedIn(servers, "10005");
             Assert.Empty(Social.Errors);
         }
     }
@@ -79,6 +80,7 @@ public class ClanTests
             Game.Frames(1);
             ClanChatManager chat = ClanChatManager.Instance;
             Social.Opened(chat.closeButton);
+            Social.ChatLoggedIn(servers, "10002");
             Game.Click(chat.detailPopupOpenButton);
             Game.Frames(1);
             ClanInfoManager info = ClanInfoManager.Instance;
@@ -108,7 +110,7 @@ public class ClanTests
     {
         Assert.True(Game.Until(() => Game.Find<ConfirmPopupManager>() != null), Game.LogText);
         ConfirmPopupManager popup = Game.Find<ConfirmPopupManager>();
-        string text = popup.descriptionLabel.text + (popup.timeLabel.gameObject.activeInHierarchy ? " | " + popup.timeLabel.text : "");
+        string text = popup.descriptionLabel.text + (popup.popupTable02.gameObject.activeSelf ? " | " + popup.timeLabel.text : "");
         Game.Click(popup.confirmButton);
         Game.Frames(1);
         return text;

@@ -16,10 +16,9 @@ public class FriendTests
         return servers;
     }
 
-    static string[] Names<T>(UIGrid grid) where T : Component
-    {
-        return Social.Rows<T>(grid).Select(r => ((UILabel)r.GetType().GetField("nameLabel").GetValue(r)).text).ToArray();
-    }
+    static string[] Friends(UIGrid grid) { return Social.Rows<FriendPanel>(grid).Select(r => r.nameLabel.text).ToArray(); }
+    static string[] Requests(UIGrid grid) { return Social.Rows<FriendAddPanel>(grid).Select(r => r.nameLabel.text).ToArray(); }
+    static string[] Found(UIGrid grid) { return Social.Rows<FriendSubscriptionPanel>(grid).Select(r => r.nameLabel.text).ToArray(); }
 
     [Fact]
     public void J43_Friends_ListSearchRequestAcceptRejectAndDelete()
@@ -27,38 +26,38 @@ public class FriendTests
         using (Servers servers = StartWithRequests("10002", "10003", "10004"))
         {
             FriendManager friends = FriendManager.Instance;
-            Assert.True(Game.Until(() => Names<FriendAddPanel>(friends.addFriendListUIGrid).Length == 3), Game.LogText);
-            Assert.Equal(new[] { "Mina", "Jun", "Hana" }, Names<FriendAddPanel>(friends.addFriendListUIGrid));
+            Assert.True(Game.Until(() => Requests(friends.addFriendListUIGrid).Length == 3), Game.LogText);
+            Assert.Equal(new[] { "Mina", "Jun", "Hana" }, Requests(friends.addFriendListUIGrid));
             Assert.Equal("(0/20)", friends.friendCnt.text);
             Assert.Equal("10001", friends.userIdLabel.text);
 
             friends.searchInput.value = "10005";
             Game.Click(friends.searchButton);
-            Assert.True(Game.Until(() => Names<FriendSubscriptionPanel>(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Leo" })), Game.LogText);
+            Assert.True(Game.Until(() => Found(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Leo" })), Game.LogText);
             Game.Click(Social.Rows<FriendSubscriptionPanel>(friends.searchFriendListUIGrid)[0].addButton);
             Assert.True(Game.Until(() => servers.State.Find("10005").ReceivedRequests.Contains("10001")), Game.LogText);
 
             friends.searchKindPopupList.value = "이름";
             friends.searchInput.value = "yu";
             Game.Click(friends.searchButton);
-            Assert.True(Game.Until(() => Names<FriendSubscriptionPanel>(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Yuri" })), Game.LogText);
+            Assert.True(Game.Until(() => Found(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Yuri" })), Game.LogText);
 
             Game.Click(Social.Rows<FriendAddPanel>(friends.addFriendListUIGrid)[0].addButton);
             Assert.True(Game.Until(() => friends.friendCnt.text == "(1/20)"), Game.LogText);
-            Assert.Equal(new[] { "Mina" }, Names<FriendPanel>(friends.friendListUIGrid));
-            Assert.Equal(new[] { "Jun", "Hana" }, Names<FriendAddPanel>(friends.addFriendListUIGrid));
+            Assert.Equal(new[] { "Mina" }, Friends(friends.friendListUIGrid));
+            Assert.Equal(new[] { "Jun", "Hana" }, Requests(friends.addFriendListUIGrid));
             Assert.Contains("10002", servers.State.Find("10001").Friends);
 
             Game.Click(Social.Rows<FriendAddPanel>(friends.addFriendListUIGrid)[0].deleteButton);
-            Assert.True(Game.Until(() => Names<FriendAddPanel>(friends.addFriendListUIGrid).SequenceEqual(new[] { "Hana" })), Game.LogText);
+            Assert.True(Game.Until(() => Requests(friends.addFriendListUIGrid).SequenceEqual(new[] { "Hana" })), Game.LogText);
 
             Game.Click(friends.removeAllButton);
-            Assert.True(Game.Until(() => Names<FriendAddPanel>(friends.addFriendListUIGrid).Length == 0), Game.LogText);
+            Assert.True(Game.Until(() => Requests(friends.addFriendListUIGrid).Length == 0), Game.LogText);
             Assert.Empty(servers.State.Find("10001").ReceivedRequests);
 
             Game.Click(Social.Rows<FriendPanel>(friends.friendListUIGrid)[0].deleteButton);
             Assert.True(Game.Until(() => friends.friendCnt.text == "(0/20)"), Game.LogText);
-            Assert.Empty(Names<FriendPanel>(friends.friendListUIGrid));
+            Assert.Empty(Friends(friends.friendListUIGrid));
             Assert.Empty(servers.State.Find("10002").Friends);
             Assert.Empty(Social.Errors);
         }
@@ -73,16 +72,16 @@ public class FriendTests
             Assert.True(Game.Until(() => friends.friendCnt.text == "(0/20)"), Game.LogText);
             friends.searchInput.value = "10005";
             Game.Click(friends.searchButton);
-            Assert.True(Game.Until(() => Names<FriendSubscriptionPanel>(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Leo" })), Game.LogText);
+            Assert.True(Game.Until(() => Found(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Leo" })), Game.LogText);
             friends.searchInput.value = "10006";
             Game.Click(friends.searchButton);
-            Assert.True(Game.Until(() => Names<FriendSubscriptionPanel>(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Yuri" })), Game.LogText);
+            Assert.True(Game.Until(() => Found(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Yuri" })), Game.LogText);
 
             FriendSubscriptionPanel yuri = Social.Rows<FriendSubscriptionPanel>(friends.searchFriendListUIGrid)[0];
             Game.Click(yuri.addButton);
             Assert.True(Game.Until(() => servers.State.Find("10006").ReceivedRequests.Contains("10001")), Game.LogText);
             Game.Seconds(1f);
-            Assert.Single(servers.State.Requests.Where(r => r.Cmd == "req_add_friend"));
+            Assert.Single(servers.State.Requests, r => r.Cmd == "req_add_friend");
             Assert.Null(Game.Find<ConfirmPopupManager>());
 
             Game.Click(yuri.addButton);
@@ -94,7 +93,7 @@ public class FriendTests
             friends.searchInput.value = "Hana";
             friends.searchKindPopupList.value = "이름";
             Game.Click(friends.searchButton);
-            Assert.True(Game.Until(() => Names<FriendSubscriptionPanel>(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Hana" })), Game.LogText);
+            Assert.True(Game.Until(() => Found(friends.searchFriendListUIGrid).SequenceEqual(new[] { "Hana" })), Game.LogText);
             Game.Click(Social.Rows<FriendSubscriptionPanel>(friends.searchFriendListUIGrid)[0].addButton);
             Assert.True(Game.Until(() => Game.Find<ConfirmPopupManager>() != null), Game.LogText);
             Assert.Equal(NGUILocalization.GetValue("canNotAddFriends"), Game.Find<ConfirmPopupManager>().descriptionLabel.text);

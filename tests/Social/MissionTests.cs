@@ -54,4 +54,32 @@ public class MissionTests
             Assert.Empty(Social.Errors);
         }
     }
+
+    [Fact]
+    public void MissionClaim_GemOverflowIsRefusedAndLaterStepsWaitForTheirGoal()
+    {
+        using (Servers servers = Servers.Start())
+        {
+            lock (servers.State.Sync) servers.State.GemMax = servers.State.Find("10001").Res.gem;
+            Engine.LoadScene("Mission");
+            Game.Frames(3);
+            MissionManager missions = MissionManager.Instance;
+            Assert.Equal("2/5", Panel(missions.missionTable, "m_a_visit").missionCntLabel.text);
+            Assert.False(Panel(missions.missionTable, "m_a_visit").receiveButton.enabled);
+
+            MissionPanel cube = Panel(missions.missionTable, "m_a_firstOpenCube");
+            int gems = GameData.userDataInfo.userResourceData.gem;
+            Game.Click(cube.receiveButton);
+            Assert.True(Game.Until(() => Game.Find<ConfirmPopupManager>() != null), Game.LogText);
+            Assert.Equal(NGUILocalization.GetValue("ownedGemOverflow"), Game.Find<ConfirmPopupManager>().descriptionLabel.text);
+            Assert.Equal(gems, GameData.userDataInfo.userResourceData.gem);
+            Assert.True(cube.gameObject.activeSelf);
+            Game.Click(Game.Find<ConfirmPopupManager>().confirmButton);
+
+            lock (servers.State.Sync) servers.State.GemMax = int.MaxValue;
+            Game.Click(cube.receiveButton);
+            Assert.True(Game.Until(() => !cube.gameObject.activeSelf), Game.LogText);
+            Assert.Equal(gems + 20, GameData.userDataInfo.userResourceData.gem);
+        }
+    }
 }

@@ -33,4 +33,18 @@ public class RankingTests
             Assert.Empty(Social.Errors);
         }
     }
+
+    [Fact]
+    public void Ranking_RetriesFiveTimesThenSaysTheServerDidNotAnswer()
+    {
+        using (Servers servers = Servers.Start())
+        {
+            servers.Server.Fail("/ranking/data", 5);
+            Engine.LoadScene("Ranking");
+            Assert.True(Game.Until(() => Game.Find<ConfirmPopupManager>() != null), Game.LogText);
+            Assert.Equal(NGUILocalization.GetValue("serverResponseError"), Game.Find<ConfirmPopupManager>().descriptionLabel.text);
+            Assert.Equal(5, servers.State.Requests.Count(r => r.Cmd == "req_ranking_data"));
+            Assert.Empty(Social.Rows<PersonalRankingPanel>(Game.Find<RankingManager>().globalUIGrid));
+        }
+    }
 }

@@ -23,6 +23,12 @@ static class Social
         return servers;
     }
 
+    /// <summary>Runs frames until the chat server has the player logged in (the clan chat popup connects when it opens).</summary>
+    public static void ChatLoggedIn(Servers servers, string userId)
+    {
+        Assert.True(Game.Until(() => servers.State.Find(userId).ClientAddress != null, 10f), Game.LogText);
+    }
+
     /// <summary>The active rows of type T under parent, in sibling order.</summary>
     /// <summary>The errors logged but for the two the hidden certificate causes (DESIGN.md §7).</summary>
     public static string[] Errors

@@ -54,12 +54,20 @@ public static class Game
             foreach (Type t in all) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
             s_FirstValues = all
                 .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                .Where(f => !f.IsLiteral && (!f.IsInitOnly || f.GetValue(null)?.GetType().Namespace == "System.Collections.Generic"))
                 .Select(f => (f, Copy(f.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))))
                 .ToList();
         }
         foreach (var (field, value) in s_FirstValues)
-            field.SetValue(null, Copy(value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+        {
+            object first = Copy(value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+            if (!field.IsInitOnly) { field.SetValue(null, first); continue; }
+            // A readonly collection keeps its object: its contents go back to the first ones.
+            object live = field.GetValue(null);
+            for (Type b = live.GetType(); b != null && b != typeof(object); b = b.BaseType)
+                foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(live, f.GetValue(first));
+        }
     }
 
     // A deep copy of collections and of the scripts' own objects; anything else is shared.
