@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -293,6 +294,21 @@ namespace GameServer
             Attendance = ListOf<DailyingAttendanceEventData>("DailyingAttendanceEventDataList");
             Notices = ListOf<NoticeData>("NoticeDataList");
             NewPlayerMail = ListOf<MailData>("MailDataList");
+
+            // The CDN's bundle: the full illustrations, each a view as the engine stand-in's AssetBundle reads them.
+            string illustrations = Path.Combine(resourcesRoot ?? "", "FullIllustSpine");
+            if (Directory.Exists(illustrations))
+            {
+                var assets = new JsonObject();
+                foreach (string file in Directory.GetFiles(illustrations, "*.prefab.json").OrderBy(f => f))
+                    assets[Path.GetFileName(file).Replace(".prefab.json", "")] = JsonNode.Parse(File.ReadAllText(file));
+                byte[] bytes = Encoding.UTF8.GetBytes(new JsonObject { ["assets"] = assets }.ToJsonString());
+                Bundles.Add(new Bundle
+                {
+                    Data = new BundleData { bundleName = "FullIllustSpine", bundleVersion = 1, bundlePath = "bundles", bundleFileName = "fullillustspine", bundleFileSize = bytes.LongLength },
+                    Bytes = bytes,
+                });
+            }
 
             // The seeded player.
             UserDataInfo info = Json.Read<UserDataInfo>(Asset("UserDataInfo")?["scriptObject"]) ?? new UserDataInfo();

@@ -88,7 +88,7 @@ namespace UnityEngine
         {
             // The script's own frames, without the engine's reflection frames below them.
             string stack = string.Join("\n", (exception.StackTrace ?? "").Split('\n')
-                .TakeWhile(l => !l.Contains(" System.Reflection.") && !l.Contains(" UnityEngine.Messages.")));
+                .TakeWhile(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_") && !l.Contains(" UnityEngine.Messages.")));
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + "\n" + stack);
         }
         public static void LogException(Exception exception, Object context) { LogException(exception); }

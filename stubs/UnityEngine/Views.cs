@@ -15,22 +15,26 @@ namespace UnityEngine
         internal static GameObject Build(string file)
         {
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
+                return Build(doc.RootElement, Path.GetFileName(file).Replace(".prefab.json", ""), file);
+        }
+
+        /// <summary>Builds one view (a JSON object) into a tree outside any scene; origin names it in warnings.</summary>
+        internal static GameObject Build(JsonElement view, string defaultName, string origin)
+        {
+            var paths = new Dictionary<string, GameObject>();
+            var pending = new List<(Object target, JsonElement fields)>();
+            GameObject root = CreateNode(view, null, "", paths, pending);
+            if (!view.TryGetProperty("name", out _)) root.name = defaultName;
+            var options = new Serializer.ReadOptions
             {
-                var paths = new Dictionary<string, GameObject>();
-                var pending = new List<(Object target, JsonElement fields)>();
-                GameObject root = CreateNode(doc.RootElement, null, "", paths, pending);
-                if (!doc.RootElement.TryGetProperty("name", out _)) root.name = Path.GetFileName(file).Replace(".prefab.json", "");
-                var options = new Serializer.ReadOptions
-                {
-                    Resolve = (string text, Type target, out object value) => Resolve(text, target, paths, file, out value),
-                };
-                options.Special = (e, t) => EventList(e, t, paths);
-                var setNull = new HashSet<(Object, string)>();
-                foreach (var (target, fields) in pending) Apply(target, fields, options, setNull);
-                foreach (GameObject g in paths.Values.ToList())
-                    foreach (Component c in g.m_Components.ToArray()) FillPlaceholders(c, new HashSet<Type>(), setNull);
-                return root;
-            }
+                Resolve = (string text, Type target, out object value) => Resolve(text, target, paths, origin, out value),
+            };
+            options.Special = (e, t) => EventList(e, t, paths);
+            var setNull = new HashSet<(Object, string)>();
+            foreach (var (target, fields) in pending) Apply(target, fields, options, setNull);
+            foreach (GameObject g in paths.Values.ToList())
+                foreach (Component c in g.m_Components.ToArray()) FillPlaceholders(c, new HashSet<Type>(), setNull);
+            return root;
         }
 
         static GameObject CreateNode(JsonElement node, Transform parent, string path, Dictionary<string, GameObject> paths, List<(Object, JsonElement)> pending)

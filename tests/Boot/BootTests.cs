@@ -23,7 +23,6 @@ public class BootTests
         using (Servers servers = Servers.Start())
         {
             servers.State.MapPlatform("g-player-1", "10001");
-            servers.Server.SetBundle("FullIllustSpine", 2, "bundles", "fullillust.bundle", new byte[] { 1, 2, 3, 4 });
             Engine.LoadScene("Intro");
 
             Assert.True(Game.Until(() => Object.FindObjectOfType<CheckPopupManager>() != null), Game.LogText);
@@ -32,8 +31,9 @@ public class BootTests
             Game.Click(check.confirmButton);
 
             Assert.True(Game.Until(() => InLobby() && TimerManager.isGetTimer), Game.LogText);
-            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "bundles", "fullillust.bundle")));
-            Assert.Equal(2, WebManager.Instance.BundleVersion);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "bundles", "fullillustspine")));
+            Assert.Equal(servers.State.BundleVersion, WebManager.Instance.BundleVersion);
+            Assert.NotNull(Object.FindObjectOfType<IllustSpine>());
             Assert.Equal("10001", GameData.userDataInfo.userData.id);
             Assert.Equal(servers.State.Accounts["10001"].Res.coin, GameData.userDataInfo.userResourceData.coin);
             Assert.NotEmpty(GameData.gameRoomDataInfoList);
@@ -45,6 +45,8 @@ public class BootTests
     {
         using (Servers servers = Servers.Start("Intro"))
         {
+            Assert.True(Game.Until(() => Object.FindObjectOfType<CheckPopupManager>() != null), Game.LogText);
+            Game.Click(Object.FindObjectOfType<CheckPopupManager>().confirmButton);
             Assert.True(Game.Until(InLobby), Game.LogText);
             string id = GameData.userDataInfo.userData.id;
             Assert.NotEqual("10001", id);
