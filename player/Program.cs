@@ -10,7 +10,7 @@ public static class Program
     public static int Main(string[] args)
     {
         string scene = "Intro";
-        float seconds = 10f;
+        float seconds = 60f;
         for (int i = 0; i + 1 < args.Length; i++)
         {
             if (args[i] == "--scene") scene = args[++i];

@@ -338,7 +338,7 @@ namespace Renvanex
         void ResrouceTimeCheck()
         {
            System.Text.StringBuilder productSaveCntLabelSB = new System.Text.StringBuilder();
-             productSaveCntLabel.text = productSaveCntLabelSB.Append(roomManager.resourceLabel.text).Append("/").Append(roomManager.gameRoomDataInfo.roomUpgradeCostData.valuse[1]).ToString();
+             productSaveCntLabel.text = productSaveCntLabelSB.Append(roomManager.resourceCnt).Append("/").Append(roomManager.gameRoomDataInfo.roomUpgradeCostData.valuse[1]).ToString();
              // Fill is resource count over capacity valuse[1]; e.g. 300 of 1200 gives 0.25.
              float productSaveCnt = roomManager.resourceCnt == 0 ? 0 : Convert.ToSingle(roomManager.resourceCnt) / roomManager.gameRoomDataInfo.roomUpgradeCostData.valuse[1];
              productSaveCntProgressBar.value = productSaveCnt;
@@ -400,7 +400,7 @@ namespace Renvanex
 
             productIcon02Sprite.spriteName = iconName;
             var productSaveCntLabelSB = new System.Text.StringBuilder();
-            productSaveCntLabel.text = productSaveCntLabelSB.Append(roomManager.resourceLabel.text).Append("/").Append(gameRoomDataInfo.roomUpgradeCostData.valuse[1]).ToString();
+            productSaveCntLabel.text = productSaveCntLabelSB.Append(roomManager.resourceCnt).Append("/").Append(gameRoomDataInfo.roomUpgradeCostData.valuse[1]).ToString();
             float productSaveCnt = roomManager.resourceCnt == 0 ? 0 : Convert.ToSingle(roomManager.resourceCnt) / gameRoomDataInfo.roomUpgradeCostData.valuse[1];
             productSaveCntProgressBar.value = productSaveCnt;
         }

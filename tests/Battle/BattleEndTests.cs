@@ -39,12 +39,15 @@ public class BattleEndTests
             Assert.True(Drag(Card("sasha"), new Vector2(-32f, 1f)));
             Assert.True(Game.Until(() => Card("tracey").GetComponent<BoxCollider>().enabled, 10f));
             Assert.True(Drag(Card("tracey"), new Vector2(-32f, -1f)));
-            int coins, played;
-            lock (s.State.Sync) { coins = s.State.Accounts["10001"].Res.coin; played = s.State.Accounts["10001"].Mission("d_a_playStoryMode").cnt; }
+            int coins, played, units;
+            lock (s.State.Sync)
+            {
+                var account = s.State.Accounts["10001"];
+                (coins, played, units) = (account.Res.coin, account.Mission("d_a_playStoryMode").cnt, account.Mission("m_b_useUnitcard").cnt);
+            }
 
             Assert.True(Game.Until(() => !battle.isPlay, 40f), "the defence never ended");
             Assert.True(battle.isClear);
-            Assert.True(false, "ratio " + battle.allyBase.HealthPointRatio);
             Assert.Equal("00:00", Hud.defenseTimerLabel.text);
 
             // Stage 1-2's after-battle story (J33, StoryTests) comes before the report and the win screen.
@@ -69,6 +72,7 @@ public class BattleEndTests
                 Assert.Equal(3, account.Clears.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
                 Assert.Equal(coins + 250, account.Res.coin);
                 Assert.Equal(played + 1, account.Mission("d_a_playStoryMode").cnt);
+                Assert.Equal(units + 2, account.Mission("m_b_useUnitcard").cnt);
                 Assert.Equal(1, account.Mission("m_b_storyClear_sasha").cnt);
             }
             Assert.Equal(3, GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
@@ -92,8 +96,11 @@ public class BattleEndTests
             SkipStory();
             Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
             lock (s.State.Sync)
+            {
                 Assert.Equal(new[] { 2, 1 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
-            Assert.Equal(3, GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
+                Assert.Equal(s.State.Accounts["10001"].Clears.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar,
+                    GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
+            }
         }
     }
 }

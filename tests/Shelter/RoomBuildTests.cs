@@ -149,4 +149,18 @@ public class RoomBuildTests
             Assert.True(ShopManager.Instance.uIToggles[0].value);   // the gem tab
         }
     }
+
+    [Fact]
+    public void RoomInfo_AWorkshopShowsItsRateAndStock_FromItsFirstMinute()
+    {
+        using (Servers servers = ShelterPlay.LogIn())
+        {
+            RoomInfoPopupManager popup = OpenRoomInfo("coinProduction");
+            Assert.Equal("600", popup.productCntLabe.text);            // 10 a minute
+            Assert.Equal("0/600", popup.productSaveCntLabel.text);
+            ShelterPlay.Away(servers, TimeSpan.FromMinutes(10));
+            Assert.Equal("100/600", popup.productSaveCntLabel.text);
+            ShelterPlay.NoFaults();
+        }
+    }
 }

@@ -35,9 +35,10 @@ public class ClanTests
             Assert.True(Game.Until(() => info.cancelButton.gameObject.activeSelf), Game.LogText);
             Assert.Equal(CLAN_SUBSCRIPTION_SATE.SUBSCRIPTION, GameData.userDataInfo.userData.clanState);
             Assert.Contains("10005", servers.State.FindClan("clan002").Applicants);
+            Social.Opened(ClanChatManager.Instance.closeButton);
 
             Game.Click(info.cancelButton);
-            Assert.True(Game.Until(() => !info.gameObject.activeSelf && ClanPopupManager.Instance.clanOpenButton.gameObject.activeSelf), Game.LogText);
+            Assert.True(Game.Until(() => !info.gameObject.activeSelf && !ClanChatManager.Instance.gameObject.activeSelf), Game.LogText);
             Assert.Equal(CLAN_SUBSCRIPTION_SATE.NONE, GameData.userDataInfo.userData.clanState);
             Assert.DoesNotContain("10005", servers.State.FindClan("clan002").Applicants);
 
