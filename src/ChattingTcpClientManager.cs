@@ -31,7 +31,6 @@ public class ChattingTcpClientManager : MonoBehaviour
 
     private NetworkStat networkStat; //network Status
     private byte[] dataArray; //received bytes from server
-    private string tempStr = string.Empty; // text read so far, kept across the chained reads until no data is pending
 
     private const int BUFFER_SIZE = 8300;
 
@@ -536,8 +535,7 @@ public class ChattingTcpClientManager : MonoBehaviour
             tcpClient.ReceiveTimeout = 2500;
             networkStream = tcpClient.GetStream(); //네트워크 스트림 획득
             sslStream = new SslStream(networkStream, false, CertificateValidationCallback, CertificateSelectionCallback); // 서버와 인증 후 서버와 SSL스트림 사용
-            try { sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true); }
-            catch (Exception) { networkStat = NetworkStat.DISCONNECTED; return; } // a failed handshake on this worker thread would end the process
+            sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true);
             dataArray = new byte[BUFFER_SIZE];
             networkStat = NetworkStat.CONNECTED;
         }
@@ -668,6 +666,7 @@ public class ChattingTcpClientManager : MonoBehaviour
     void CallBackReceiveMessageToTcpServer(IAsyncResult asyncResult)
     {
         SslStream tempStream = (SslStream)asyncResult.AsyncState;
+        string tempStr = string.Empty;
 
         int readLength = tempStream.EndRead(asyncResult);
         tempStr += Encoding.UTF8.GetString(dataArray, 0, readLength);  //시간이 걸리므로
@@ -684,7 +683,6 @@ public class ChattingTcpClientManager : MonoBehaviour
         if (!networkStream.DataAvailable)
         {
             AddReceiveDataToQueue(tempStr);
-            tempStr = string.Empty;
         }
     }
 

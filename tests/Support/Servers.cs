@@ -73,5 +73,12 @@ public sealed class Servers : IDisposable
         f.SetValue(f.IsStatic ? null : target, value);
     }
 
-    public void Dispose() { Server.Dispose(); }
+    public void Dispose()
+    {
+        // A chat handshake still running on its worker thread would fail against the stopped server, and an
+        // exception there ends the test run: let it finish first.
+        ChattingTcpClientManager chat = UnityEngine.Object.FindObjectOfType<ChattingTcpClientManager>();
+        if (chat != null) System.Threading.SpinWait.SpinUntil(() => chat.NetworkStat != NetworkStat.TRY_CONNECT, 5000);
+        Server.Dispose();
+    }
 }
