@@ -80,7 +80,7 @@ public class BattleEndTests
 
             Game.Click(Game.Object("BattleUIMaster/result/exitButton"));
             Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "BattlePreparation", 10f), "the exit did not go back");
-            Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 

@@ -72,11 +72,6 @@ static class BattleInput
         Game.Click(Game.Object("BattleUIMaster/battleUI/buffRoot/" + name));
     }
 
-    /// <summary>The errors logged, less the two every start behind the certificate logs (DESIGN.md §7).</summary>
-    public static string[] Errors
-    {
-        get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray(); }
-    }
 
     public static Entity[] Allies { get { return Field.allys.ToArray(); } }
     public static Entity[] Enemies { get { return Field.enemys.ToArray(); } }

@@ -57,7 +57,7 @@ public class BattleTests
                 Assert.DoesNotContain(s.State.Requests, r => r.Cmd == "req_stage_clear_result");
                 Assert.Contains(s.State.Requests, r => r.Cmd == "req_save_mission_progress");
             }
-            Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 
@@ -124,7 +124,7 @@ public class BattleTests
                 && e.CurrentHealthPoint < e.statList.stats[StatType.HealthPoint].FinalValue), 40f), "the tower hit nobody");
 
             lock (s.State.Sync) Assert.DoesNotContain(s.State.Requests, r => r.Cmd == "req_save_mission_progress");
-            Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 }

@@ -62,7 +62,7 @@ public class BoostTests
                 Assert.Equal(3, account.Mission("m_b_useBuffitem").cnt);
             }
             Assert.Equal(470, GameData.userDataInfo.userResourceData.gem);
-            Assert.True(Errors.Length == 0, string.Join("\n", Errors));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 

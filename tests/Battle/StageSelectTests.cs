@@ -22,11 +22,6 @@ public class StageSelectTests
 
     internal static StagePanel Stage(int i) { return Game.Object(Stages).transform.GetChild(i).GetComponent<StagePanel>(); }
 
-    /// <summary>The errors logged, less the two every start behind the certificate logs (DESIGN.md §7).</summary>
-    static string[] Errors()
-    {
-        return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray();
-    }
 
     static string Stars(StagePanel p) { return string.Join(",", p.startSprites.Select(s => s.spriteName)); }
 
@@ -83,7 +78,7 @@ public class StageSelectTests
             Assert.Equal("BattlePreparation", SceneManager.GetActiveScene().name);
             Assert.Equal(5, s.State.Accounts["10001"].Res.energy);
             Assert.Equal(80, GameData.userDataInfo.userResourceData.energy);
-            Assert.True(Errors().Length == 0, string.Join("\n", Errors()));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 
@@ -106,7 +101,7 @@ public class StageSelectTests
             Game.Click(Game.Object("StageManager/stageView/backButton"));
             Assert.True(Game.Object("StageManager/chapterView").activeSelf);
             Assert.False(Game.Find<StageManager>().stageViewObject.activeSelf);
-            Assert.True(Errors().Length == 0, string.Join("\n", Errors()));
+            Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
 }

@@ -63,7 +63,7 @@ public class InventoryTests
             Assert.Equal("box_un", effect.cubeSprite.spriteName);
             Assert.Equal(new[] { "ENERGY", "in_cube" }, Shown().Select(p => p.sprite.spriteName));
             Assert.True(Game.Until(() => Game.Find<CubeOpenPopup>() != null, 5));
-            Assert.Empty(LobbyTests.Errors());
+            Assert.Empty(Servers.Errors);
         }
     }
 

@@ -54,7 +54,7 @@ public class LobbyTests
                 Game.Frames(1);
                 Assert.Null(GameObject.Find(popup));
             }
-            Assert.Empty(Errors());
+            Assert.Empty(Servers.Errors);
 
             foreach (var (button, scene) in new[] {
                 ("left/friendButton", "Friend"), ("right/shopButton", "Shop"), ("right/rankingButton", "Ranking"), ("right/missionButton", "Mission") })
@@ -124,26 +124,15 @@ public class LobbyTests
             Game.Seconds(1);
             Assert.True(LobbyManager.Instance.illustTexture.gameObject.activeInHierarchy);
             Assert.Equal("tracey", LobbyManager.Instance.illustTexture.mainTexture.name);
-            Assert.Empty(Errors());
+            Assert.Empty(Servers.Errors);
         }
     }
 
     /// <summary>The lobby as a player reaches it: the developer login (J2) with the seeded player's id.</summary>
     public static Servers Login(System.Action<GameServer.ServerState> seed = null)
     {
-        Servers servers = Servers.Start("TempIntro");
-        if (seed != null) lock (servers.State.Sync) seed(servers.State);
-        Game.Frames(2);
-        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = "10001";
-        Game.Click(Game.Object("TempIntroManager/startButton"));
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && TimerManager.isGetTimer), Game.LogText);
+        Servers servers = Servers.LogIn("10001", s => seed?.Invoke(s.State));
         Game.Seconds(1);
         return servers;
-    }
-
-    /// <summary>Logged errors, but for the two Awake lines that stop at the hidden certificate (DESIGN.md §7).</summary>
-    public static string[] Errors()
-    {
-        return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray();
     }
 }

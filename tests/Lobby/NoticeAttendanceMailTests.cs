@@ -110,7 +110,7 @@ public class NoticeAttendanceMailTests
             Assert.True(Game.Until(() => GameData.userDataInfo.userInventoryDataList.Any(i => i.rewardType == REWARD_TYPE.COIN && i.rewardCnt == 1000), 5));
             Game.Seconds(1.2f);
             Assert.Equal(new[] { "Weekend bonus" }, Rows().Select(r => r.mailTitleLabel.text));
-            Assert.Empty(LobbyTests.Errors());
+            Assert.Empty(Servers.Errors);
         }
     }
 

@@ -9,16 +9,6 @@ using Xunit;
 
 public class NotificationTests
 {
-    // The developer login (J2) as the player types it.
-    static void LogIn()
-    {
-        Game.Frames(2);
-        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = "10001";
-        Game.Click(Game.Object("TempIntroManager/startButton"));
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && TimerManager.isGetTimer), Game.LogText);
-        Game.Frames(5);
-    }
-
     // Resuming also reconnects the clan chat (ChattingTcpClientManager); let it log in before the test ends.
     static void Resume(Servers servers)
     {
@@ -29,16 +19,15 @@ public class NotificationTests
     [Fact]
     public void J6_LocalNotifications_ScheduledOnPauseForRunningRoomsAndCancelledOnResume()
     {
-        using (Servers servers = Servers.Start("TempIntro"))
+        // Earlier sessions left an upgrade and a production running on the server.
+        using (Servers servers = Servers.LogIn("10001", s =>
         {
-            // Earlier sessions left an upgrade and a production running on the server.
-            lock (servers.State.Sync)
-            {
-                var a = servers.State.Accounts["10001"];
-                a.Room("coinStorage").upgradeTimerData = servers.State.NewTimer("coinStorage", 600);
-                a.Room("itemProduction").productTimerData = servers.State.NewTimer("itemProduction", 1200);
-            }
-            LogIn();
+            var a = s.State.Accounts["10001"];
+            a.Room("coinStorage").upgradeTimerData = s.State.NewTimer("coinStorage", 600);
+            a.Room("itemProduction").productTimerData = s.State.NewTimer("itemProduction", 1200);
+        }))
+        {
+            Game.Frames(5);
 
             Engine.Pause(true);
             var upgrade = LocalNotification.Pending.Single(n => n.message == NGUILocalization.GetValue("roomUpgradeComplete"));
@@ -57,15 +46,14 @@ public class NotificationTests
     [Fact]
     public void ARoomUpgradingWhileProducing_GetsBothNotifications()
     {
-        using (Servers servers = Servers.Start("TempIntro"))
+        using (Servers servers = Servers.LogIn("10001", s =>
         {
-            lock (servers.State.Sync)
-            {
-                var a = servers.State.Accounts["10001"];
-                a.Room("subletting").upgradeTimerData = servers.State.NewTimer("subletting", 600);
-                a.Room("subletting").productTimerData = servers.State.NewTimer("subletting", 300);
-            }
-            LogIn();
+            var a = s.State.Accounts["10001"];
+            a.Room("subletting").upgradeTimerData = s.State.NewTimer("subletting", 600);
+            a.Room("subletting").productTimerData = s.State.NewTimer("subletting", 300);
+        }))
+        {
+            Game.Frames(5);
 
             Engine.Pause(true);
             Assert.Contains(LocalNotification.Pending, n => n.message == NGUILocalization.GetValue("roomUpgradeComplete"));

@@ -15,10 +15,8 @@ public static class ShelterPlay
     /// <summary>The developer login (TempIntro) with a known user id, up to a Lobby whose shelter is built and whose clock runs.</summary>
     public static Servers LogIn(Action<GameServer.Account> before = null, string userId = "10001")
     {
-        Servers servers = Servers.Start("TempIntro");
-        servers.Server.SetTime(Start);
-        if (before != null) lock (servers.State.Sync) before(servers.State.Accounts[userId]);
-        EnterLobby(userId);
+        Servers servers = Servers.LogIn(userId, s => { s.Server.SetTime(Start); before?.Invoke(s.State.Accounts[userId]); });
+        ShelterBuilt();
         return servers;
     }
 
@@ -33,17 +31,14 @@ public static class ShelterPlay
             string reply = http.PostAsync(servers.Server.WebUrl + "/account/userCreate", body).Result.Content.ReadAsStringAsync().Result;
             userId = JsonDocument.Parse(reply).RootElement.GetProperty("responseData")[0].GetProperty("data").GetString();
         }
-        EnterLobby(userId);
+        servers.EnterLobby(userId);
+        ShelterBuilt();
         return servers;
     }
 
-    static void EnterLobby(string userId)
+    static void ShelterBuilt()
     {
-        Game.Frames(2);
-        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = userId;
-        Game.Click(Game.Object("TempIntroManager/startButton"));
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && TimerManager.isGetTimer
-            && ShelterManager.Instance != null && ShelterManager.Instance.roomManagerDictionary.Count > 0), Game.LogText);
+        Assert.True(Game.Until(() => ShelterManager.Instance != null && ShelterManager.Instance.roomManagerDictionary.Count > 0), Game.LogText);
         Game.Seconds(1);
     }
 

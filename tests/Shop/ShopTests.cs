@@ -27,12 +27,9 @@ public class ShopTests
     static bool ShopReady() { return ShopManager.Instance != null && ShopManager.Instance.cubePanels[1].itemId == "rareCube"; }
 
     /// <summary>The developer login with player 10001, then the Lobby's shop button.</summary>
-    static ShopManager LogInAndOpenShop()
+    static ShopManager LogInAndOpenShop(Servers s)
     {
-        Game.Frames(2);
-        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = "10001";
-        Game.Click(Game.Object("TempIntroManager/startButton"));
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && TimerManager.isGetTimer), Game.LogText);
+        s.EnterLobby("10001");
         Game.Frames(2);
         Game.Click(LobbyManager.Instance.shopButton);
         Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Shop" && ShopReady()), Game.LogText);
@@ -45,7 +42,7 @@ public class ShopTests
     {
         using (Servers s = Servers.Start("TempIntro"))
         {
-            ShopManager shop = LogInAndOpenShop();
+            ShopManager shop = LogInAndOpenShop(s);
             GameServer.Account a = s.State.Accounts["10001"];
             Assert.Equal(NGUILocalization.GetValue("gemPack01"), shop.gemPanels[0].titleLabel.text);
             Assert.Equal(NGUILocalization.GetValue("epicCube"), shop.cubePanels[2].titleLabel.text);
@@ -78,7 +75,7 @@ public class ShopTests
                 a.Res.coin = 9500;   // 10% of the 10000 coin storage no longer fits
                 a.Res.gem = 25;      // more than the energy pack's base price (20), less than its shown price (30)
             }
-            ShopManager shop = LogInAndOpenShop();
+            ShopManager shop = LogInAndOpenShop(s);
 
             Game.Click(shop.shopCoinPanels[0].purchraseButton);
             Assert.Equal(NGUILocalization.GetValue("maxStore"), Shown<ConfirmPopupManager>().descriptionLabel.text);
@@ -172,7 +169,7 @@ public class ShopTests
         using (Servers s = Servers.Start("TempIntro"))
         {
             lock (s.State.Sync) s.State.AdResetSeconds = 5;
-            ShopManager shop = LogInAndOpenShop();
+            ShopManager shop = LogInAndOpenShop(s);
             UIButton cubeAd = shop.cubePanels[0].purchraseButton;
             int cardsBefore = GameData.userDataInfo.userCardDataList.Sum(c => c.cnt) + GameData.userDataInfo.userCardDataList.Count;
 

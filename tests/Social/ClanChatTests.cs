@@ -45,7 +45,7 @@ public class ClanChatTests
             Assert.True(Game.Until(() => Shown(chat).Length == 6, 10f), string.Join("\n", Shown(chat)));
             Assert.Equal(new[] { "Mina: see you there", "Jun: me too" }, Shown(chat).Skip(4));
             Assert.Equal("on my way", servers.State.FindClan("clan001").Chat[3].chat);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 }

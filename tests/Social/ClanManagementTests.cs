@@ -56,7 +56,7 @@ public class ClanManagementTests
             Game.Click(jun.secessionButton);
             Assert.True(Game.Until(() => !Names(manager.clanMemberListObject).Contains("Jun")), Game.LogText);
             Assert.Equal(new[] { "10001", "10002", "10007" }, servers.State.FindClan("clan001").Members);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 
@@ -76,7 +76,7 @@ public class ClanManagementTests
             Assert.Null(GameData.clanData);
             Assert.Equal(CLAN_SUBSCRIPTION_SATE.NONE, GameData.userDataInfo.userData.clanState);
             Assert.Null(servers.State.FindClan("clan003"));
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 }

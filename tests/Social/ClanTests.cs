@@ -68,7 +68,7 @@ public class ClanTests
             Assert.Equal(new[] { "10005" }, made.Members);
             Assert.Equal("mark_2", made.Data.clanIconName);
             Social.ChatLoggedIn(servers, "10005");
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 
@@ -103,7 +103,7 @@ public class ClanTests
             Game.Frames(1);
             Assert.NotNull(ClanSearchManager.Instance);
             Assert.True(ClanSearchManager.Instance.gameObject.activeInHierarchy);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 

@@ -59,7 +59,7 @@ public class FriendTests
             Assert.True(Game.Until(() => friends.friendCnt.text == "(0/20)"), Game.LogText);
             Assert.Empty(Friends(friends.friendListUIGrid));
             Assert.Empty(servers.State.Find("10002").Friends);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 

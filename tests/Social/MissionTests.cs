@@ -51,7 +51,7 @@ public class MissionTests
             Assert.Equal(gems + 10, GameData.userDataInfo.userResourceData.gem);
             Assert.Equal(servers.State.Find("10001").Res.gem, GameData.userDataInfo.userResourceData.gem);
             Assert.Equal(1, GameData.useMissionDataDictionary["m_a_firstFriend"].receiveCnt);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 

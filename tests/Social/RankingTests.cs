@@ -30,7 +30,7 @@ public class RankingTests
             Assert.Equal("medal 3", Rank(ranking.globalUserRankingPanel));
             Assert.Equal("medal 2", Rank(ranking.localUserRankingPanel));
             Assert.Equal(2, GameData.userDataInfo.userData.rankingAll);
-            Assert.Empty(Social.Errors);
+            Assert.Empty(Servers.Errors);
         }
     }
 

@@ -12,13 +12,8 @@ static class Social
     /// <summary>Fresh servers and app; the player types the id on the developer login and reaches the Lobby.</summary>
     public static Servers LogIn(string userId, System.Action<Servers> before = null)
     {
-        Servers servers = Servers.Start("TempIntro");
-        if (before != null) before(servers);
-        Game.Frames(2);
-        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = userId;
-        Game.Click(Game.Object("TempIntroManager/startButton"));
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && ClanPopupManager.Instance != null
-            && !GameData.isCheckWebMessage), Game.LogText);
+        Servers servers = Servers.LogIn(userId, before);
+        Assert.True(Game.Until(() => ClanPopupManager.Instance != null && !GameData.isCheckWebMessage), Game.LogText);
         Game.Frames(10);
         return servers;
     }
@@ -30,11 +25,6 @@ static class Social
     }
 
     /// <summary>The active rows of type T under parent, in sibling order.</summary>
-    /// <summary>The errors logged but for the two the hidden certificate causes (DESIGN.md §7).</summary>
-    public static string[] Errors
-    {
-        get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake()") && !e.Contains("ChattingTcpClientManager.Awake()")).ToArray(); }
-    }
 
     public static List<T> Rows<T>(Component parent) where T : Component
     {

@@ -4,10 +4,12 @@
 // is not decoded here); what it would have set after that line is set the same way.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public sealed class Servers : IDisposable
 {
@@ -37,6 +39,31 @@ public sealed class Servers : IDisposable
         Servers servers = Start();
         Engine.LoadScene(scene);
         return servers;
+    }
+
+    /// <summary>The developer login (J2) as the player types it, up to the Lobby with the server clock fetched;
+    /// before runs first (e.g. to change the server's state for the test).</summary>
+    public static Servers LogIn(string userId = "10001", Action<Servers> before = null)
+    {
+        Servers servers = Start("TempIntro");
+        if (before != null) lock (servers.State.Sync) before(servers);
+        servers.EnterLobby(userId);
+        return servers;
+    }
+
+    /// <summary>On the developer login screen: types the id, presses start and waits for the Lobby.</summary>
+    public void EnterLobby(string userId)
+    {
+        Game.Frames(2);
+        Game.Object("TempIntroManager/idInput").GetComponent<UIInput>().value = userId;
+        Game.Click(Game.Object("TempIntroManager/startButton"));
+        Xunit.Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && Renvanex.TimerManager.isGetTimer), Game.LogText);
+    }
+
+    /// <summary>The errors logged, less the two every start behind the certificate logs (DESIGN.md §7).</summary>
+    public static string[] Errors
+    {
+        get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray(); }
     }
 
     static X509Certificate2 MakeCertificate()
