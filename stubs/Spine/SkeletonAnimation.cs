@@ -16,15 +16,12 @@ namespace Spine.Unity
     }
 
     /// <summary>
-    /// Its clips come from skeletonDataAsset; a view may also list them here in "clips" (same shape as the data
-    /// asset's, looked up first). "_animationName" and "loop" start a clip when the skeleton is initialized.
+    /// A skeleton whose clips come from skeletonDataAsset; a view may also list them here in "clips" (same shape as
+    /// the data asset's, looked up first).
     /// </summary>
-    [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
-    public class SkeletonAnimation : MonoBehaviour, ISkeletonComponent, IAnimationStateComponent
+    public abstract class SkeletonRenderer : MonoBehaviour, ISkeletonComponent, IAnimationStateComponent
     {
         public SkeletonDataAsset skeletonDataAsset;
-        [SerializeField] string _animationName = "";
-        public bool loop;
         public float timeScale = 1f;
         public List<SkeletonClip> clips = new List<SkeletonClip>();
 
@@ -43,46 +40,35 @@ namespace Spine.Unity
             SkeletonData data = SkeletonComponents.Data(ref skeletonDataAsset, clips);
             skeleton = new Skeleton(data);
             state = new AnimationState(data);
-            if (!string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
+            Started();
         }
+
+        protected virtual void Started() { }
 
         void Update()
         {
             if (state != null) state.Update(Time.deltaTime * timeScale);
+        }
+    }
+
+    /// <summary>"_animationName" and "loop" start a clip when the skeleton is initialized.</summary>
+    [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
+    public class SkeletonAnimation : SkeletonRenderer
+    {
+        [SerializeField] string _animationName = "";
+        public bool loop;
+
+        protected override void Started()
+        {
+            if (!string.IsNullOrEmpty(_animationName)) state.SetAnimation(0, _animationName, loop);
         }
 
         /// <summary>Would rebuild the mesh; nothing is drawn here.</summary>
         public void LateUpdate() { }
     }
 
-    /// <summary>The UI form of a skeleton (IntroTitle's title); clips as for SkeletonAnimation.</summary>
-    public class SkeletonGraphic : MonoBehaviour, ISkeletonComponent, IAnimationStateComponent
-    {
-        public SkeletonDataAsset skeletonDataAsset;
-        public float timeScale = 1f;
-        public List<SkeletonClip> clips = new List<SkeletonClip>();
-
-        [NonSerialized] Skeleton skeleton;
-        [NonSerialized] AnimationState state;
-
-        public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
-        public AnimationState AnimationState { get { Initialize(false); return state; } }
-
-        void Awake() { Initialize(false); }
-
-        public void Initialize(bool overwrite)
-        {
-            if (state != null && !overwrite) return;
-            SkeletonData data = SkeletonComponents.Data(ref skeletonDataAsset, clips);
-            skeleton = new Skeleton(data);
-            state = new AnimationState(data);
-        }
-
-        void Update()
-        {
-            if (state != null) state.Update(Time.deltaTime * timeScale);
-        }
-    }
+    /// <summary>The UI form of a skeleton (IntroTitle's title).</summary>
+    public class SkeletonGraphic : SkeletonRenderer { }
 
     static class SkeletonComponents
     {
