@@ -20,7 +20,7 @@ namespace GameServer
                 if (a.DailyMissionReset == State.Now.Date) return new Reply(4);
                 a.DailyMissionReset = State.Now.Date;
                 var daily = new List<UserMissionData>();
-                foreach (MissionDataInfo info in State.MissionTable.Where(m => m.missionType == Enums.Get("MISSION_TYPE", "DAILY_MISSION", 0)))
+                foreach (MissionDataInfo info in State.MissionTable.Where(m => m.missionType == Enums.Get("MISSION_TYPE", "DAILY_MISSION")))
                 {
                     UserMissionData m = a.Mission(info.id);
                     m.cnt = 0;

@@ -99,7 +99,7 @@ namespace GameServer
             JsonNode node;
             try { node = JsonNode.Parse(frame); } catch (Exception) { return; }
             string userId = node?["userId"]?.ToString() ?? "";
-            int protocol = int.TryParse(node?["protocol"]?.ToString(), out int p) ? p : Enums.Get("CHATTING_PROTOCOL", node?["protocol"]?.ToString() ?? "", -1);
+            int protocol = int.TryParse(node?["protocol"]?.ToString(), out int p) ? p : Enums.Parse("CHATTING_PROTOCOL", node?["protocol"]?.ToString());
             string data = node?["data"]?.ToString() ?? "";
             lock (State.Sync)
             {

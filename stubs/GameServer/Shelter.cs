@@ -212,7 +212,7 @@ namespace GameServer
             CardData card = State.CardTable.FirstOrDefault(c => c.id == q["cardId"]);
             if (room == null || room.level < 1 || card == null || a.Card(card.id) == null) return new Reply(Enums.Web("WRONG_REQUEST_DATA"));
             string kind = room.id == "buildingLab" ? "BUILDING" : room.id == "scienceLab" ? "SCIENCE_AND_TECHNOLOGY" : "UNIT";
-            if (card.cardType != Enums.Get("CARD_TYPE", kind, kind == "UNIT" ? 0 : kind == "BUILDING" ? 1 : 2)) return new Reply(Enums.Web("WRONG_REQUEST_DATA"));
+            if (card.cardType != Enums.Get("CARD_TYPE", kind)) return new Reply(Enums.Web("WRONG_REQUEST_DATA"));
             if (room.productName != "") return new Reply(Enums.Web("PRODUCE_SLOT_FULL"));
             // The room's row holds (seconds, count) pairs, one pair per card rank.
             RoomUpgradeCostData row = State.RoomRow(room);

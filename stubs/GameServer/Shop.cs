@@ -183,7 +183,7 @@ namespace GameServer
         {
             Account a = q.Account;
             if (a == null) return new Reply(3);
-            int type = Enums.Reward(q["itemType"]);
+            int type = Enums.Parse("REWARD_TYPE", q["itemType"]);
             UserInventoryData item = a.Inventory.FirstOrDefault(i => i.id == q["itemId"] && i.rewardType == type && i.rewardCnt == q.Int("itemAmount") && i.cnt > 0);
             if (item == null) return new Reply(3);
             item.cnt--;

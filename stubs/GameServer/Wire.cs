@@ -170,23 +170,11 @@ namespace GameServer
     public class WebResult { public int resultCode; public List<WebResponseData> responseData = new List<WebResponseData>(); }
 
     /// <summary>
-    /// Numbers of the scripts' enums (result codes, REWARD_TYPE, CLAN_*, CHATTING_PROTOCOL, ...). They are read from the
-    /// scripts' own enum types when the scripts' assembly is loaded, so the server answers with the numbers the client
-    /// compares against; otherwise the inferred values below (notes §4) are used.
+    /// Numbers of the scripts' enums (result codes, REWARD_TYPE, CLAN_*, CHATTING_PROTOCOL, ...), read from the scripts'
+    /// own enum types, so the server answers with the numbers the client compares against.
     /// </summary>
     public static class Enums
     {
-        static readonly Dictionary<string, string[]> Defaults = new Dictionary<string, string[]>
-        {
-            ["REWARD_TYPE"] = new[] { "COIN", "GEM", "ENERGY", "CUBE" },
-            ["CARD_RANK_TYPE"] = new[] { "NORMAL", "RARE", "EPIC", "LEGENDARY" },
-            ["CARD_TYPE"] = new[] { "UNIT", "BUILDING", "SCIENCE_AND_TECHNOLOGY" },
-            ["CLAN_RANK"] = new[] { "MEMBER", "MASTER" },
-            ["CLAN_SUBSCRIPTION_SATE"] = new[] { "NONE", "SUBSCRIPTION", "JOIN" },
-            ["MISSION_TYPE"] = new[] { "DAILY_MISSION", "MISSION", "ACHIEVEMENTS" },
-            ["CHATTING_PROTOCOL"] = new[] { "NONE", "LOGIN", "LOGOUT", "CLAN_MESSAGE", "LIFE_MESSAGE" },
-        };
-
         static readonly Dictionary<string, Dictionary<string, int>> found = new Dictionary<string, Dictionary<string, int>>();
 
         static Dictionary<string, int> Map(string enumName)
@@ -194,101 +182,34 @@ namespace GameServer
             lock (found)
             {
                 if (found.TryGetValue(enumName, out var map)) return map;
-                Assembly scripts = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Assembly-CSharp");
-                Type type = null;
-                if (scripts != null)
-                {
-                    Type[] types;
-                    try { types = scripts.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                    type = types.FirstOrDefault(t => t.IsEnum && t.Name == enumName);
-                }
-                if (type == null)
-                {
-                    map = new Dictionary<string, int>();
-                    if (Defaults.TryGetValue(enumName, out string[] names))
-                        for (int i = 0; i < names.Length; i++) map[names[i]] = i;
-                    if (scripts != null) found[enumName] = map; // the scripts have no such enum: keep the defaults
-                    return map;
-                }
+                Type type = Assembly.Load("Assembly-CSharp").GetTypes().Single(t => t.IsEnum && t.Name == enumName);
                 map = new Dictionary<string, int>();
                 foreach (string name in Enum.GetNames(type)) map[name] = Convert.ToInt32(Enum.Parse(type, name));
                 return found[enumName] = map;
             }
         }
 
-        /// <summary>The number of a member; fallback when neither the scripts nor the defaults know it.</summary>
-        public static int Get(string enumName, string member, int fallback = 0) =>
-            Map(enumName).TryGetValue(member, out int v) ? v : fallback;
+        /// <summary>The number of a member (the member must exist).</summary>
+        public static int Get(string enumName, string member) => Map(enumName)[member];
 
         /// <summary>The name of a number (e.g. REWARD_TYPE 1 gives "GEM"), or the number as text.</summary>
         public static string Name(string enumName, int value) =>
             Map(enumName).FirstOrDefault(p => p.Value == value).Key ?? value.ToString(CultureInfo.InvariantCulture);
 
-        /// <summary>A name or a number in text to a number (cube rank entries may hold either).</summary>
+        /// <summary>A name or a number in text to a number, -1 for neither (cube rank entries may hold either).</summary>
         public static int Parse(string enumName, string text) =>
-            int.TryParse(text, out int n) ? n : Get(enumName, (text ?? "").Trim().ToUpperInvariant(), -1);
+            int.TryParse(text, out int n) ? n : Map(enumName).TryGetValue((text ?? "").Trim().ToUpperInvariant(), out int v) ? v : -1;
 
-        // Shorthands used by the handlers.
-        public static int Reward(string name) => Get("REWARD_TYPE", name, Array.IndexOf(Defaults["REWARD_TYPE"], name));
+        // Shorthands used by the handlers, one per enum the scripts compare with.
+        public static int Reward(string name) => Get("REWARD_TYPE", name);
         public static string RewardName(int value) => Name("REWARD_TYPE", value);
-        public static int ClanState(string name) => Get("CLAN_SUBSCRIPTION_SATE", name, Array.IndexOf(Defaults["CLAN_SUBSCRIPTION_SATE"], name));
-        public static int Master => Get("CLAN_RANK", "MASTER", 1);
+        public static int ClanState(string name) => Get("CLAN_SUBSCRIPTION_SATE", name);
+        public static int Master => Get("CLAN_RANK", "MASTER");
         public static int Member => Map("CLAN_RANK").Where(p => p.Value != Master).Select(p => p.Value).DefaultIfEmpty(0).Min();
-        public static int Chat(string name) => Get("CHATTING_PROTOCOL", name, Array.IndexOf(Defaults["CHATTING_PROTOCOL"], name));
-
-        // Result codes, one enum per family of scripts (notes §4); the fallbacks keep every name distinct.
-        public static int Result(string member)
-        {
-            switch (member)
-            {
-                case "OK": case "Succeed": case "RESULT_SUCCESS": return Get("RESULT_CODE", member, 1);
-                case "ERROR_SERVER_RESPONSE": case "ServerError": case "RESULT_FAIL_DB": return Get("RESULT_CODE", member, 2);
-                case "ERROR_SERVER_REQUEST": case "ClientError": case "INVALID_PARAMETER": return Get("RESULT_CODE", member, 3);
-                case "WrongRequest": return Get("RESULT_CODE", member, 4);
-                case "NotEnoughGoods": case "DUPLICATE_USER_NAME": return Get("RESULT_CODE", member, 5);
-                case "AlreadyAccountLinked": return Get("RESULT_CODE", member, 6);
-                case "ServerMaintenance": return Get("RESULT_CODE", member, 7);
-                case "ERROR_SECESSION": return Get("RESULT_CODE", member, 10);
-                case "ERROR_MAX1": return Get("RESULT_CODE", member, 11);
-                case "ERROR_MAX2": return Get("RESULT_CODE", member, 12);
-                default: return Get("RESULT_CODE", member, 13);
-            }
-        }
-
-        public static int Web(string member)
-        {
-            switch (member)
-            {
-                case "SUCCESS": return Get("WEB_RESULT", member, 1);
-                case "SERVER_RESPONSE_ERROR": return Get("WEB_RESULT", member, 2);
-                case "WRONG_REQUEST_DATA": return Get("WEB_RESULT", member, 3);
-                case "WRONG_PERSONAL_TOKEN": return Get("WEB_RESULT", member, 4);
-                case "SERVER_DATA_NOT_ENOUGH": return Get("WEB_RESULT", member, 5);
-                default: return Get("WEB_RESULT", member, 6); // PRODUCE_SLOT_FULL
-            }
-        }
-
-        public static int WebCode(string member)
-        {
-            switch (member)
-            {
-                case "SUCCESS": return Get("WEB_RESULTCODE", member, 1);
-                case "SERVER_RESPONSE_ERROR": return Get("WEB_RESULTCODE", member, 2);
-                case "REQ_PARAMETER_ERROR": return Get("WEB_RESULTCODE", member, 3);
-                case "REQ_METHOD_ERROR": return Get("WEB_RESULTCODE", member, 4);
-                default: return Get("WEB_RESULTCODE", member, 5); // SHORTAGE_BALANCE_ERROR
-            }
-        }
-
-        public static int Shop(string member)
-        {
-            switch (member)
-            {
-                case "SUCCESS": return Get("RESULT_TYPE", member, 1);
-                case "RESPONSE_ERROR": return Get("RESULT_TYPE", member, 2);
-                case "REQUEST_ERROR": return Get("RESULT_TYPE", member, 3);
-                default: return Get("RESULT_TYPE", member, 4); // INSUFFICIENT_GEM
-            }
-        }
+        public static int Chat(string name) => Get("CHATTING_PROTOCOL", name);
+        public static int Result(string member) => Get("RESULT_CODE", member);
+        public static int Web(string member) => Get("WEB_RESULT", member);
+        public static int WebCode(string member) => Get("WEB_RESULTCODE", member);
+        public static int Shop(string member) => Get("RESULT_TYPE", member);
     }
 }

@@ -9,22 +9,8 @@ using static BattleInput;
 
 public class BattleEndTests
 {
-    /// <summary>Waits for a story's line and taps its skip button.</summary>
-    static void SkipStory()
-    {
-        TalkManager talk = null;
-        Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
-        Game.Click(talk.skipButton);
-    }
-
     /// <summary>Stage 1-2 chosen in BattlePreparation, its story before the battle skipped.</summary>
-    static void StartStage1_2()
-    {
-        StageSelectTests.OpenChapter(0);
-        Game.Click(StageSelectTests.Stage(1).battleButton);
-        SkipStory();
-        WaitForStart();
-    }
+    static void StartStage1_2() { StageSelectTests.StartStageSkippingStory(1); }
 
     [Fact]
     public void J38_BattleEnd_AWinScoresTheStarsReportsAndShowsTheRewards()
@@ -51,7 +37,7 @@ public class BattleEndTests
             Assert.Equal("00:00", Hud.defenseTimerLabel.text);
 
             // Stage 1-2's after-battle story (J33, StoryTests) comes before the report and the win screen.
-            SkipStory();
+            StageSelectTests.SkipStory();
             Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
             Game.Seconds(4.5f);
             BattleWinUI win = Hud.winResult.GetComponent<BattleWinUI>();
@@ -93,7 +79,7 @@ public class BattleEndTests
             s.Server.Fail("/battle/stageClear", 1, 2);
 
             Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
-            SkipStory();
+            StageSelectTests.SkipStory();
             Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
             lock (s.State.Sync)
             {

@@ -20,6 +20,24 @@ public class StageSelectTests
         Game.Frames(2);
     }
 
+    /// <summary>Stage i of chapter 1 chosen, its story before the battle skipped, until the battle plays.</summary>
+    internal static BattleSceneManager StartStageSkippingStory(int i)
+    {
+        OpenChapter(0);
+        Game.Click(Stage(i).battleButton);
+        SkipStory();
+        BattleInput.WaitForStart();
+        return Game.Find<BattleSceneManager>();
+    }
+
+    /// <summary>Waits for a story's line and taps its skip button.</summary>
+    internal static void SkipStory()
+    {
+        TalkManager talk = null;
+        Assert.True(Game.Until(() => (talk = Game.Find<TalkManager>()) != null && talk.nextObject.activeSelf, 30f), "no story");
+        Game.Click(talk.skipButton);
+    }
+
     internal static StagePanel Stage(int i) { return Game.Object(Stages).transform.GetChild(i).GetComponent<StagePanel>(); }
 
 

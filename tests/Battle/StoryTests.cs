@@ -90,18 +90,13 @@ public class StoryTests
     {
         using (Servers s = Servers.Start("BattlePreparation"))
         {
-            StageSelectTests.OpenChapter(0);
-            Game.Click(StageSelectTests.Stage(1).battleButton);
-            Line();
-            TalkManager talk = Talk();
-            Game.Click(talk.skipButton);
-            BattleSceneManager battle = null;
-            Assert.True(Game.Until(() => (battle = Game.Find<BattleSceneManager>()) != null && battle.isPlay, 20f), "no battle");
+            BattleSceneManager battle = StageSelectTests.StartStageSkippingStory(1);
             Assert.True(Game.Until(() => !battle.isPlay, 40f), "the defence never ended");
             Assert.True(battle.isClear);
 
             // The after-battle story comes before the result is sent and shown.
             Assert.Equal("Tracey: The storm is over. The shelter held!", Line());
+            TalkManager talk = Talk();
             BattleUIMaster hud = Game.Find<BattleUIMaster>();
             Assert.False(hud.winResult.activeInHierarchy);
             lock (s.State.Sync) Assert.DoesNotContain(s.State.Requests, r => r.Cmd == "req_stage_clear_result");
@@ -132,19 +127,13 @@ public class StoryTests
         using (Servers s = Servers.Start("BattlePreparation"))
         {
             // Stage 1-1 has an after-battle story, but its battle is lost when nobody plays a card.
-            StageSelectTests.OpenChapter(0);
-            Game.Click(StageSelectTests.Stage(0).battleButton);
-            Line();
-            TalkManager talk = Talk();
-            Game.Click(talk.skipButton);
-            BattleSceneManager battle = null;
-            Assert.True(Game.Until(() => (battle = Game.Find<BattleSceneManager>()) != null && battle.isPlay, 20f), "no battle");
+            BattleSceneManager battle = StageSelectTests.StartStageSkippingStory(0);
             Assert.True(Game.Until(() => !battle.isPlay, 150f), "the battle did not end");
 
             BattleUIMaster hud = Game.Find<BattleUIMaster>();
             Assert.True(Game.Until(() => hud.loseResult.activeInHierarchy, 10f), "no lose screen");
             Assert.False(battle.isClear);
-            Assert.False(talk.gameObject.activeSelf);
+            Assert.Null(Talk());   // no story is showing
         }
     }
 }

@@ -9,12 +9,7 @@ public class ProductionTests
 {
     static void SelectAndOpen(string roomId)
     {
-        ShelterPlay.ShowShelter();
-        RoomManager room = ShelterPlay.Room(roomId);
-        ShelterPlay.ScrollTo(room);
-        ShelterPlay.Tap(room);
-        Game.Click(LobbyManager.Instance.cardPopupButton);
-        Game.Frames(2);
+        ShelterPlay.SelectAndPress(roomId, LobbyManager.Instance.cardPopupButton);
     }
 
     [Fact]

@@ -45,12 +45,7 @@ public class RoomBuildTests
 
     static RoomInfoPopupManager OpenRoomInfo(string roomId)
     {
-        ShelterPlay.ShowShelter();
-        RoomManager room = ShelterPlay.Room(roomId);
-        ShelterPlay.ScrollTo(room);
-        ShelterPlay.Tap(room);
-        Game.Click(LobbyManager.Instance.roomInfoPopupButton);
-        Game.Frames(2);
+        ShelterPlay.SelectAndPress(roomId, LobbyManager.Instance.roomInfoPopupButton);
         return RoomInfoPopupManager.Instance;
     }
 

@@ -72,6 +72,17 @@ public static class ShelterPlay
 
     public static RoomManager Room(string id) { return ShelterManager.Instance.roomManagerDictionary[id]; }
 
+    /// <summary>Shows the shelter, taps the room to select it, then presses one of the room buttons that appear.</summary>
+    public static void SelectAndPress(string roomId, UIButton roomButton)
+    {
+        ShowShelter();
+        RoomManager room = Room(roomId);
+        ScrollTo(room);
+        Tap(room);
+        Game.Click(roomButton);
+        Game.Frames(2);
+    }
+
     public static Vector2 ScreenPoint(Component c) { return ScreenPoint(c.transform.position); }
     public static Vector2 ScreenPoint(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
