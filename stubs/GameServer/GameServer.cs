@@ -171,6 +171,8 @@ namespace GameServer
                 if (path.StartsWith("/BangGongHoCdnServer/", StringComparison.Ordinal)) reply = ServeCdn(path, body, out status);
                 else reply = Encoding.UTF8.GetBytes(HandleWeb(path, body, remote));
                 context.Response.StatusCode = status;
+                // One connection a request: a pooled connection to a stopped or restarted server can't be reused by mistake.
+                context.Response.KeepAlive = false;
                 context.Response.ContentType = path.EndsWith("/download", StringComparison.Ordinal) ? "application/octet-stream" : "application/json; charset=utf-8";
                 context.Response.ContentLength64 = reply.Length;
                 context.Response.OutputStream.Write(reply, 0, reply.Length);
