@@ -38,12 +38,6 @@ public class PoolManager : Singleton<PoolManager>
         for (int i = 0; i < poolPrefabList.Count; i++)
         {
             PoolPrefab poolPrefab = poolPrefabList[i];
-            if (poolPrefab == null || poolPrefab.prefab == null || string.IsNullOrEmpty(poolPrefab.tag) || prefabLookup.ContainsKey(poolPrefab.tag))
-            {
-                Debug.LogError("PoolManager: pool entry " + i + " has no prefab, no tag or a repeated tag");
-                continue;
-            }
-
             prefabLookup.Add(poolPrefab.tag, poolPrefab.prefab);
             poolLookup.Add(poolPrefab.tag, new List<ObjectPoolContainer<GameObject>>());
             for (int j = 0; j < poolPrefab.size; j++)
@@ -114,10 +108,6 @@ public class PoolManager : Singleton<PoolManager>
 
     private void releaseObject(GameObject clone)
     {
-        // Some callers release an effect they never spawned.
-        if (clone == null)
-            return;
-
         Init();
 
         ObjectPoolContainer<GameObject> container;

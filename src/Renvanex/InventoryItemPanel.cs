@@ -255,8 +255,6 @@ namespace Renvanex {
                         missionConditionKeyDataList.Add(new MissionMessageData("m_a_firstOpenCube", 1));
                     }
 
-                    // Post-increment sends the count from before the increment and raises the
-                    // cached count by one.
                     if (!GameData.useMissionDataDictionary.ContainsKey("a_a_treasureHunter"))
                     {
                         //보물 상자 수집업적 최초 1회
@@ -266,7 +264,7 @@ namespace Renvanex {
                     {
                         //보물 상자 수집업적
                         missionConditionKeyDataList.Add(new MissionMessageData("a_a_treasureHunter",
-                                                       GameData.useMissionDataDictionary["a_a_treasureHunter"].cnt++));
+                                                       1));
                     }
 
                     // Compares usercardDataList and gameCardDataInfoList position by position and

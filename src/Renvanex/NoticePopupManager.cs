@@ -281,10 +281,6 @@ namespace Renvanex
                         tempUserSaveData = JsonUtility.FromJson<UserSaveData>(webResponse.data);
                     }
                 }
-                if (GameData.noticeList != null)
-                {
-                    GameData.noticeList.Clear();
-                }
                 // Unlike the full load, the cache is replaced but the tabs are not rebuilt, so the
                 // screen keeps showing the old notices until InitTap runs again.
                 GameData.noticeList = noticeDataList;

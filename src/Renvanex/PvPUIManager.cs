@@ -173,10 +173,8 @@ namespace Renvanex
                         }
                         else
                         {
-                            // Post-increment sends the count from before the increment, while the
-                            // stored count still goes up by one.
                             useMissionMessageList.Add(new MissionMessageData("a_a_treasureHunter",
-                                GameData.useMissionDataDictionary["a_a_treasureHunter"].cnt++));
+                                1));
                         }
 
                         //전달된 리스트의 카드 이름(ID) 검사하기

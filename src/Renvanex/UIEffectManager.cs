@@ -66,6 +66,7 @@ namespace Renvanex
             if (effectGameObejct != null)
             {
                 effectGameObejct.gameObject.SetActive(false);
+                effectGameObejct.transform.SetParent(transform);
                 effectDictionary[effectGameObejct.name].Enqueue(effectGameObejct);
             }
         }

@@ -63,6 +63,7 @@ public class InventoryTests
             Assert.Equal("box_un", effect.cubeSprite.spriteName);
             Assert.Equal(new[] { "ENERGY", "in_cube" }, Shown().Select(p => p.sprite.spriteName));
             Assert.True(Game.Until(() => Game.Find<CubeOpenPopup>() != null, 5));
+            lock (s.State.Sync) Assert.Equal(3, s.State.Accounts["10001"].Mission("a_a_treasureHunter").cnt);   // one more cube opened
             Assert.Empty(Servers.Errors);
         }
     }

@@ -29,6 +29,16 @@ public class NoticeAttendanceMailTests
             Assert.Equal("main_button_on", tabs[2].buttonSprite.spriteName);
             Assert.Equal("main_button_off", tabs[0].buttonSprite.spriteName);
             Assert.Equal(1, GameData.userDataInfo.userSaveData.noticeVersion);
+
+            // Reopened after the notices changed: the cache is replaced, and the tabs shown still work.
+            Game.Click(notice.closeButton);
+            lock (s.State.Sync) { s.State.Notices.RemoveAt(0); s.State.NoticeVersion = 2; }
+            Game.Click(Game.Object("LobbyManager/left/noticeButton"));
+            Assert.True(Game.Until(() => GameData.userDataInfo.userSaveData.noticeVersion == 2, 5), Game.LogText);
+            Assert.Equal(2, GameData.noticeList.Count);
+            Game.Click(tabs[1]);
+            Assert.Equal("Weekend bonus", notice.noticeTitleLabel.text);
+            Assert.Empty(Servers.Errors);
         }
     }
 

@@ -22,7 +22,7 @@ public class TopBarTests
     [Fact]
     public void J3_TopResourceBar_ShowsTheResourcesCountsUpAGainAndOpensTheShopTab()
     {
-        using (Servers s = Servers.Start("Lobby"))
+        using (Servers s = Servers.LogIn())
         {
             Game.Seconds(1);
             UserResourceData res = GameData.userDataInfo.userResourceData;
@@ -31,6 +31,7 @@ public class TopBarTests
             Assert.Equal(res.gem.ToString("n0"), Bar.gemLabel.text);
             Assert.Equal(GameData.coinStorageMax.ToString("n0"), Bar.maxCoinLabel.text);
             Assert.Equal(GameData.energyStorageMax.ToString("n0"), Bar.maxEnergyLabel.text);
+            Assert.Equal((10000, 200), (GameData.coinStorageMax, GameData.energyStorageMax));   // the storage rooms at level 2
 
             // A gem mail is claimed: the gems rise, icons fly to the gem counter and it counts up to the new total.
             int gemBefore = res.gem;

@@ -74,6 +74,22 @@ public class RoomBuildTests
             Assert.Equal(500 - gems, GameData.userDataInfo.userResourceData.gem);
             Assert.Equal(20000, GameData.coinStorageMax);
             Assert.Equal("Lv.Max", popup.roomLevelLabel.text);
+
+            // After a trip to the Shop the pooled construction effect shows on the next upgrade.
+            Game.Click(popup.closeButton);
+            Game.Click(Game.Object("LobbyManager/right/shopButton"));
+            Assert.True(Game.Until(() => ShopManager.Instance != null, 10f));
+            Game.Seconds(1);
+            Game.Click(ShopManager.Instance.backButton);
+            Assert.True(Game.Until(() => ShelterManager.Instance != null && ShelterManager.Instance.roomManagerDictionary.Count > 0, 10f));
+            Game.Seconds(1);
+            Game.Click(OpenRoomInfo("energyStorage").coinButton);
+            RoomManager battery = ShelterPlay.Room("energyStorage");
+            Assert.True(Game.Until(() => battery.roomState == RoomManager.ROOM_STATE.UPGRADE, 5f));
+            Transform effect = battery.transform.Find("roomUpgradeEffect");
+            Assert.True(effect != null && effect.gameObject.activeInHierarchy);
+            Game.Click(RoomInfoPopupManager.Instance.gemButton);
+            Assert.True(Game.Until(() => battery.roomState == RoomManager.ROOM_STATE.NORMAL && !effect.gameObject.activeSelf, 5f));
             ShelterPlay.NoFaults();
         }
     }
