@@ -63,6 +63,7 @@ namespace Renvanex
                     SoundManager.Instance.EffectSoundPlay("Button");
                 }
                 Debug.Log("PvP 큐브 오픈");
+                RequestOpenPvpCubeToWebServer();
             }));
 
             pvpButton.onClick.Add(new EventDelegate(() =>

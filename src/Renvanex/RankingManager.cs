@@ -82,7 +82,7 @@ namespace Renvanex
                 noneClanObject.SetActive(false);
                 // The own-clan row appears only for members whose state is JOIN; everyone else
                 // sees the no-clan object.
-                globalClanRankingPanel.Setting(GameData.clanData, userClanRanking + 1);
+                globalClanRankingPanel.Setting(GameData.clanData, userClanRanking - 1);
             }
             else
             {
@@ -201,6 +201,10 @@ namespace Renvanex
                 {
                     int userGlobalRanking = GameData.userDataInfo.userData.rankingAll;
                     SettingGlobalPersonalRanking(userGlobalRankingList, userGlobalRanking);
+                }
+                if (clanGlobalRankingList != null)
+                {
+                    SettingGlobalClanRanking(clanGlobalRankingList, clanRankingData != null ? clanRankingData.weekRanking : 0);
                 }
                 rankingDataTryCount = 0;
             }

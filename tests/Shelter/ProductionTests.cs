@@ -21,6 +21,8 @@ public class ProductionTests
             RoomCardPopupManager popup = RoomCardPopupManager.Instance;
             CardPanel alice = popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().Single(c => c.name == "alice");
             Assert.Equal(8, popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().Length);   // the owned unit cards
+            CardPanel garam = popup.disableCardListGrid.GetComponentsInChildren<CardPanel>().Single(c => c.name == "garam");   // not owned: grey
+            Assert.True(!garam.cardButton.isEnabled && garam.cardSprite.color != Color.white && !garam.levelLabel.gameObject.activeInHierarchy);
 
             ShelterPlay.DragDrop(alice.gameObject, popup.emptyCardObject);
             RoomManager room = ShelterPlay.Room("reinforceCharacter");
@@ -50,13 +52,14 @@ public class ProductionTests
             BasecampPanel attack = popup.basecampUpgradeUis[0];
             Assert.Equal("Lv.1", attack.levelLabel.text);
             int price = attack.upgradeCost;
+            Assert.Equal(price.ToString("n0"), Game.Object("BasecampPopup/Attack/UpgradeButton/Table/Price").GetComponent<UILabel>().text);
 
-            Game.Click(attack.upgradeButton);
+            Game.Click(Game.Object("BasecampPopup/Attack/UpgradeButton"));                 // the popup's own buttons
             Assert.True(Game.Until(() => attack.immediatelyButton.gameObject.activeSelf, 5f));
             Assert.Equal(3000 - price, GameData.userDataInfo.userResourceData.coin);
             Assert.Equal("ATTACK_POINT", servers.State.Accounts["10001"].Room("subletting").productName);
 
-            Game.Click(attack.immediatelyButton);
+            Game.Click(Game.Object("BasecampPopup/Attack/ImmediatelyButton"));
             Assert.True(Game.Until(() => GameData.userDataInfo.userBasecampData.attackPointLevel == 2, 5f));
             Assert.Equal(2, servers.State.Accounts["10001"].Basecamp.attackPointLevel);
             Assert.Equal("Lv.2", attack.levelLabel.text);

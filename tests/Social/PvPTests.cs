@@ -29,13 +29,23 @@ public class PvPTests
     [Fact]
     public void J46_PvP_KeysMatchingVersusAndBattleScene()
     {
-        using (Servers servers = Servers.Start("Lobby"))
+        using (Servers servers = Servers.LogIn("10001", s => s.State.Accounts["10001"].Save.cardKeyCnt = 5))
         {
             SelectModePopup popup = OpenModePopup();
             PvPUIManager pvp = popup.GetComponentInChildren<PvPUIManager>();
-            Assert.Equal(new[] { "key_on", "key_on", "key_on", "key_off", "key_off" }, pvp.uiSpriteList.Select(s => s.spriteName));
-            Assert.Equal("box_off", pvp.cubeSprite.spriteName);
-            Assert.False(pvp.cubeOpenButton.enabled);
+            Assert.All(pvp.uiSpriteList, s => Assert.Equal("key_on", s.spriteName));
+            Assert.Equal("box_on", pvp.cubeSprite.spriteName);
+
+            // Five keys open the PvP cube: the server spends them and the drawn cards join the player's.
+            Game.Click(pvp.cubeOpenButton);
+            Assert.True(Game.Until(() => Game.Find<CubeOpenPopup>() != null, 5f), Game.LogText);
+            GameServer.Account account = servers.State.Accounts["10001"];
+            lock (servers.State.Sync)
+            {
+                Assert.Equal(0, account.Save.cardKeyCnt);
+                Assert.Equal(account.Cards.Select(c => c.id + "x" + c.cnt).OrderBy(x => x), GameData.userDataInfo.userCardDataList.Select(c => c.id + "x" + c.cnt).OrderBy(x => x));
+            }
+            Assert.Empty(Servers.Errors);
 
             var watch = new GameObject("watch").AddComponent<VersusWatch>();
             Object.DontDestroyOnLoad(watch.gameObject);

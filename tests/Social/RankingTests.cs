@@ -14,8 +14,10 @@ public class RankingTests
     [Fact]
     public void J44_Ranking_ShowsGlobalAndLocalListsAndThePlayersOwnRank()
     {
-        using (Servers servers = Servers.Start("Ranking"))
+        using (Servers servers = Social.LogIn("10001"))
         {
+            Game.Click(Game.Object("LobbyManager/right/rankingButton"));
+            Assert.True(Game.Until(() => Game.Find<RankingManager>() != null, 10f), Game.LogText);
             RankingManager ranking = Game.Find<RankingManager>();
             Assert.True(Game.Until(() => Social.Rows<PersonalRankingPanel>(ranking.globalUIGrid).Count == 7), Game.LogText);
             var global = Social.Rows<PersonalRankingPanel>(ranking.globalUIGrid);
@@ -30,6 +32,12 @@ public class RankingTests
             Assert.Equal("medal 3", Rank(ranking.globalUserRankingPanel));
             Assert.Equal("medal 2", Rank(ranking.localUserRankingPanel));
             Assert.Equal(2, GameData.userDataInfo.userData.rankingAll);
+
+            // Clans by clan point, and the player's own clan in first place.
+            Assert.Equal(new[] { "Iron Shelter", "Night Owls", "Sun Riders" }, Social.Rows<ClanRankingPanel>(ranking.globalClanGrid).Select(r => r.nameLabel.text));
+            Assert.Equal("Iron Shelter", ranking.globalClanRankingPanel.nameLabel.text);
+            Assert.True(ranking.globalClanRankingPanel.topRankingSprite.gameObject.activeSelf && !ranking.noneClanObject.activeSelf);
+            Assert.Equal("1", ranking.globalClanRankingPanel.topRankingSprite.spriteName);
             Assert.Empty(Servers.Errors);
         }
     }
