@@ -188,7 +188,7 @@ namespace Renvanex
                         {
                             if (GameData.gameCardDataInfoList[index].cardData.id.Equals(userCardDataList[index].id))
                             {
-                                GameData.gameCardDataInfoList[index].userCardData.CopyUserCardData(userCardDataList[index]);
+                                GameData.gameCardDataInfoList[index].userCardData?.CopyUserCardData(userCardDataList[index]);
                             }
                         }
 

@@ -102,6 +102,8 @@ namespace Renvanex
             roomNameLabel.text = NGUILocalization.GetValue(roomDataInfo.id);
             roomBuildTimeLabel.text = CommonUtility.RemainingTime(roomDataInfo.buildTime, "");
             roomSprite.spriteName = roomDataInfo.id;
+            roomSprite.GrayScale(false);
+            roomSprite.color = CommonUtility.HexToColor("FFFFFFFF");
 
             roomOutLineSprite.spriteName = "s_card";
             roomDescriptionLabel.gameObject.SetActive(true);

@@ -19,9 +19,18 @@ public class RoomBuildTests
     [Fact]
     public void J26_BuildRoom_CoinsStartConstructionAndItsTimerEndsIt()
     {
-        using (Servers servers = ShelterPlay.LogIn())
+        using (Servers servers = ShelterPlay.LogIn(a => { a.User.level = 3; a.User.experience = 290; }))
         {
+            // The lab needs commander level 4: it is grey until the workshop's upgrade brings the level.
             RoomBuildPanel panel = OpenBuildList("scienceLab");
+            Assert.True(panel.roomSprite.isGrayScale);
+            Game.Click(PopupManager.Instance.background);
+            Game.Click(OpenRoomInfo("coinProduction").gemButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userData.level == 4, 5f), Game.LogText);
+            Game.Click(RoomInfoPopupManager.Instance.closeButton);
+            panel = OpenBuildList("scienceLab");
+            Assert.False(panel.roomSprite.isGrayScale);
+            Assert.Equal(Color.white, panel.roomSprite.color);
             Assert.Equal("1200", panel.coinCntLabel.text);
             Game.Click(panel.coinButton);
             Assert.True(Game.Until(() => ShelterManager.Instance.roomManagerDictionary.ContainsKey("scienceLab"), 5f));

@@ -15,6 +15,9 @@ public class PvPTests
         void LateUpdate() { if (FindObjectOfType<MatchingPopup>() != null) seen = true; }
     }
 
+    /// <summary>Every draw takes the last card of its rank (the normal rank's last is mine).</summary>
+    class LastPick : System.Random { public override int Next(int maxValue) => maxValue - 1; }
+
     static SelectModePopup OpenModePopup()
     {
         Assert.True(Game.Until(() => LobbyManager.Instance != null && !GameData.isCheckWebMessage), Game.LogText);
@@ -29,22 +32,30 @@ public class PvPTests
     [Fact]
     public void J46_PvP_KeysMatchingVersusAndBattleScene()
     {
-        using (Servers servers = Servers.LogIn("10001", s => s.State.Accounts["10001"].Save.cardKeyCnt = 5))
+        using (Servers servers = Servers.LogIn("10001", s =>
+        {
+            GameServer.Account a = s.State.Accounts["10001"];
+            a.Save.cardKeyCnt = 5;
+            a.Cards = s.State.CardTable.Where(c => c.id != "mine").Select(c => new GameServer.UserCardData { id = c.id, level = 1, cnt = 1 }).ToList();
+            s.State.Random = new LastPick();
+        }))
         {
             SelectModePopup popup = OpenModePopup();
             PvPUIManager pvp = popup.GetComponentInChildren<PvPUIManager>();
             Assert.All(pvp.uiSpriteList, s => Assert.Equal("key_on", s.spriteName));
             Assert.Equal("box_on", pvp.cubeSprite.spriteName);
 
-            // Five keys open the PvP cube: the server spends them and the drawn cards join the player's.
+            // Five keys open the PvP cube: the server spends them and the drawn cards, the new mine too, join the player's.
             Game.Click(pvp.cubeOpenButton);
             Assert.True(Game.Until(() => Game.Find<CubeOpenPopup>() != null, 5f), Game.LogText);
             GameServer.Account account = servers.State.Accounts["10001"];
+            Assert.True(Game.Until(() => account.Mission("a_a_treasureHunter").cnt == 3, 5f), Game.LogText);
             lock (servers.State.Sync)
             {
                 Assert.Equal(0, account.Save.cardKeyCnt);
                 Assert.Equal(account.Cards.Select(c => c.id + "x" + c.cnt).OrderBy(x => x), GameData.userDataInfo.userCardDataList.Select(c => c.id + "x" + c.cnt).OrderBy(x => x));
             }
+            Assert.Same(GameData.userDataInfo.userCardDataList.Single(c => c.id == "mine"), GameData.gameCardDataInfoList.Single(c => c.cardData.id == "mine").userCardData);
             Assert.Empty(Servers.Errors);
 
             var watch = new GameObject("watch").AddComponent<VersusWatch>();
