@@ -10,14 +10,6 @@ using Xunit;
 
 public class ShopTests
 {
-    /// <summary>Cube draws that always take the same place in each rank's pool (the NORMAL pool's 4th card is garam).</summary>
-    sealed class FixedDraws : System.Random
-    {
-        readonly int m_Pick;
-        public FixedDraws(int pick) { m_Pick = pick; }
-        public override int Next(int maxValue) { return Math.Min(m_Pick, maxValue - 1); }
-    }
-
     static T Shown<T>() where T : Component
     {
         T popup = UnityEngine.Object.FindObjectOfType<T>();
@@ -97,7 +89,7 @@ public class ShopTests
     {
         using (Servers s = Servers.Start("Shop"))
         {
-            lock (s.State.Sync) s.State.Random = new FixedDraws(3);
+            lock (s.State.Sync) s.State.Random = new FixedDraws(3);    // the NORMAL pool's 4th card is garam
             Assert.True(Game.Until(ShopReady), Game.LogText);
             ShopManager shop = ShopManager.Instance;
             Assert.Null(GameData.gameCardDataInfoList.First(c => c.cardData.id == "garam").userCardData);

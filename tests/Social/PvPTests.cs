@@ -15,9 +15,6 @@ public class PvPTests
         void LateUpdate() { if (FindObjectOfType<MatchingPopup>() != null) seen = true; }
     }
 
-    /// <summary>Every draw takes the last card of its rank (the normal rank's last is mine).</summary>
-    class LastPick : System.Random { public override int Next(int maxValue) => maxValue - 1; }
-
     static SelectModePopup OpenModePopup()
     {
         Assert.True(Game.Until(() => LobbyManager.Instance != null && !GameData.isCheckWebMessage), Game.LogText);
@@ -37,7 +34,7 @@ public class PvPTests
             GameServer.Account a = s.State.Accounts["10001"];
             a.Save.cardKeyCnt = 5;
             a.Cards = s.State.CardTable.Where(c => c.id != "mine").Select(c => new GameServer.UserCardData { id = c.id, level = 1, cnt = 1 }).ToList();
-            s.State.Random = new LastPick();
+            s.State.Random = new FixedDraws(11);    // the NORMAL pool's 12th card is mine
         }))
         {
             SelectModePopup popup = OpenModePopup();

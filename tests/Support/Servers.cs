@@ -109,3 +109,11 @@ public sealed class Servers : IDisposable
         Server.Dispose();
     }
 }
+
+/// <summary>Cube draws on the server that always take the same place in each rank's pool (or its last card).</summary>
+public sealed class FixedDraws : System.Random
+{
+    readonly int m_Pick;
+    public FixedDraws(int pick) { m_Pick = pick; }
+    public override int Next(int maxValue) { return Math.Min(m_Pick, maxValue - 1); }
+}
