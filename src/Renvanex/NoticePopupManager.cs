@@ -76,9 +76,8 @@ namespace Renvanex
         }
 
         /// <summary>
-        /// Adds one tab per cached notice, labelled with its date. The first notice fills the text,
-        /// while the highlight follows selectTabIndex, so the two may differ if that index was kept
-        /// from before.
+        /// Adds one tab per cached notice, labelled with its date. The notice at selectTabIndex
+        /// fills the text and its tab is highlighted.
         /// </summary>
         private void InitTap()
         {
@@ -88,7 +87,7 @@ namespace Renvanex
                 tabButtonList.Add(NGUITools.AddChild(tabParentGameObject, tabButtonPrefab).GetComponent<TabButton>());
                 tabButtonList[index].buttonLabel.text = CommonUtility.ChangeDateSet(noticeDataList[index].getTime);
 
-                if (index == 0)
+                if (index == selectTabIndex)
                 {
                     noticeTitleLabel.text = noticeDataList[index].title;
                     noticeContentsLabel.text = noticeDataList[index].contents;

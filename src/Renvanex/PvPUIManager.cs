@@ -139,8 +139,7 @@ namespace Renvanex
                         switch (responseData.type)
                         {
                             case "UserSaveData":
-                                // The parsed save data is not used after this point.
-                                UserSaveData pvpResultData = JsonUtility.FromJson<UserSaveData>(responseData.data);
+                                GameData.userDataInfo.userSaveData = JsonUtility.FromJson<UserSaveData>(responseData.data);
                                 break;
                             case "CubeOpenResultDataList":
                                 openCardDataList = JsonHelper.FromJson<CardData>(responseData.data);

@@ -38,6 +38,16 @@ public class NoticeAttendanceMailTests
             Assert.Equal(2, GameData.noticeList.Count);
             Game.Click(tabs[1]);
             Assert.Equal("Weekend bonus", notice.noticeTitleLabel.text);
+
+            // After a reload the rebuilt tabs show the text of the tab that stays lit.
+            Engine.LoadScene("Lobby");
+            Game.Seconds(1);
+            Game.Click(Game.Object("LobbyManager/left/noticeButton"));
+            notice = Game.Find<NoticePopupManager>();
+            Assert.True(Game.Until(() => notice.tabParentGameObject.transform.childCount == 2, 5), Game.LogText);
+            tabs = notice.tabParentGameObject.GetComponentsInChildren<TabButton>();
+            Assert.Equal("main_button_on", tabs[1].buttonSprite.spriteName);
+            Assert.Equal("Patch notes", notice.noticeTitleLabel.text);
             Assert.Empty(Servers.Errors);
         }
     }

@@ -55,6 +55,13 @@ public class PvPTests
             Assert.Same(GameData.userDataInfo.userCardDataList.Single(c => c.id == "mine"), GameData.gameCardDataInfoList.Single(c => c.cardData.id == "mine").userCardData);
             Assert.Empty(Servers.Errors);
 
+            // The spent keys stay spent: a redrawn panel shows none and a closed cube.
+            Engine.LoadScene("Lobby");
+            popup = OpenModePopup();
+            pvp = popup.GetComponentInChildren<PvPUIManager>();
+            Assert.All(pvp.uiSpriteList, s => Assert.Equal("key_off", s.spriteName));
+            Assert.Equal("box_off", pvp.cubeSprite.spriteName);
+
             var watch = new GameObject("watch").AddComponent<VersusWatch>();
             Object.DontDestroyOnLoad(watch.gameObject);
             Game.Click(popup.pvpButton);
