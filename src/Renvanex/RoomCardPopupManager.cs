@@ -309,8 +309,12 @@ namespace Renvanex
 
         public void OnPressCard(CardPanel touchCardPanel)
         {
-            // Pressing a card also makes it the one SetCard will request.
-            selectCardPanel = touchCardPanel;
+            // Pressing a card also makes it the one SetCard will request, unless a card is already
+            // in the room's production slot.
+            if ("".Equals(roomManager.gameRoomDataInfo.userRoomData.productName))
+            {
+                selectCardPanel = touchCardPanel;
+            }
             this.touchCardPanel = touchCardPanel;
 
             for (int i = 0; i < cardPanelList.Count; i++) {

@@ -31,10 +31,18 @@ public class ProductionTests
             Assert.True(popup.cancelButton.gameObject.activeSelf);
             Assert.Equal("X1", popup.productCntLabel.text);
 
+            // Another card pressed and dropped while alice is made leaves alice the card being made.
+            CardPanel other = popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().First(c => c.name != "alice");
+            UserCardData otherData = other.gameCardDataInfo.userCardData;
+            ShelterPlay.DragDrop(other.gameObject, popup.emptyCardObject);
+
             ShelterPlay.Away(servers, TimeSpan.FromMinutes(1));
             Assert.True(popup.completedButton.gameObject.activeSelf);
+            Assert.Equal("alice", popup.productCardSprite.spriteName);
             Game.Click(popup.completedButton);
             Assert.True(Game.Until(() => popup.emptyCardObject.activeSelf, 5f));
+            Assert.Same(otherData, other.gameCardDataInfo.userCardData);
+            Assert.Equal(3, alice.gameCardDataInfo.userCardData.cnt);
             Assert.Equal(3, servers.State.Accounts["10001"].Card("alice").cnt);
             Assert.Equal(3, GameData.userDataInfo.userCardDataList.Single(c => c.id == "alice").cnt);
             Assert.Equal("", room.gameRoomDataInfo.userRoomData.productName);
