@@ -343,7 +343,7 @@ public class AdManager : MonoBehaviour
                     userCardData = userCardList[i];
 
                     // Cards are upserted by id: an existing card is replaced and a new one is
-                    // appended.
+                    // appended; the card's info entry then holds the same data.
                     findCardIndex = GameData.userDataInfo.userCardDataList.FindIndex(tempData => tempData.id.Equals(userCardData.id));
 
                     if (findCardIndex >= 0)
@@ -354,6 +354,7 @@ public class AdManager : MonoBehaviour
                     {
                         GameData.userDataInfo.userCardDataList.Add(userCardData);
                     }
+                    GameData.gameCardDataInfoList.Find(tempData => tempData.cardData.id.Equals(userCardData.id)).userCardData = userCardData;
                 }
 
                 // The open effect only plays when the response carried a user card list.

@@ -171,6 +171,7 @@ public class ShopTests
             Assert.False(cubeAd.isEnabled);
             Assert.Equal("main_button_off", cubeAd.normalSprite);
             Assert.Equal(5, GameData.userDataInfo.userCardDataList.Sum(c => c.cnt) + GameData.userDataInfo.userCardDataList.Count - cardsBefore);
+            Assert.All(GameData.userDataInfo.userCardDataList, c => Assert.Same(c, GameData.gameCardDataInfoList.Single(g => g.cardData.id == c.id).userCardData));
             Assert.Contains(GameData.adResetTimeDataList, t => t.timerId == "adResetTimer_Cube");
 
             Assert.True(Game.Until(() => cubeAd.isEnabled, 10), Game.LogText);
