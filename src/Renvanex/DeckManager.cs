@@ -500,6 +500,8 @@ namespace Renvanex
                     break;
                 }
             }
+            // The new level can change the shown deck's energy.
+            ChangeCardPosition();
         }
         #endregion
         #endregion

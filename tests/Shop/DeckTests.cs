@@ -35,8 +35,13 @@ public class DeckTests
     [Fact]
     public void J20_Deck_PicksADeckDragsACardIntoASlotAndSavesIt()
     {
-        using (Servers s = Servers.Start("BattlePreparation"))
+        using (Servers s = Servers.LogIn("10001", x => x.State.Accounts["10001"].Card("sena").cnt = 4))   // sena (normal, level 2) can reach level 3
         {
+            Game.Seconds(0.5f);
+            Game.Click(Game.Object("LobbyManager/right/fightButton"));
+            Game.Frames(2);
+            Game.Click(Game.Object("SelectModePopup/storyButton"));
+            Assert.True(Game.Until(() => DeckManager.Instance != null, 10), Game.LogText);
             Game.Frames(3);
             DeckManager deck = DeckManager.Instance;
             Assert.Equal("12", deck.energyLabel.text);                  // deck 1: eight cards
@@ -65,6 +70,15 @@ public class DeckTests
             Assert.Equal(GameData.userDataInfo.cardDecks.Select(d => string.Join(",", d.cards)),
                 s.State.Accounts["10001"].Decks.Select(d => string.Join(",", d.cards)));
             Assert.Equal(2, GameData.userDataInfo.userData.selectCardDeck);
+
+            // Sena upgraded to level 3 in deck 1 costs 2 energy instead of 1.
+            Game.Click(deck.cardDeckButtonList[0]);
+            Game.Click(deck.organizeDeckButton);
+            Game.Click(deck.selectCardList[4].cardButton);
+            Game.Frames(2);
+            Game.Click(Shown<DetailPopupManager>().upgradeButton);
+            Assert.True(Game.Until(() => GameData.gameCardDataInfoList.First(c => c.cardData.id == "sena").userCardData.level == 3), Game.LogText);
+            Assert.Equal(("13", 13), (deck.energyLabel.text, deck.enerygCnt));
         }
     }
 
