@@ -19,8 +19,9 @@ public class ProductionTests
         {
             SelectAndOpen("reinforceCharacter");
             RoomCardPopupManager popup = RoomCardPopupManager.Instance;
-            CardPanel alice = popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().Single(c => c.name == "alice");
-            Assert.Equal(8, popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().Length);   // the owned unit cards
+            CardPanel[] owned = popup.activeCardListGrid.GetComponentsInChildren<CardPanel>();
+            CardPanel alice = owned.Single(c => c.name == "alice");
+            Assert.Equal(8, owned.Length);   // the owned unit cards
             CardPanel garam = popup.disableCardListGrid.GetComponentsInChildren<CardPanel>().Single(c => c.name == "garam");   // not owned: grey
             Assert.True(!garam.cardButton.isEnabled && garam.cardSprite.color != Color.white && !garam.levelLabel.gameObject.activeInHierarchy);
 
@@ -32,7 +33,7 @@ public class ProductionTests
             Assert.Equal("X1", popup.productCntLabel.text);
 
             // Another card pressed and dropped while alice is made leaves alice the card being made.
-            CardPanel other = popup.activeCardListGrid.GetComponentsInChildren<CardPanel>().First(c => c.name != "alice");
+            CardPanel other = owned.First(c => c.name != "alice");
             UserCardData otherData = other.gameCardDataInfo.userCardData;
             ShelterPlay.DragDrop(other.gameObject, popup.emptyCardObject);
 

@@ -37,10 +37,7 @@ public class DeckTests
     {
         using (Servers s = Servers.LogIn("10001", x => x.State.Accounts["10001"].Card("sena").cnt = 4))   // sena (normal, level 2) can reach level 3
         {
-            Game.Seconds(0.5f);
-            Game.Click(Game.Object("LobbyManager/right/fightButton"));
-            Game.Frames(2);
-            Game.Click(Game.Object("SelectModePopup/storyButton"));
+            Game.Click(PvPTests.OpenModePopup().storyButton);
             Assert.True(Game.Until(() => DeckManager.Instance != null, 10), Game.LogText);
             Game.Frames(3);
             DeckManager deck = DeckManager.Instance;

@@ -15,7 +15,7 @@ public class PvPTests
         void LateUpdate() { if (FindObjectOfType<MatchingPopup>() != null) seen = true; }
     }
 
-    static SelectModePopup OpenModePopup()
+    internal static SelectModePopup OpenModePopup()
     {
         Assert.True(Game.Until(() => LobbyManager.Instance != null && !GameData.isCheckWebMessage), Game.LogText);
         Game.Frames(5);
