@@ -163,7 +163,9 @@ namespace Renvanex
                 roomLevelLabel.text = roomLevelText.Append(roomManager.gameRoomDataInfo.userRoomData.level).ToString();
                 buttonTable.gameObject.SetActive(true);
 
-                if (GameData.userDataInfo.userData.level >= roomManager.gameRoomDataInfo.roomUpgradeCostData.needUerLevel)
+                // A room under construction (level 0) has no cost row yet; it is in the UPGRADE
+                // state, and only the gem finish applies to it.
+                if (roomManager.gameRoomDataInfo.roomUpgradeCostData == null || GameData.userDataInfo.userData.level >= roomManager.gameRoomDataInfo.roomUpgradeCostData.needUerLevel)
                 {
                     gemButton.enabled = true;
                     gemButton.normalSprite = "button2";
@@ -243,9 +245,13 @@ namespace Renvanex
                 }
             }
 
-            // Room ids not listed leave the lower section as the previous opening left it.
-            switch (roomManager.gameRoomDataInfo.roomDataInfo.id)
+            // Room ids not listed leave the lower section as the previous opening left it. A room
+            // under construction has no cost row to draw it from, and hides it.
+            switch (roomManager.gameRoomDataInfo.roomUpgradeCostData == null ? null : roomManager.gameRoomDataInfo.roomDataInfo.id)
             {
+                case null:
+                    HideMenu();
+                    break;
                 case "energyStorage":
                     SettingStorage(roomManager.gameRoomDataInfo, "ENERGY", GameData.userDataInfo.userResourceData.energy);
                     break;

@@ -43,8 +43,18 @@ public class RoomBuildTests
             Assert.False(ShelterManager.Instance.addRoomTransform.gameObject.activeSelf);   // every room is owned now
             Assert.Equal(0, servers.State.Accounts["10001"].Room("scienceLab").level);
 
+            // Its info popup shows the build under way: only the gem finish, at the price of the time left.
+            RoomInfoPopupManager popup = OpenRoomInfo("scienceLab");
+            Assert.Equal("Lv.0", popup.roomLevelLabel.text);
+            Assert.Equal(NGUILocalization.GetValue("upgradeing"), popup.roomConditionLabel.text);
+            Assert.False(popup.coinButton.gameObject.activeSelf);
+            Assert.False(popup.cardUIObject.activeSelf);
+            Assert.InRange(int.Parse(popup.gemCntLabel.text), 1, 2);
+
             ShelterPlay.Away(servers, TimeSpan.FromMinutes(2));
             Assert.True(Game.Until(() => lab.roomState == RoomManager.ROOM_STATE.NORMAL, 5f));
+            Assert.Equal("Lv.1", popup.roomLevelLabel.text);
+            Assert.True(popup.coinButton.gameObject.activeSelf);
             Assert.Equal(1, servers.State.Accounts["10001"].Room("scienceLab").level);
             Assert.Equal(1, lab.gameRoomDataInfo.userRoomData.level);
             Assert.False(lab.upgradeProgressBar.gameObject.activeSelf);
