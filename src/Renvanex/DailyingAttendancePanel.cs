@@ -25,7 +25,7 @@ namespace Renvanex
             rewardSprite.MakePixelPerfect();
             rewardCntLabel.text = new StringBuilder("X").Append(data.rewardCnt).ToString();
 
-            // The check is only ever switched on here, so a reused row would keep an old check.
+            // The check is only ever switched on, so a reused row would keep an old check.
             if (isReceive)
             {
                 checkImageObject.SetActive(true);

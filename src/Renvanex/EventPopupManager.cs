@@ -203,11 +203,12 @@ namespace Renvanex
                 {
                     i = GameData.userDataInfo.userInventoryDataList.FindIndex(delegate (UserInventoryData tempData)
                     {
-                        return tempData.id.Equals(itemData.id);
+                        return tempData.id.Equals(itemData.id) && tempData.rewardType == itemData.rewardType && tempData.rewardCnt == itemData.rewardCnt;
                     });
 
-                    // New item ids are added, and for known ids the count is replaced with the
-                    // server total, not added to it.
+                    // An entry matches on id, reward type and reward count together. New items are
+                    // added, and for a known entry the count is replaced with the server total, not
+                    // added to it.
                     if (i < 0)
                     {
                         GameData.userDataInfo.userInventoryDataList.Add(itemData);
@@ -227,6 +228,9 @@ namespace Renvanex
                         return tempData.index == rt.index;
                     });
                     GameData.userDataInfo.userDailyingDataList[i].rewardCheck = true;
+                    // The rows were drawn in Start, before this reply; the claimed day's row gets
+                    // its check here.
+                    dailyingAttendanceListParent.GetChild(i).GetComponent<DailyingAttendancePanel>().checkImageObject.SetActive(true);
 
                     // 일일 출석 미션
                     List<MissionMessageData> messageList = new List<MissionMessageData>();
@@ -316,6 +320,7 @@ namespace Renvanex
                 {
                     rt = JsonUtility.FromJson<RemainingTimeData>(wr.data);
                     Debug.Log("NextDailyRewardTime > " + rt.timeValue);
+                    StartCoroutine(TemainingTime(rt.timeValue));
                 }
 
                 nextTimeTryCount = 0;

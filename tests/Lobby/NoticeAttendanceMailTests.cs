@@ -61,8 +61,10 @@ public class NoticeAttendanceMailTests
     [Fact]
     public void J13_DailyAttendance_ClaimsTodayAndShowsTheChecks()
     {
-        using (Servers s = Servers.Start("Lobby"))
+        using (Servers s = Servers.Start())
         {
+            s.Server.SetTime(new System.DateTime(2025, 1, 10, 21, 30, 0));
+            Engine.LoadScene("Lobby");
             Game.Seconds(1);
             Game.Click(Game.Object("LobbyManager/left/eventButton"));
             Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 510, 5), Game.LogText);
@@ -77,7 +79,7 @@ public class NoticeAttendanceMailTests
             Assert.Equal(new[] { "01", "02", "03", "04", "05", "06", "07" }, rows.Select(r => r.listNumberLabel.text));
             Assert.Equal(new[] { "COIN", "ENERGY", "GEM" }, rows.Take(3).Select(r => r.rewardSprite.spriteName));
             Assert.Equal("X500", rows[0].rewardCntLabel.text);
-            Assert.Equal(new[] { true, true, false, false, false, false, false }, Checks(popup));
+            Assert.Equal(new[] { true, true, true, false, false, false, false }, Checks(popup));
             Assert.True(GameData.userDataInfo.userDailyingDataList[2].rewardCheck);
 
             // Later the same day the list shows today's check, and nothing more is given.
@@ -85,9 +87,22 @@ public class NoticeAttendanceMailTests
             Game.Seconds(1);
             Game.Click(Game.Object("LobbyManager/left/eventButton"));
             Game.Seconds(1);
-            Assert.Equal(new[] { true, true, true, false, false, false, false }, Checks(Game.Find<EventPopupManager>()));
+            popup = Game.Find<EventPopupManager>();
+            Assert.Equal(new[] { true, true, true, false, false, false, false }, Checks(popup));
+            Assert.Equal(CommonUtility.RemainingTime(9000, NGUILocalization.GetValue("remain")), popup.remainingTimeLabel.text);
             Assert.Equal(510, GameData.userDataInfo.userResourceData.gem);
             lock (s.State.Sync) Assert.Equal(510, s.State.Accounts["10001"].Res.gem);
+
+            // The next day gives a 1000-coin item beside the 500-coin one held; the opening that claims it checks its row.
+            Game.Click(popup.closeButton);
+            ShelterPlay.Away(s, System.TimeSpan.FromDays(1));
+            Game.Click(Game.Object("LobbyManager/left/eventButton"));
+            Assert.True(Game.Until(() => GameData.userDataInfo.userDailyingDataList[3].rewardCheck, 5), Game.LogText);
+            Assert.Equal(new[] { true, true, true, true, false, false, false }, Checks(popup));
+            lock (s.State.Sync)
+                Assert.Equal(s.State.Accounts["10001"].Inventory.Select(i => (i.id, i.rewardType, i.rewardCnt, i.cnt)),
+                    GameData.userDataInfo.userInventoryDataList.Select(i => (i.id, (int)i.rewardType, i.rewardCnt, i.cnt)));
+            Assert.Empty(Servers.Errors);
         }
     }
 
