@@ -99,7 +99,7 @@ namespace Renvanex
             }));
 
             // Builds panels from the cached mail list once at Start; mails added later by the
-            // server sync are not drawn here.
+            // server sync get their panels in its callback.
             for (int i = 0; i < GameData.mailDataList.Count; i++)
             {
                 // Reuses existing panels by index and only instantiates when the list is short.
@@ -216,7 +216,14 @@ namespace Renvanex
                 for (tempCount = 0; tempCount < loadMailDataListCount; tempCount++)
                 {
                     GameData.mailDataList.Add(loadMailDataList[tempCount]);
+
+                    // A new panel, since panels of claimed mails stay in the list hidden.
+                    GameObject tempMailPanel = NGUITools.AddChild(this.grid.gameObject, this.mailPanelPrefab);
+                    this.mailPanelList.Add(tempMailPanel.GetComponent<MailPanel>());
+                    this.mailPanelList[this.mailPanelList.Count - 1].Setting(loadMailDataList[tempCount]);
                 }
+
+                this.grid.Reposition();
 
                 this.mailboxAddDataTryCount = 0;
             }

@@ -122,7 +122,7 @@ public class NoticeAttendanceMailTests
             Game.Click(Game.Object("LobbyManager/left/postButton"));
             Assert.True(Game.Until(() => GameData.mailDataList.Any(m => m.mailId == 4), 5), Game.LogText);
             MailPanel[] rows = Rows();
-            Assert.Equal(new[] { "Welcome gift", "Supply drop", "Weekend bonus" }, rows.Select(r => r.mailTitleLabel.text));
+            Assert.Equal(new[] { "Welcome gift", "Supply drop", "Weekend bonus", "Late gift" }, rows.Select(r => r.mailTitleLabel.text));
             Assert.Equal("X50", rows[0].rewardCntLabel.text);
             Assert.Equal("From.Shelter HQ", rows[0].fromLabel.text);
             Assert.Equal("GEM", rows[0].rewardSprite.spriteName);
@@ -132,7 +132,7 @@ public class NoticeAttendanceMailTests
             Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 550, 5), Game.LogText);
             Game.Seconds(1.2f);
             Assert.False(rows[0].gameObject.activeSelf);
-            Assert.Equal(2, Rows().Length);
+            Assert.Equal(3, Rows().Length);
             Assert.DoesNotContain(GameData.mailDataList, m => m.mailId == 1);
             lock (s.State.Sync)
             {
@@ -144,7 +144,18 @@ public class NoticeAttendanceMailTests
             Game.Click(rows[1].receiveButton);
             Assert.True(Game.Until(() => GameData.userDataInfo.userInventoryDataList.Any(i => i.rewardType == REWARD_TYPE.COIN && i.rewardCnt == 1000), 5));
             Game.Seconds(1.2f);
+            Assert.Equal(new[] { "Weekend bonus", "Late gift" }, Rows().Select(r => r.mailTitleLabel.text));
+
+            // Opened again: no row is drawn twice, and the fetched mail's row claims it.
+            Game.Click(Game.Object("MailPopup/closeButton"));
+            Game.Click(Game.Object("LobbyManager/left/postButton"));
+            Game.Seconds(1);
+            Assert.Equal(new[] { "Weekend bonus", "Late gift" }, Rows().Select(r => r.mailTitleLabel.text));
+            Game.Click(Rows()[1].receiveButton);
+            Assert.True(Game.Until(() => GameData.userDataInfo.userResourceData.gem == 555, 5), Game.LogText);
+            Game.Seconds(1.2f);
             Assert.Equal(new[] { "Weekend bonus" }, Rows().Select(r => r.mailTitleLabel.text));
+            lock (s.State.Sync) Assert.DoesNotContain(s.State.Accounts["10001"].Mail, m => m.mailId == 4);
             Assert.Empty(Servers.Errors);
         }
     }
