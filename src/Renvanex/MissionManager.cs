@@ -106,6 +106,14 @@ namespace Renvanex
                 SceneLoadManager.Instance.ChangeScene("Lobby", SceneLoadManager.SCENE_TYPE.NORMAL);
             }));
 
+            this.SettingMissionPanel();
+        }
+
+        /// <summary>
+        /// Draws one panel per group still to claim; runs again once the daily reset reply lands.
+        /// </summary>
+        private void SettingMissionPanel()
+        {
             int tempActivationMissionIndex = 0;
 
             for (int i = 0; i < GameData.missionDataInfoList.Count; i++)
@@ -163,7 +171,7 @@ namespace Renvanex
                     this.missionPanelList[tempActivationMissionIndex].gameObject.SetActive(true);
 
                     // A reused panel is moved to the table matching its group's type.
-                    switch (GameData.missionDataInfoList[tempActivationMissionIndex].missionType)
+                    switch (GameData.missionDataInfoList[i].missionType)
                     {
                         case MISSION_TYPE.DAILY_MISSION:
                             this.missionPanelList[tempActivationMissionIndex].transform.SetParent(this.dailyMissionTable.transform);
@@ -201,8 +209,8 @@ namespace Renvanex
         /// </summary>
         private void OnEnable()
         {
-            // Runs on enable, before Start on the first activation, so the panels built in Start
-            // may use data from before the reset reply arrives.
+            // Runs on enable, before Start on the first activation; the panels built in Start are
+            // drawn again when the reset reply arrives.
             this.RequestResetDailyMissionToWebServer();
         }
 
@@ -328,6 +336,7 @@ namespace Renvanex
                     }
                 }
 
+                this.SettingMissionPanel();
                 this.resetDailyMissionTryCount = 0;
             }
             else if (webResult.resultCode == 4)

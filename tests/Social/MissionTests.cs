@@ -35,6 +35,7 @@ public class MissionTests
             Assert.True(Game.Until(() => GameData.useMissionDataDictionary["d_a_playStoryMode"].cnt == 0), Game.LogText);
             Assert.Equal(servers.State.Now.Date, servers.State.Find("10001").DailyMissionReset);
             Assert.Equal(new[] { "d_a_playStoryMode" }, Social.Rows<MissionPanel>(missions.dailyMissionTable).Select(p => p.missionDataInfo.id));
+            Assert.Equal("0/3", Panel(missions.dailyMissionTable, "d_a_playStoryMode").missionCntLabel.text);
             Assert.Contains("a_a_treasureHunter", Social.Rows<MissionPanel>(missions.achievementTable).Select(p => p.missionDataInfo.id));
             Assert.Null(Panel(missions.missionTable, "a_a_treasureHunter"));
 
@@ -51,6 +52,19 @@ public class MissionTests
             Assert.Equal(gems + 10, GameData.userDataInfo.userResourceData.gem);
             Assert.Equal(servers.State.Find("10001").Res.gem, GameData.userDataInfo.userResourceData.gem);
             Assert.Equal(1, GameData.useMissionDataDictionary["m_a_firstFriend"].receiveCnt);
+
+            // The next day's visit draws again after the reset, with the claimed group left out: every panel stays under its own type's table.
+            Game.Click(missions.backButton);
+            Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && LobbyManager.Instance != null), Game.LogText);
+            servers.Server.Advance(System.TimeSpan.FromDays(1));
+            Game.Seconds(1f);
+            Game.Click(LobbyManager.Instance.missionButton.button);
+            Assert.True(Game.Until(() => servers.State.Find("10001").DailyMissionReset == servers.State.Now.Date), Game.LogText);
+            Game.Seconds(0.5f);
+            missions = MissionManager.Instance;
+            Assert.Null(Panel(missions.missionTable, "m_a_firstFriend"));
+            Assert.Null(Panel(missions.missionTable, "a_a_treasureHunter"));
+            Assert.NotNull(Panel(missions.achievementTable, "a_a_treasureHunter"));
             Assert.Empty(Servers.Errors);
         }
     }
