@@ -218,9 +218,9 @@ namespace Renvanex
                     GameData.mailDataList.Add(loadMailDataList[tempCount]);
 
                     // A new panel, since panels of claimed mails stay in the list hidden.
-                    GameObject tempMailPanel = NGUITools.AddChild(this.grid.gameObject, this.mailPanelPrefab);
-                    this.mailPanelList.Add(tempMailPanel.GetComponent<MailPanel>());
-                    this.mailPanelList[this.mailPanelList.Count - 1].Setting(loadMailDataList[tempCount]);
+                    MailPanel tempMailPanel = NGUITools.AddChild(this.grid.gameObject, this.mailPanelPrefab).GetComponent<MailPanel>();
+                    this.mailPanelList.Add(tempMailPanel);
+                    tempMailPanel.Setting(loadMailDataList[tempCount]);
                 }
 
                 this.grid.Reposition();
