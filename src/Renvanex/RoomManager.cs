@@ -356,6 +356,9 @@ namespace Renvanex
             {
                 roomResourcesObject.SetActive(false);
             }
+            // A production room produces again at the new level's rate and shows its resource once due.
+            isResource = false;
+            StartResourceProduction();
         }
 
         public void ShowSelectLine()

@@ -583,6 +583,7 @@ namespace Renvanex
                     {
                         RoomInfoPopupManager.Instance.UpgradeCompletedChangeRoomState(roomManagerDictionary[userRoomData.id]);
                     }
+                    LobbyManager.Instance.SelectRoomLevelUpLabelChange();
                 }
 
                 TopMenuManager.Instance.UseResource();
@@ -1223,6 +1224,7 @@ namespace Renvanex
                         //해당 방의 팝업이 띄워져있을 경우 팝업 버튼 최신화
                         RoomInfoPopupManager.Instance.UpgradeCompletedChangeRoomState(roomManagerDictionary[userRoomData.id]);
                     }
+                    LobbyManager.Instance.SelectRoomLevelUpLabelChange();
                 }
             }
             else if(webResult.resultCode == (int)WEB_RESULT.SERVER_DATA_NOT_ENOUGH)

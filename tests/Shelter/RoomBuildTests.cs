@@ -58,6 +58,7 @@ public class RoomBuildTests
             Assert.Equal(1, servers.State.Accounts["10001"].Room("scienceLab").level);
             Assert.Equal(1, lab.gameRoomDataInfo.userRoomData.level);
             Assert.False(lab.upgradeProgressBar.gameObject.activeSelf);
+            Assert.Equal(NGUILocalization.GetValue("scienceLab") + " Lv.1", LobbyManager.Instance.roomNameLabel.text);
             ShelterPlay.NoFaults();
         }
     }
@@ -71,7 +72,7 @@ public class RoomBuildTests
     [Fact]
     public void J27_UpgradeRoom_CoinsStartTheUpgradeAndGemsFinishIt()
     {
-        using (Servers servers = ShelterPlay.LogIn())
+        using (Servers servers = ShelterPlay.LogIn(a => a.Res.energy = 300))    // a full battery: the generator's stock stays uncollected
         {
             RoomInfoPopupManager popup = OpenRoomInfo("coinStorage");
             Assert.Equal("Lv.2", popup.roomLevelLabel.text);
@@ -109,6 +110,21 @@ public class RoomBuildTests
             Assert.True(effect != null && effect.gameObject.activeInHierarchy);
             Game.Click(RoomInfoPopupManager.Instance.gemButton);
             Assert.True(Game.Until(() => battery.roomState == RoomManager.ROOM_STATE.NORMAL && !effect.gameObject.activeSelf, 5f));
+
+            // The generator upgraded at once with gems: the label shows its new level, its stock shows again and grows at the new rate.
+            Game.Click(RoomInfoPopupManager.Instance.closeButton);
+            RoomManager generator = ShelterPlay.Room("energyProduction");
+            ShelterPlay.Away(servers, TimeSpan.FromMinutes(2));
+            Assert.True(generator.roomResourcesObject.activeSelf);
+            Game.Click(OpenRoomInfo("energyProduction").gemButton);
+            Assert.True(Game.Until(() => generator.gameRoomDataInfo.userRoomData.level == 2, 5f));
+            Assert.Equal(NGUILocalization.GetValue("energyProduction") + " Lv.2", LobbyManager.Instance.roomNameLabel.text);
+            Game.Frames(2);
+            Assert.True(generator.roomResourcesObject.activeSelf);
+            int stock = generator.resourceCnt;
+            ShelterPlay.Away(servers, TimeSpan.FromMinutes(1));
+            Assert.Equal(stock + 4, generator.resourceCnt);                // 4 a minute at Lv.2
+            Assert.Equal(generator.resourceCnt.ToString(), generator.resourceLabel.text);
             ShelterPlay.NoFaults();
         }
     }
