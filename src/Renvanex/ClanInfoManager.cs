@@ -407,9 +407,10 @@ namespace Renvanex
             {
                 UserData userData = JsonUtility.FromJson<UserData>(webResult.responseData[0].data);
 
-                // On success only the user data is replaced; the popup and clanData stay as they
-                // were.
+                // Leaving ends as a cancel does: clanData is cleared and the popups close.
                 GameData.userDataInfo.userData = userData;
+                GameData.clanData = null;
+                JoinCancel();
             }
             else
             {

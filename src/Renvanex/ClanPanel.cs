@@ -34,6 +34,7 @@ namespace Renvanex
             clanDescription.text = clanData.clanDescription;
             // Shown as "members/max", for example 12 and 30 give "12/30".
             clanMemberCnt.text = new System.Text.StringBuilder().Append(clanData.memberCnt).Append("/").Append(clanData.memberMaxCnt).ToString();
+            clanPoint.text = clanData.clanPoint.ToString();
         }
 
         private void InfoDetailButtonOnclickEvent()

@@ -22,6 +22,7 @@ public class ClanTests
             ClanPanel row = Social.Rows<ClanPanel>(search.clanGridObjec.transform)[0];
             Assert.Equal("Night Owls", row.clanName.text);
             Assert.Equal("1/20", row.clanMemberCnt.text);
+            Assert.Equal("900", row.clanPoint.text);
 
             Game.Click(row.infoDetailButton);
             Game.Frames(1);
@@ -94,11 +95,8 @@ public class ClanTests
             Game.Click(info.secessionButton);
             Assert.True(Game.Until(() => GameData.userDataInfo.userData.clanState == CLAN_SUBSCRIPTION_SATE.NONE), Game.LogText);
             Assert.DoesNotContain("10002", servers.State.FindClan("clan001").Members);
-
-            Game.Click(info.closeButton);
-            Assert.True(Game.Until(() => chat.closeButton.gameObject.activeSelf && chat.closeButton.enabled), Game.LogText);
-            Game.Click(chat.closeButton);
-            Assert.True(Game.Until(() => ClanPopupManager.Instance.clanOpenButton.gameObject.activeSelf), Game.LogText);
+            Assert.True(Game.Until(() => !info.gameObject.activeSelf && !chat.gameObject.activeSelf), Game.LogText);
+            Assert.Null(GameData.clanData);
             Game.Click(ClanPopupManager.Instance.clanOpenButton);
             Game.Frames(1);
             Assert.NotNull(ClanSearchManager.Instance);
