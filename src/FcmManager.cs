@@ -170,9 +170,9 @@ public class FcmManager : MonoBehaviour
             {
                 // 국가 코드 기억 처리
                 Debug.Log("SaveData / " + tempTopicValue + " / " + countryTopicValue);
-                // Stores the bare country code from user data, not the topic name, matching what
-                // InitializeFirebase reads back.
-                PlayerPrefs.SetString("countryTopicValue", GameData.userDataInfo.userData.country);
+                // Stores the bare country code of the topic just joined, not the topic name, matching
+                // what InitializeFirebase reads back.
+                PlayerPrefs.SetString("countryTopicValue", tempTopicValue.Substring("Country-".Length));
 
                 // 강제로 데이터 업데이트
                 PlayerPrefs.Save();

@@ -85,4 +85,27 @@ public class PushTests
             Assert.Null(servers.State.Accounts["10001"].FcmToken);
         }
     }
+
+    [Fact]
+    public void CountryTopic_AnUnsetCountryJoinsKR_AndTheNextStartLeavesItOnceTheCountryIsSet()
+    {
+        string stored;
+        using (Servers servers = Servers.LogIn("10002", s => s.State.Accounts["10002"].User.country = "--"))
+        {
+            Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.HasKey("countryTopicValue"), 3000));
+            stored = PlayerPrefs.GetString("countryTopicValue");
+            Assert.Equal("KR", stored);
+        }
+        // The same device starts again with its saved code and its topics (a fresh app of the tests forgets both).
+        using (Servers servers = Servers.LogIn("10002", s =>
+        {
+            s.State.Accounts["10002"].User.country = "US";
+            PlayerPrefs.SetString("countryTopicValue", stored);
+            FirebaseMessaging.SubscribeAsync("Country-" + stored);
+        }))
+        {
+            Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetString("countryTopicValue") == "US", 3000));
+            Assert.Equal(new[] { "Country-US", "RenvaNex-All" }, FirebaseMessaging.SubscribedTopics.OrderBy(t => t));
+        }
+    }
 }
