@@ -109,15 +109,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Checks a store receipt: its product must be a gem pack and its transaction id unused. A used id answers 6 (confirm
-        /// without gems); an unknown product answers 4 with the transaction id.
+        /// Checks a store receipt: the store must have issued its transaction, its product must be a gem pack and its
+        /// transaction id unused. A used id answers 6 (confirm without gems); any other refusal answers 4 with the transaction id.
         /// </summary>
         Reply Purchase(Request q, bool apple)
         {
             Account a = q.Account;
             string transactionId = q["transactionId"];
             if (a == null) return new Reply(3);
-            if (transactionId == "" || (apple ? q["receiptData"] : q["purchaseToken"]) == "") return new Reply(4).Add("PurchaseData", transactionId);
+            if (transactionId == "" || (apple ? q["receiptData"] : q["purchaseToken"]) == "" || !State.StoreIssued(transactionId)) return new Reply(4).Add("PurchaseData", transactionId);
             if (State.UsedTransactions.Contains(transactionId)) return new Reply(6).Add("PurchaseData", transactionId);
             ShopGemData pack = State.ShopGems.FirstOrDefault(g => StoreProductId(g.gemId) == q["productId"]);
             if (pack == null) return new Reply(4).Add("PurchaseData", transactionId);

@@ -86,6 +86,8 @@ namespace GameServer
         public readonly List<Clan> Clans = new List<Clan>();
         public readonly List<RequestRecord> Requests = new List<RequestRecord>();
         public readonly HashSet<string> UsedTransactions = new HashSet<string>();
+        /// <summary>The store's answer to a receipt: true only for a transaction the store issued. Refuses all until pointed at a store.</summary>
+        public Func<string, bool> StoreIssued = transactionId => false;
         public readonly List<Push> Pushes = new List<Push>();
 
         // Game tables, from the data assets.

@@ -22,6 +22,7 @@ public sealed class Servers : IDisposable
     {
         Certificate = MakeCertificate();
         Server = GameServer.GameServer.Start(Path.Combine(Engine.AssetsRoot, "Resources"), Certificate);
+        Server.State.StoreIssued = transactionId => UnityEngine.Purchasing.StandInStore.PaidTransactionIds.Contains(transactionId);
     }
 
     /// <summary>A fresh app and fresh servers, with the client behind the certificate.</summary>
