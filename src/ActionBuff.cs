@@ -78,8 +78,8 @@ public class ActionBuff : Buff
 
         if (base.EqualsBuff(otherBuff) && applyAction == o.applyAction && removeAction == o.removeAction)
         {
-            // A null effectString here would throw.
-            if (effectString.Equals(o.effectString))
+            // A null effectString only matches another null effectString.
+            if (String.Equals(effectString, o.effectString))
             {
                 return true;
             }
