@@ -35,13 +35,15 @@ public class BattleDataMessage : Singleton<BattleDataMessage>
 
     void SendData()
     {
-        // missionChangeData is not cleared here, so its totals keep growing across sends.
+        // missionChangeData is cleared once its totals are copied, so each send carries only new deltas.
         missionDatas.Clear();
 
         foreach (string missionId in missionChangeData.Keys)
         {
             missionDatas.Add(new MissionMessageData(missionId, missionChangeData[missionId]));
         }
+
+        missionChangeData.Clear();
 
         MissionDataMessage(missionDatas);
     }
@@ -116,7 +118,8 @@ public class BattleDataMessage : Singleton<BattleDataMessage>
         // directly.
         if (!string.IsNullOrEmpty(battleResult) && "win".Equals(battleResult))
         {
-            // Allows at most three requests. After that the counter resets and nothing is sent.
+            // Allows at most three requests. After that the counter resets and the result UI shows
+            // without sending.
             if (stageClearResultTryCount < 3)
             {
                 stageClearResultTryCount++;
@@ -142,6 +145,7 @@ public class BattleDataMessage : Singleton<BattleDataMessage>
             else
             {
                 stageClearResultTryCount = 0;
+                BattleSceneManager.Instance.BattleResultUI();
             }
         }
         else

@@ -89,4 +89,20 @@ public class BattleEndTests
             }
         }
     }
+
+    [Fact]
+    public void StageClear_ThreeFailedReportsStillShowTheResult()
+    {
+        using (Servers s = Servers.Start("BattlePreparation"))
+        {
+            StartStage1_2();
+            s.Server.Fail("/battle/stageClear", 3, 2);
+
+            Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
+            StageSelectTests.SkipStory();
+            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
+            lock (s.State.Sync)
+                Assert.Equal(new[] { 2, 2, 2 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
+        }
+    }
 }
