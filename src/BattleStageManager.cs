@@ -107,6 +107,7 @@ public class BattleStageManager : Singleton<BattleStageManager>
                 if(loopStart > 0 && loopEnd >= loopStart)
                 {
                     spawnIndex = loopStart;
+                    yield return null;
                     int value = Mathf.Clamp(loopStart - 1, 0, loopEnd - 1);
                     int checkPoint = (int)(enemyListData[value].spawnTime * 10f);
                     flowTime = checkPoint;
@@ -149,6 +150,7 @@ public class BattleStageManager : Singleton<BattleStageManager>
             {
                 // Unlike the stage routine, this always loops after the last entry.
                 spawnIndex = loopStart; // 토막 난 구간에서 시작
+                yield return null;
                 int value = Mathf.Clamp(loopStart - 1, 0, loopEnd - 1);
                 int checkPoint = (int)(stageDatas[value].spawnTime * 10f);
                 flowTime = checkPoint;
