@@ -42,6 +42,11 @@ public class BundleManager : MonoBehaviour
     private bool processEnd;
 
     /// <summary>
+    /// 번들 파일 저장 실패 여부
+    /// </summary>
+    private bool bundleSaveFailed;
+
+    /// <summary>
     /// 정보처리 시도 횟수
     /// </summary>
     private int processTryCount = 0;
@@ -95,7 +100,7 @@ public class BundleManager : MonoBehaviour
     {
         // A later copy destroys itself and returns before it touches the shared static bundleList,
         // so only the first instance loads the list file.
-        if (instance != null)
+        if (instance != null && instance != this)
         {
             Destroy(gameObject);
             return;
@@ -321,7 +326,10 @@ public class BundleManager : MonoBehaviour
         // label.
         for (count = 1; index >= loopMax; index--, count++) // 개수만큼 반복
         {
-            downloadSlider.value = 0;
+            if (downloadSlider != null)
+            {
+                downloadSlider.value = 0;
+            }
 
             WWWForm form = new WWWForm();
 
@@ -409,6 +417,17 @@ public class BundleManager : MonoBehaviour
                 filePath = Path.Combine(filePath, bundleCheckResult.updateBundleList[index].bundleFileName);
 
                 SaveBundleFile(bundleData, filePath); // 데이터 파일 생성
+
+                if (bundleSaveFailed)
+                {
+                    bundleSaveFailed = false;
+
+                    stringBuilder = stringBuilder.Remove(0, stringBuilder.Length);
+                    stringBuilder.Append(NGUILocalization.GetValue("bundleDownloadError")).Append("\n").Append(NGUILocalization.GetValue("appRestart"));
+                    Renvanex.PopupManager.Instance.OpenPopup("ConfirmPopup").GetComponent<Renvanex.ConfirmPopupManager>().ShowConfirmPopup(stringBuilder.ToString(), WebManager.Instance.EventCallbackApplicationQuit, false);
+
+                    yield break;
+                }
             } // 번들 다운 과정
         } // 번들 다운 개수 반복 과정
 
@@ -495,7 +514,7 @@ public class BundleManager : MonoBehaviour
             Directory.CreateDirectory(Path.GetDirectoryName(filePath));
         }
 
-        // Write failures are logged, not thrown, so the remaining bundles still download.
+        // Write failures are logged and flagged, so the download coroutine stops before the list is saved.
         try
         {
             File.WriteAllBytes(filePath, data);
@@ -503,6 +522,7 @@ public class BundleManager : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError(filePath + "\n" + e.Message);
+            bundleSaveFailed = true;
         }
     }
 
