@@ -79,8 +79,10 @@ public class CombatDetect : MonoBehaviour
             ellipseOrigin.position = this.origin.position;
 
             ellipse.radiusX = radiusX;
+            ellipse.radiusY = radiusY;
             
             filter.SetLayerMask(targetLayer);
+            ellipseCollider.OverlapCollider(filter, detectTargets);
             for (int i = 0; i < detectTargets.Length; i++)
             {
                 if (detectTargets[i] == null)
