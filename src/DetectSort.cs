@@ -11,11 +11,14 @@ public static class DetectSort
         float d1 = my.transform.position.x - enemy1.transform.position.x;
         float d2 = my.transform.position.x - enemy2.transform.position.x;
 
-        // Returns -1 on a tie as well, so the result is never 0.
+        // Returns 0 on a tie.
         if (d1 > d2)
             return 1;
 
-        return -1;
+        if (d1 < d2)
+            return -1;
+
+        return 0;
     }
     #endregion
 }
