@@ -36,6 +36,7 @@ public class DetectTarget
         this.conditionValue = conditionValue;
         detectTargets = new List<Entity>();
         targetObjects = new List<GameObject>();
+        targetCollider = new Collider2D[10];
     }
 
     // 감지 로직
@@ -49,6 +50,8 @@ public class DetectTarget
         // Clears the collider buffer only up to its first null slot, so a later query starts from
         // an empty front.
         ClearTargets();
+        Physics2D.OverlapCircleNonAlloc(originTr.position, range, targetCollider, detectLayer);
+        ColliderConvertToCombat(targetCollider);
         // All mode returns every gathered entity without sorting or condition checks.
         if (targetMode == TargetCountType.All)
         {
