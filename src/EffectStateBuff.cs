@@ -79,7 +79,7 @@ public class EffectStateBuff : Buff
                 }
 
             }
-            if (effectString.Equals(o.effectString)) 
+            if (String.Equals(effectString, o.effectString)) 
             {
                 return true;
             }
