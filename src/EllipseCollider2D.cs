@@ -15,7 +15,7 @@ public class EllipseCollider2D : MonoBehaviour
     public Vector2[] getPoints(Vector2 off)
     {
         List<Vector2> points = new List<Vector2>();
-        origin = transform.localPosition;
+        origin = Vector2.zero;
         center = origin + off;
         float angle = 0;
 
