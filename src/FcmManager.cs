@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using Firebase.Messaging;
+using Firebase.Extensions;
 using UnityEngine;
 
 public class FcmManager : MonoBehaviour
@@ -89,7 +90,7 @@ public class FcmManager : MonoBehaviour
     /// </summary>
 	public void InitializeFirebase()
 	{
-        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task =>
+        FirebaseApp.CheckAndFixDependenciesAsync().ContinueWithOnMainThread(task =>
         {
             dependencyStatus = task.Result;
 
@@ -139,7 +140,7 @@ public class FcmManager : MonoBehaviour
                 // CallbackSubscribeAsync compares against to recognise the country subscription.
                 countryTopicValue = stringBuilder.ToString();
 
-                FirebaseMessaging.SubscribeAsync(countryTopicValue).ContinueWith(CallbackSubscribeAsync, countryTopicValue); // 토픽 구독 / Firebase MessageQueueing 데드락 회피
+                FirebaseMessaging.SubscribeAsync(countryTopicValue).ContinueWithOnMainThread(task => CallbackSubscribeAsync(task, countryTopicValue)); // 토픽 구독 / Firebase MessageQueueing 데드락 회피
                 // Every initialisation also joins the global topic.
                 FirebaseMessaging.SubscribeAsync("RenvaNex-All").ContinueWith(CallbackSubscribeAsync, "RenvaNex-All"); // 토픽 구독 / Firebase MessageQueueing 데드락 회피
             }
@@ -157,7 +158,7 @@ public class FcmManager : MonoBehaviour
     /// <param name="topicValue"></param>
     private void CallbackSubscribeAsync(Task task, object topicValue)
     {
-        // topicValue is the state object passed to ContinueWith, which is the topic name.
+        // topicValue is the topic name the subscription was for.
         var tempTopicValue = topicValue.ToString();
 
         if (task.IsCompleted)

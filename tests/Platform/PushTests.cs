@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using Firebase.Messaging;
 using Renvanex;
 using UnityEngine;
@@ -32,8 +31,8 @@ public class PushTests
         using (Servers servers = Servers.Start("Lobby"))
         {
             Game.Frames(2);
-            // FcmManager goes on in task continuations: wait for them in real time.
-            Assert.True(SpinWait.SpinUntil(() => FirebaseMessaging.SubscribedTopics.Length >= 2, 3000));
+            // FcmManager goes on in a continuation that runs on the main thread, in a later frame.
+            Assert.True(Game.Until(() => FirebaseMessaging.SubscribedTopics.Length >= 2));
             Assert.Equal(new[] { "Country-KR", "RenvaNex-All" }, FirebaseMessaging.SubscribedTopics.OrderBy(t => t));
             Assert.True(Game.Until(() => servers.State.Accounts["10001"].FcmToken == FirebaseMessaging.StandInToken), Game.LogText);
 
@@ -68,7 +67,7 @@ public class PushTests
             servers.Server.Fail("/fcm/management", 5, 2);
             Engine.LoadScene("Lobby");
             Game.Frames(2);
-            Assert.True(SpinWait.SpinUntil(() => FirebaseMessaging.SubscribedTopics.Length >= 2, 3000));
+            Assert.True(Game.Until(() => FirebaseMessaging.SubscribedTopics.Length >= 2));
             Game.Seconds(3);
             int Uploads() { lock (servers.State.Sync) return servers.State.Requests.Count(r => r.Path == "/fcm/management"); }
             Assert.Equal(5, Uploads());
@@ -92,7 +91,7 @@ public class PushTests
         string stored;
         using (Servers servers = Servers.LogIn("10002", s => s.State.Accounts["10002"].User.country = "--"))
         {
-            Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.HasKey("countryTopicValue"), 3000));
+            Assert.True(Game.Until(() => PlayerPrefs.HasKey("countryTopicValue")));
             stored = PlayerPrefs.GetString("countryTopicValue");
             Assert.Equal("KR", stored);
         }
@@ -104,7 +103,7 @@ public class PushTests
             FirebaseMessaging.SubscribeAsync("Country-" + stored);
         }))
         {
-            Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetString("countryTopicValue") == "US", 3000));
+            Assert.True(Game.Until(() => PlayerPrefs.GetString("countryTopicValue") == "US"));
             Assert.Equal(new[] { "Country-US", "RenvaNex-All" }, FirebaseMessaging.SubscribedTopics.OrderBy(t => t));
         }
     }
