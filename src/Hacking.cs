@@ -84,10 +84,11 @@ public class Hacking : CardSkill
             {
                 unit.team = Team.Ally;
                 unit.detectSize.gameObject.layer = LayerMask.NameToLayer("Ally");
+                unit.targetLayer = 0;
                 if (unit.canGroundAttack)
                 {
                     // Plain assignment resets the mask, so the air bit below is OR'ed onto a fresh
-                    // value. A unit with only air attack keeps its old ground bit.
+                    // value. A unit with only air attack starts from an empty mask.
                     unit.targetLayer = 1 << LayerMask.NameToLayer("Enemy");
                 }
                 if (unit.canAirAttack)
@@ -99,6 +100,7 @@ public class Hacking : CardSkill
             {
                 unit.team = Team.Enemy;
                 unit.detectSize.gameObject.layer = LayerMask.NameToLayer("Enemy");
+                unit.targetLayer = 0;
                 if (unit.canGroundAttack)
                 {
                     unit.targetLayer = 1 << LayerMask.NameToLayer("Ally");
