@@ -21,17 +21,18 @@ public class Hpbar : MonoBehaviour
         hpGauge.localScale = new Vector2(percent, 1);
 
         if (entity.CurrentShieldPoint > 0) {
+            shieldGauge.gameObject.SetActive(true);
             // The shield segment is placed where the health segment ends, taking the bar as 10
             // units wide: 0.48 gives x = 4.8.
             percent = (10f) * hpGauge.localScale.x;
-            shieldGauge.position = new Vector2(percent, 0);
+            shieldGauge.localPosition = new Vector2(percent, 0);
 
             percent = (float)entity.CurrentShieldPoint / (float)(entity.statList.stats[StatType.HealthPoint].FinalValue + entity.CurrentShieldPoint);
-            shieldGauge.localScale = new Vector2(percent, 0);
+            shieldGauge.localScale = new Vector2(percent, 1);
         }
         else {
-            // The shield object is only ever deactivated here; nothing in this method reactivates
-            // it when a shield returns.
+            // The shield object is deactivated here; the branch above reactivates it when a
+            // shield returns.
             shieldGauge.gameObject.SetActive(false);
         }
     }
