@@ -14,6 +14,7 @@ public class Hurricane : CardSkill
 
     float baseRange;
     float range;
+    Vector3 baseScale;
 
 
     protected override void Awake()
@@ -21,6 +22,7 @@ public class Hurricane : CardSkill
         base.Awake();
         baseRange = 6;
         range = baseRange;
+        baseScale = centerTr.localScale;
     }
 
     void Start()
@@ -56,9 +58,9 @@ public class Hurricane : CardSkill
     public override void Use(Team useTeam, int level, bool isStage)
     {
         base.Use(useTeam, level, isStage);
-        // localScale is multiplied rather than set, so a pooled instance used again compounds the
-        // scale each use.
-        centerTr.localScale *= range;
+        // localScale is set from the original scale, so a pooled instance used again keeps the
+        // same scale each use.
+        centerTr.localScale = baseScale * range;
         hurricaneF.SetActive(true);
         hurricaneB.SetActive(true);
         hurricaneAnim.gameObject.SetActive(true);

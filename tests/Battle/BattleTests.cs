@@ -127,4 +127,23 @@ public class BattleTests
             Assert.True(Servers.Errors.Length == 0, string.Join("\n", Servers.Errors));
         }
     }
+
+    [Fact]
+    public void Hurricane_CastAgainFromThePool_KeepsItsSize()
+    {
+        using (Servers s = Servers.Start("BattleScene"))
+        {
+            WaitForStart();
+            // A pooled skill object is cast, plays out and goes back to the pool; the next cast reuses it.
+            Hurricane first = PoolManager.SpawnObject("hurricane", Vector3.zero, Quaternion.identity).GetComponent<Hurricane>();
+            Game.Frames(1);
+            first.Use(Team.Ally, 1, false);
+            Assert.Equal(new Vector3(6f, 6f, 6f), first.centerTr.localScale);
+            Assert.True(Game.Until(() => !first.gameObject.activeSelf, 10f), "the hurricane never ended");
+            Hurricane again = PoolManager.SpawnObject("hurricane", Vector3.zero, Quaternion.identity).GetComponent<Hurricane>();
+            Assert.Same(first, again);
+            again.Use(Team.Ally, 1, false);
+            Assert.Equal(new Vector3(6f, 6f, 6f), again.centerTr.localScale);
+        }
+    }
 }
