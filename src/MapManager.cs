@@ -138,6 +138,7 @@ public class MapManager : MonoBehaviour
 		{
             if(GameData.selectStageData == null)
             {
+                GameData.selectStageData = new();
                 GameData.selectStageData.chapterId = 1;
                 GameData.selectStageData.stageId = 1;
             }
@@ -227,8 +228,8 @@ public class MapManager : MonoBehaviour
             vertices[1] = MapLeftTop;
             vertices[2] = MapRightTop;
             vertices[3] = MapRightTop;
-            vertices[4] = MapLeftDown;
-            vertices[5] = MapRightDown;
+            vertices[4] = MapRightDown;
+            vertices[5] = MapLeftDown;
         }
         else // 모함 지키기
         {
