@@ -105,8 +105,8 @@ public class RangeDraw : MonoBehaviour
             // The last vertex is clamped so the arc never passes toAngle when the span is not a
             // multiple of the step.
             angle = Mathf.Min(angle, toAngle);
-            // The cone is built in the XZ plane by rotating about the up axis.
-            vertices[1 + i] = Quaternion.AngleAxis(angle, Vector3.up) * Vector3.forward * distance;
+            // The cone is built in the XY plane by rotating about the view axis.
+            vertices[1 + i] = Quaternion.AngleAxis(angle, Vector3.back) * Vector3.up * distance;
         }
 
         for (var i = 0; i < startVertexCount; i++)
