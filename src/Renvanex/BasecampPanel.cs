@@ -110,6 +110,7 @@ namespace Renvanex
                     // 만렙일때 마지막 리스트값을 가지고 있게됨
                     if (nowLevel == (GameData.basecampLevelDataList.Count - 1))
                     {
+                        nowPointLabel.text = basecampLevelData.attackPoint.ToString();
                         nowLevel = -1;
                     }
                     else
@@ -131,6 +132,7 @@ namespace Renvanex
 
                     if (nowLevel == (GameData.basecampLevelDataList.Count - 1))
                     {
+                        nowPointLabel.text = basecampLevelData.healthPoint.ToString();
                         nowLevel = -1;
                     }
                     else
@@ -148,6 +150,7 @@ namespace Renvanex
 
                     if (nowLevel == (GameData.basecampLevelDataList.Count - 1))
                     {
+                        nowPointLabel.text = basecampLevelData.coreProduceSpeed.ToString();
                         nowLevel = -1;
                     }
                     else
