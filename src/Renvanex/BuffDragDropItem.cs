@@ -12,7 +12,7 @@ namespace Renvanex
             base.OnDragDropRelease(surface);
             // Only a drop onto an object named exactly EmptyBuff resets the button and reports the
             // buff id, which is the object's name set by BuffPanel.
-            if ("EmptyBuff".Equals(surface.name))
+            if (surface != null && "EmptyBuff".Equals(surface.name))
             {
                 this.gameObject.GetComponent<UIButton>().SetState(UIButtonColor.State.Normal, true);
                 BuffPopupManager.Instance.OnDragDropRelease(this.gameObject.name);
