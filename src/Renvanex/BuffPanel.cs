@@ -41,6 +41,8 @@ namespace Renvanex
 
         private string id;
 
+        private bool isShowingEffect;
+
         /// <summary>
         /// 팬널 설정.
         /// </summary>
@@ -68,6 +70,12 @@ namespace Renvanex
             // Hidden on disable so a reopened panel never shows a stale upgrade effect.
             this.buffIconEffect.SetActive(false);
             this.buffCntEffect.SetActive(false);
+
+            if (this.isShowingEffect)
+            {
+                GameData.isCheckWebMessage = false;
+                this.isShowingEffect = false;
+            }
         }
 
         /// <summary>
@@ -81,12 +89,14 @@ namespace Renvanex
         private IEnumerator ShowEffect()
         {
             // The flag is set only during the 0.2 second gap between the icon effect and the count
-            // effect; if the object is disabled mid-wait the coroutine stops and the flag stays
-            // true.
+            // effect; if the object is disabled mid-wait the coroutine stops and OnDisable clears
+            // the flag.
+            this.isShowingEffect = true;
             GameData.isCheckWebMessage = true;
             this.buffIconEffect.gameObject.SetActive(true);
             yield return new WaitForSeconds(0.2f);
             GameData.isCheckWebMessage = false;
+            this.isShowingEffect = false;
             this.buffCntEffect.gameObject.SetActive(true);
             yield break;
         }
