@@ -78,7 +78,7 @@ namespace Renvanex {
 
             // Dropping on itself does nothing. A drop on a filled "CardPanel" passes its parent,
             // the slot, so both cases give DeckManager a slot transform.
-            if (gameObject != surface)
+            if (surface != null && gameObject != surface)
             {
                 if ("EmptyCard".Equals(surface.name))
                 {
