@@ -67,11 +67,12 @@ namespace Renvanex
 
         /// <summary>
         /// Clears the OK action so a later show cannot fire a stale callback. The cancel action is
-        /// not cleared here.
+        /// cleared as well.
         /// </summary>
         private void OnDisable()
         {
             okButtonAction = null;
+            cancelButtonAction = null;
         }
 
         public void ShowCheckPopup(string icon, string content, Action okButtonAction)
