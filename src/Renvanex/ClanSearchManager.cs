@@ -232,9 +232,9 @@ namespace Renvanex
             if (data.resultCode == 1)
             {
                 // Only the first response entry is read. If it is not "ClanData", the list is set
-                // to null.
+                // to empty.
                 WebResponseData items = data.responseData[0];
-                List<ClanData> tempList = null;
+                List<ClanData> tempList = new List<ClanData>();
                 if (items.type.Equals("ClanData"))
                 {
                     tempList = JsonHelper.FromJson<ClanData>(items.data);
