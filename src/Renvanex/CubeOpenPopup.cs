@@ -116,7 +116,7 @@ namespace Renvanex
         public void SettingPopup(List<CardData> cardList, List<UserCardData> newCardList)
         {
             allconfirmButton.gameObject.SetActive(true);
-            EnableButton();
+            DisableButton();
             // Close stays hidden until CheckOpenCardCnt or OpenCardRoutine sees every card opened.
             closeButton.gameObject.SetActive(false);
 
@@ -205,6 +205,8 @@ namespace Renvanex
 
                 cubeOpenCardList[index].Setting(cardList[index]);
             }
+
+            EnableButton();
         }
 
         /// <summary>

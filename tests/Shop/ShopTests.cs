@@ -99,6 +99,7 @@ public class ShopTests
             Assert.Equal("box_b", Shown<CubeOpenEffect>().cubeSprite.spriteName);
             Assert.True(Game.Until(() => Shown<CubeOpenPopup>() != null), Game.LogText);
             CubeOpenPopup popup = Shown<CubeOpenPopup>();
+            Game.Click(popup.allconfirmButton);                                    // ignored until every card is dealt
             Game.Seconds(1.5f);
             CubeOpneCard[] cards = popup.GetComponentsInChildren<CubeOpneCard>();
             Assert.Equal(10, cards.Length);
