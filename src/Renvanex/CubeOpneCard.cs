@@ -23,6 +23,7 @@ namespace Renvanex
         public Transform effectTransform;
 
         private Color cardStartColor;
+        private bool isOpening;
         public UISprite sprite;
         public UISpriteAddAnimation animationSprite;
 
@@ -72,6 +73,7 @@ namespace Renvanex
         {
             button.defaultColor = CommonUtility.HexToColor("FFFFFF");
             button.enabled = true;
+            isOpening = false;
 
             // Only rare and epic cards get an effect; legendary does not take one here even though
             // the popup pools it.
@@ -116,6 +118,13 @@ namespace Renvanex
 
         public void CardOpen()
         {
+            if (isOpening)
+            {
+                return;
+            }
+
+            isOpening = true;
+
             if (SoundManager.Instance != null)
             {
                 SoundManager.Instance.EffectSoundPlay("Button");
@@ -154,6 +163,8 @@ namespace Renvanex
             {
                 button.onClick.Add(detailPopupOpenEvent);
             }
+
+            isOpening = false;
 
             CubeOpenPopup.Instance.CheckOpenCardCnt(cardData.id);
         }
