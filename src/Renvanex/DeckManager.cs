@@ -228,10 +228,16 @@ namespace Renvanex
         private int LevelSort(CardPanel a, CardPanel b)
         {
             int result = 0;
-            // If either card is not owned, level is skipped and cards compare by core then id, all
-            // descending.
+            // If either card is not owned, owned cards come first and two unowned cards compare by
+            // core then id, all descending.
             if (b.gameCardDataInfo.userCardData == null || a.gameCardDataInfo.userCardData == null)
             {
+                result = (b.gameCardDataInfo.userCardData != null).CompareTo(a.gameCardDataInfo.userCardData != null);
+                if (result != 0)
+                {
+                    return result;
+                }
+
                 result = b.gameCardDataInfo.cardData.core.CompareTo(a.gameCardDataInfo.cardData.core);
                 if (result == 0)
                 {
