@@ -134,7 +134,7 @@ namespace Renvanex
                     }
                 }
 
-                if (w.resultCode == 6 && GameData.friendDataList.Count > 0)
+                if (w.resultCode == 6)
                 {
                     i = GameData.friendDataList.FindIndex(delegate (UserData tempData) { return tempData.id.Equals(user.id); });
 
