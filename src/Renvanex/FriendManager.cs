@@ -267,6 +267,7 @@ namespace Renvanex {
             // Any result code other than 1 retries the request through the counter above.
             if (webResult.resultCode == 1)
             {
+                userFriendDataTryCount = 0;
                 WebResponseData responseData = null;
                 List<UserData> friendDataList = null;   //친구 데이터
                 List<UserData> friendResponseDataList = null;   //친구 신청을 보낸 데이터
