@@ -37,6 +37,9 @@ namespace Renvanex
         /// caller is never notified.
         /// </summary>
         private Action callBackAction;
+        // Last currentValue sent per mission while replies are still outstanding.
+        private Dictionary<string, int> pendingMissionValues = new Dictionary<string, int>();
+        private int pendingRequestCount;
         //업적 효과 먹은 메세지 보내기
         public void MissionDataMessage(List<MissionMessageData> missionDatas, Action action)
         {
@@ -57,7 +60,12 @@ namespace Renvanex
                 {
                     missionIndex = GameData.useMissionDataDictionary[missionDatas[missionCount].missionId].cnt;
                 }
+                if (pendingMissionValues.ContainsKey(missionDatas[missionCount].missionId))
+                {
+                    missionIndex = pendingMissionValues[missionDatas[missionCount].missionId];
+                }
                 missionIndex += missionDatas[missionCount].changeValue;
+                pendingMissionValues[missionDatas[missionCount].missionId] = missionIndex;
 
                 MissionMessageData missionMessageData = missionDatas[missionCount];
                 missionMessageData.currentValue = missionIndex;
@@ -74,11 +82,19 @@ namespace Renvanex
             whdp.Add(new WebParameter("userId", GameData.userDataInfo.userData.id));
             whdp.Add(new WebParameter("missionProgressData", JsonHelper.ToJson<MissionMessageData>(missionDatas)));
             
+            pendingRequestCount++;
             StartCoroutine(WebManager.Instance.RequestToWebServer(url, whdp, CallbackSaveMissionProgressToWebServer));
         }
 
         public void CallbackSaveMissionProgressToWebServer(string wwwStr)
         {
+            pendingRequestCount--;
+            if (pendingRequestCount <= 0)
+            {
+                pendingRequestCount = 0;
+                pendingMissionValues.Clear();
+            }
+
             WebResult webResult = JsonUtility.FromJson<WebResult>(wwwStr);
             if (webResult.resultCode == 1)
             {
