@@ -193,8 +193,10 @@ namespace Renvanex
         {
             int result = 0;
 
-            // If either card is unowned there is no level to compare, so the pair falls back to
-            // core then id, descending.
+            // An unowned card sorts after an owned one; if both are unowned there is no level to
+            // compare, so the pair falls back to core then id, descending.
+            if (a.gameCardDataInfo.userCardData == null && b.gameCardDataInfo.userCardData != null) return 1;
+            if (a.gameCardDataInfo.userCardData != null && b.gameCardDataInfo.userCardData == null) return -1;
             if (b.gameCardDataInfo.userCardData == null || a.gameCardDataInfo.userCardData == null)
             {
                 result = b.gameCardDataInfo.cardData.core.CompareTo(a.gameCardDataInfo.cardData.core);
