@@ -150,11 +150,15 @@ namespace Renvanex
                         StartTouch();
                     }
                 }
-                else if (Input.touches[0].phase == TouchPhase.Ended)
+                else if (Input.touches[0].phase == TouchPhase.Ended || Input.touches[0].phase == TouchPhase.Canceled)
                 {
-                    if (CheckUI())
+                    if (isCharacterDrag || (Input.touches[0].phase == TouchPhase.Ended && CheckUI()))
                     {
                         EndTouch();
+                    }
+                    else
+                    {
+                        ResetInput();
                     }
                 }
             }

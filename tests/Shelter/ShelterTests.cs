@@ -72,6 +72,14 @@ public class ShelterTests
             // A tap on empty space deselects.
             ShelterPlay.Tap(new Vector2(20, 360));
             Assert.False(ShelterCamera.Instance.selectRoomMark.gameObject.activeSelf);
+
+            // A touch lifted over a button still ends: the frames after it run without one.
+            ShelterPlay.Touch(TouchPhase.Began, new Vector2(640, 300));
+            UICamera.hoveredObject = LobbyManager.Instance.changeButton.gameObject;
+            ShelterPlay.Touch(TouchPhase.Ended, new Vector2(640, 300));
+            UICamera.hoveredObject = null;
+            Input.touches = new Touch[0];
+            Game.Frames(2);
             ShelterPlay.NoFaults();
         }
     }
