@@ -1030,7 +1030,14 @@ namespace Renvanex
                     return tempData.id.Equals(userCardData.id);
                 });
 
-                GameData.userDataInfo.userCardDataList[index] = userCardData; //index가 -1만 아니면 카드 이미 보유하고 있기 떄문에 일단 넘어가고
+                if (index >= 0)
+                {
+                    GameData.userDataInfo.userCardDataList[index] = userCardData; //index가 -1만 아니면 카드 이미 보유하고 있기 떄문에 일단 넘어가고
+                }
+                else
+                {
+                    GameData.userDataInfo.userCardDataList.Add(userCardData);
+                }
                 RoomCardPopupManager.Instance.GetComPletedCard(userCardData); //획득가능했던 카드 얻기
             }
             else
