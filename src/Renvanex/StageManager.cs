@@ -204,10 +204,9 @@ namespace Renvanex
                 // A chapter is unlocked when its index is below the latest cleared chapter number,
                 // or equals it and every stage of that chapter is cleared; the index is zero-based
                 // while chapterNumber is one-based, so with latest clear 2-3 chapters 0 and 1
-                // unlock, and chapter index 2 unlocks only if chapter 3's clears reach its full
-                // stage count.
+                // unlock, and chapter index 2 unlocks only if stage 3 is chapter 2's last stage.
                 if (i < clearStageData.chapterNumber
-                    || (i == clearStageData.chapterNumber && GameData.chapterDataList[i].stageDataList.Count == clearStageData.stageNumber))
+                    || (i == clearStageData.chapterNumber && GameData.chapterDataList[i - 1].stageDataList.Count == clearStageData.stageNumber))
                 {
                     cp.SettingEnable(chapterIndex, chapterIo.ToString(), chapterScrollView);
                     nowPanelTransform = chapterPanelTransform;
@@ -294,7 +293,7 @@ namespace Renvanex
             {
                 StagePanel sp = null;
                 // Panels are pooled across chapters and only created when the pool runs short;
-                // extra pooled panels from a longer chapter stay as they were.
+                // extra pooled panels from a longer chapter are hidden after this loop.
                 if (j == this.stagePanelList.Count)
                 {
                     // 스테이지 팬널이 부족하면 생성
@@ -312,6 +311,7 @@ namespace Renvanex
                 {
                     // 스테이지 재 사용
                     sp = this.stagePanelList[j];
+                    sp.gameObject.SetActive(true);
                 }
 
                 // 클리어한 스테이지 보다 이후의 스테이지면 비활성화
@@ -327,6 +327,11 @@ namespace Renvanex
                 {
                     sp.Setting(GameData.chapterDataList[index].stageDataList[j], GameData.chapterDataList[index], false);
                 }
+            }
+
+            for (int k = GameData.chapterDataList[index].stageDataList.Count; k < this.stagePanelList.Count; k++)
+            {
+                this.stagePanelList[k].gameObject.SetActive(false);
             }
 
             this.stageGrid.Reposition();
