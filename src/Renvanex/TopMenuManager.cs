@@ -72,6 +72,14 @@ namespace Renvanex
 			gameObject.SetActive(nowActive);
 		}
 
+		void OnDisable()
+		{
+			// Deactivating stops running count-ups, so their slots are freed here.
+			coinEnumerator = null;
+			energyEnumerator = null;
+			gemEnumerator = null;
+		}
+
 		// 초기 설정
 		public void InitUI()
 		{
@@ -329,9 +337,9 @@ namespace Renvanex
 
 		IEnumerator GetCoinResource()
 		{
-			// Reads the shown number back by stripping commas, so the label must keep "n0" text
-			// with ',' as the group separator.
-			int beforeCoin = System.Convert.ToInt32(coinLabel.text.Replace(",",""));
+			// Reads the shown number back with the current culture, so the label must keep "n0"
+			// text.
+			int beforeCoin = int.Parse(coinLabel.text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
 			// The step is a tenth of the gap, at least 1. From 1,000 to 1,250 it counts by 25
 			// every 0.05 s. If the stored value is below the shown one, the first step passes the
 			// check and the label jumps to it.
@@ -365,7 +373,7 @@ namespace Renvanex
 
 		IEnumerator GetEnergyResource()
 		{
-			int beforeEnergy = System.Convert.ToInt32(energyLabel.text.Replace(",", ""));
+			int beforeEnergy = int.Parse(energyLabel.text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
 			int cnt = (GameData.userDataInfo.userResourceData.energy - beforeEnergy) / 10;
 			cnt = cnt == 0 ? 1 : cnt;
 			while (true)
@@ -396,7 +404,7 @@ namespace Renvanex
 
 		IEnumerator GetGemResource()
 		{
-			int beforeGem = System.Convert.ToInt32(gemLabel.text.Replace(",", ""));
+			int beforeGem = int.Parse(gemLabel.text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
 			int cnt = (GameData.userDataInfo.userResourceData.gem - beforeGem) / 10;
 			cnt = cnt == 0 ? 1 : cnt;
 			while (true)

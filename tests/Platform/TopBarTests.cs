@@ -1,6 +1,7 @@
 // J3: the top bar shows energy, coin and gem; a gain flies icons to its counter, which counts up; its shop buttons open
 // scene Shop on their tab.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Renvanex;
 using UnityEngine;
@@ -52,6 +53,18 @@ public class TopBarTests
             OpenShopFromTheBar(0);
             Assert.True(ShopManager.Instance.uIToggles[3].value);
             Assert.False(ShopManager.Instance.uIToggles[0].value);
+
+            // On a device that groups thousands with '.', a coin purchase counts up from "3.000" too.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Bar.UseResource();
+                Assert.True(Game.Until(() => ShopManager.Instance.shopCoinPanels[0].itemId == "coinPack01"), Game.LogText);
+                Game.Click(ShopManager.Instance.shopCoinPanels[0].purchraseButton);
+                Assert.True(Game.Until(() => res.coin == 4000 && Bar.coinLabel.text == "4.000"), Bar.coinLabel.text);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
     }
 
