@@ -465,6 +465,9 @@ public class Gunlab : BuildingUnit
             for (int i = 0; i < spawnTime; i++) {
                 yield return CombatUtils.updateInterval;
             }
+            if (spawnTime <= 0) {
+                yield return null;
+            }
         }
     }
 

@@ -56,6 +56,11 @@ public class SwordsmanshipLab : BuildingUnit
             {
                 yield return CombatUtils.updateInterval;
             }
+
+            if (spawnTime <= 0)
+            {
+                yield return null;
+            }
         }
     }
 
