@@ -265,14 +265,14 @@ public class TempIntroManager : MonoBehaviour
 			GameData.dailyingAttendanceEventDataList = dailyingAttendanceEventDataList;
 			GameData.userLevelInfoList = userLevelDataInfoList;
 
-			// Created only when absent; an existing dictionary is added to rather than replaced.
+			// Created only when absent; an existing dictionary is updated rather than replaced.
 			if (GameData.cardLevelInfoDictionary == null) {
 				GameData.cardLevelInfoDictionary = new CardLevelInfoDictionary.CARD_RANK_TYPE_CardLevelInfo ();
 			}
 			nLength = cardLevelInfoList.Count;
 			for(i = 0 ; i < nLength ; ++i)
 			{
-				GameData.cardLevelInfoDictionary.Add (cardLevelInfoList [i].cardType , cardLevelInfoList[i]);
+				GameData.cardLevelInfoDictionary[cardLevelInfoList [i].cardType] = cardLevelInfoList[i];
 			}
 
 			if (GameData.roomUpgradeCostDataDictionary == null) {
@@ -281,7 +281,7 @@ public class TempIntroManager : MonoBehaviour
 			nLength = roomUpgradeCostDataInfoList.Count;
 			for(i = 0 ; i < nLength ; ++i)
 			{
-				GameData.roomUpgradeCostDataDictionary.Add (roomUpgradeCostDataInfoList [i].roomId, roomUpgradeCostDataInfoList[i]);
+				GameData.roomUpgradeCostDataDictionary[roomUpgradeCostDataInfoList [i].roomId] = roomUpgradeCostDataInfoList[i];
 			}
 
 			// 시설 비주얼 데이타
@@ -290,6 +290,7 @@ public class TempIntroManager : MonoBehaviour
 			// Sorting makes owned rooms enter gameRoomDataInfoList in roomIndex order, ahead of
 			// the unowned ones added below.
 			userRoomDataList = userRoomDataList.OrderBy (a => a.roomIndex).ToList ();
+			GameData.gameRoomDataInfoList.Clear ();
 
 			// 보유한 시설 이펙트 넣기
 			for (int k = 0; k < userRoomDataList.Count; k++) {
