@@ -209,10 +209,11 @@ public class WebManager : MonoBehaviour
 				WebResult result = new WebResult((int)ErrorCode.SYSTEM_ERROR, null);
 				wwwStr = JsonUtility.ToJson(result);
 				isDone = true;
+				return;
 			}
 
-			// The response is still requested after a failed write, so a later success can replace
-			// the error text already stored.
+			// The response is only requested after the write succeeded, so the error text already
+			// stored is not replaced.
 			request.BeginGetResponse((responseAsuncResult) => {
 				try
 				{
@@ -327,6 +328,7 @@ public class WebManager : MonoBehaviour
 				WebResult result = new WebResult((int)ErrorCode.SYSTEM_ERROR, null);
 				wwwStr = JsonUtility.ToJson(result);
 				isDone = true;
+				return;
 			}
 
 			request.BeginGetResponse((responseAsuncResult) => {
