@@ -1,5 +1,5 @@
 // Test support: the stand-in servers on 127.0.0.1, and the step that begins behind the hidden certificate
-// (DESIGN.md §7): WebManager and ChattingTcpClientManager get a certificate this test makes and the servers'
+// (README, "The hidden certificate"): WebManager and ChattingTcpClientManager get a certificate this test makes and the servers'
 // addresses. Their Awake stops at the hidden certificate (Resources "SSL/ssl" through AES.AESDecrypt256, which
 // is not decoded here); what it would have set after that line is set the same way.
 using System;
@@ -61,7 +61,7 @@ public sealed class Servers : IDisposable
         Xunit.Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "Lobby" && Renvanex.TimerManager.isGetTimer), Game.LogText);
     }
 
-    /// <summary>The errors logged, less the two every start behind the certificate logs (DESIGN.md §7).</summary>
+    /// <summary>The errors logged, less the two every start behind the certificate logs (see the README).</summary>
     public static string[] Errors
     {
         get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray(); }
