@@ -109,7 +109,7 @@ public class CameraManagerOld : MonoBehaviour
 	{
 		// Awake overwrites any cached instance, so the latest awakened one wins.
 		instance = this;
-		if ((Object)eventSystem == (Object)null)
+		if (eventSystem == null)
 		{
 			eventSystem = GetComponent<EventSystem>();
 		}

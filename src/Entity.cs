@@ -501,7 +501,7 @@ public class Entity : MonoBehaviour
     }
     protected virtual void Dead()
     {
-        if ((int)team == (int)Team.Ally)
+        if (team == Team.Ally)
         {
             if (this is Unit)
                 BattleSceneManager.DieAlly++;
@@ -510,7 +510,7 @@ public class Entity : MonoBehaviour
             BattleSceneManager.DieEnemy++;
 
         // Removes the entity from the generator's team list; unit deaths also bump DieAlly or DieEnemy.
-        if ((int)team == (int)Team.Ally)
+        if (team == Team.Ally)
             GeneratorManager.Instance.allys.Remove(this);
         else if (team == Team.Enemy)
             GeneratorManager.Instance.enemys.Remove(this);

@@ -11,7 +11,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 	{
 		get
 		{
-			if ((Object)instance == (Object)null)
+			if (instance == null)
 			{
 				T[] array = Object.FindObjectsOfType(typeof(T)) as T[];
 				if (array.Length != 0)

@@ -37,7 +37,7 @@ public class SwordsmanshipLab : BuildingUnit
 
         // Team 0 spawns at the right edge of the detect bounds, any other team at the left edge,
         // so units appear on the side facing the enemy.
-        spawnPos = (int)team == 0
+        spawnPos = team == Team.Ally
                 ? new Vector2(detectSize.bounds.max.x, detectSize.bounds.center.y)
                 : new Vector2(detectSize.bounds.min.x, detectSize.bounds.center.y);
 

@@ -1,6 +1,5 @@
 /// <summary>
-/// Side of a combatant. Ally is 0, as the code that tests (int)team == 0 expects; Player is the
-/// ally side under its older name (it faces right, as allies do).
+/// Side of a combatant. Ally is 0; Player is the ally side under its older name (it faces right, as allies do).
 /// </summary>
 public enum Team
 {

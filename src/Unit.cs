@@ -53,12 +53,12 @@ public class Unit : Entity
         {
             // Flying units take the air layer of their team so only air-capable attackers target
             // them.
-            detectSize.gameObject.layer = (int)team == 0 ? LayerMask.NameToLayer("AirAlly") : LayerMask.NameToLayer("AirEnemy");
+            detectSize.gameObject.layer = team == Team.Ally ? LayerMask.NameToLayer("AirAlly") : LayerMask.NameToLayer("AirEnemy");
         }
     }
     public virtual void SetSkin(Team team)
     {
-        if ((int)team == 0)
+        if (team == Team.Ally)
         {
             skeletonAnim.skeleton.SetSkin("shadow_on");
         }

@@ -69,7 +69,7 @@ namespace Renvanex
                 if (!GameData.isCheckWebMessage && UIDragDropItem.draggedItems.Count == 0)
                 {
 
-                if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                if (SoundManager.Instance != null)
                 {
                     SoundManager.Instance.EffectSoundPlay("Button");
                 }
@@ -86,7 +86,7 @@ namespace Renvanex
 
             cardPopupList.onChange.Add(new EventDelegate(() =>
             {
-                if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                if (SoundManager.Instance != null)
                 {
                     SoundManager.Instance.EffectSoundPlay("Button");
                 }
@@ -99,7 +99,7 @@ namespace Renvanex
             {
                 if (!GameData.isCheckWebMessage && UIDragDropItem.draggedItems.Count == 0)
                 {
-                    if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                    if (SoundManager.Instance != null)
                     {
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }
@@ -111,7 +111,7 @@ namespace Renvanex
             {
                 if (!GameData.isCheckWebMessage && UIDragDropItem.draggedItems.Count == 0)
                 {
-                    if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                    if (SoundManager.Instance != null)
                     {
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }

@@ -72,7 +72,7 @@ namespace Renvanex
             {
                 if (!GameData.isCheckWebMessage)
                 {
-                    if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                    if (SoundManager.Instance != null)
                     {
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }
@@ -84,7 +84,7 @@ namespace Renvanex
             {
                 if (!GameData.isCheckWebMessage)
                 {
-                    if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                    if (SoundManager.Instance != null)
                     {
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }
@@ -107,7 +107,7 @@ namespace Renvanex
             {
                 if (!GameData.isCheckWebMessage)
                 {
-                    if ((UnityEngine.Object)SoundManager.Instance != (UnityEngine.Object)null)
+                    if (SoundManager.Instance != null)
                     {
                         SoundManager.Instance.EffectSoundPlay("Button");
                     }
