@@ -148,10 +148,10 @@ public class BattleWinUI : MonoBehaviour
 		int currentLevel = BattleSceneManager.CurrentLevel;
 		// userLevelInfoList is 0-based while levels start at 1.
 		float experience = Renvanex.GameData.userLevelInfoList[currentLevel - 1].experience;
-		float num = BattleSceneManager.CurrentExp + resultExp;
+		float totalExp = BattleSceneManager.CurrentExp + resultExp;
 		// Percent of the level's requirement, e.g. current 40 + gained 30 of 100 gives 70; values
 		// at or above 100 trigger the level-up display.
-		int newValue = (int)(num / experience * 100f);
+		int newValue = (int)(totalExp / experience * 100f);
 		levelLabel.text = currentLevel.ToString();
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("from", 0);

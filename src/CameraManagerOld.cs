@@ -196,8 +196,7 @@ public class CameraManagerOld : MonoBehaviour
 		float orthographicSize = gameCamera.orthographicSize;
 		// Spreading fingers gives a positive amount and shrinks the size, zooming in; e.g. 100 px
 		// * 0.005 lowers it by 0.5.
-		float orthographicSize2 = Mathf.Clamp(orthographicSize - value * zoomSpeed, maxZoom, minZoom);
-		gameCamera.orthographicSize = orthographicSize2;
+		gameCamera.orthographicSize = Mathf.Clamp(orthographicSize - value * zoomSpeed, maxZoom, minZoom);
 		ScreenOutFix();
 	}
 
@@ -261,13 +260,13 @@ public class CameraManagerOld : MonoBehaviour
 
 	private float GetVelocity(Vector3 prevPos, Vector3 curPos, float startTime, float finishTime)
 	{
-		Vector3 vector = prevPos - curPos;
-		if (Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
+		Vector3 delta = prevPos - curPos;
+		if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
 		{
-			float num = finishTime - startTime;
+			float duration = finishTime - startTime;
 			// Pixels per second times scrollSpeed, e.g. 300 px in 0.1 s gives 3, held within -4 to
 			// 3.
-			return Mathf.Clamp(vector.x / num * scrollSpeed, minVelocity, maxVelocity);
+			return Mathf.Clamp(delta.x / duration * scrollSpeed, minVelocity, maxVelocity);
 		}
 		// Mostly vertical movement keeps the current velocity.
 		return velocity;
@@ -275,20 +274,20 @@ public class CameraManagerOld : MonoBehaviour
 
 	private void ScreenOutFix()
 	{
-		Vector3 vector = gameCamera.WorldToScreenPoint(outLimitTopRight.position);
-		Vector3 vector2 = gameCamera.WorldToScreenPoint(outLimitDownLeft.position);
+		Vector3 topRightOnScreen = gameCamera.WorldToScreenPoint(outLimitTopRight.position);
+		Vector3 downLeftOnScreen = gameCamera.WorldToScreenPoint(outLimitDownLeft.position);
 		// Pushes the camera back until the limit corner reaches the screen edge; only one corner
 		// is corrected per call.
-		if (vector.x < (float)Screen.width || vector.y < (float)Screen.height)
+		if (topRightOnScreen.x < (float)Screen.width || topRightOnScreen.y < (float)Screen.height)
 		{
-			Vector3 b = gameCamera.ScreenToWorldPoint(new Vector3(Mathf.Max(Screen.width, vector.x), Mathf.Max(Screen.height, vector.y), vector.z)) - outLimitTopRight.position;
-			cameraTr.position -= b;
+			Vector3 topRightOffset = gameCamera.ScreenToWorldPoint(new Vector3(Mathf.Max(Screen.width, topRightOnScreen.x), Mathf.Max(Screen.height, topRightOnScreen.y), topRightOnScreen.z)) - outLimitTopRight.position;
+			cameraTr.position -= topRightOffset;
 			velocity = 0f;
 		}
-		else if (vector2.x > 0f || vector2.y > 0f)
+		else if (downLeftOnScreen.x > 0f || downLeftOnScreen.y > 0f)
 		{
-			Vector3 b2 = gameCamera.ScreenToWorldPoint(new Vector3(Mathf.Min(0f, vector2.x), Mathf.Min(0f, vector2.y), vector2.z)) - outLimitDownLeft.position;
-			cameraTr.position -= b2;
+			Vector3 downLeftOffset = gameCamera.ScreenToWorldPoint(new Vector3(Mathf.Min(0f, downLeftOnScreen.x), Mathf.Min(0f, downLeftOnScreen.y), downLeftOnScreen.z)) - outLimitDownLeft.position;
+			cameraTr.position -= downLeftOffset;
 			velocity = 0f;
 		}
 		if (freezeY)

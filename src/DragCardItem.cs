@@ -186,7 +186,7 @@ public class DragCardItem : UIDragDropItem
 	protected override void OnDragEnd()
 	{
 		base.OnDragEnd();
-		bool flag = false;
+		bool placed = false;
 		cardWidget.depth = 1;
 		cardCoreWidget.depth = 1;
 		coreLabelWidget.depth = 2;
@@ -194,14 +194,14 @@ public class DragCardItem : UIDragDropItem
 		{
 		case CARD_TYPE.UNIT:
 		case CARD_TYPE.BUILDING:
-			flag = GeneratorManager.Instance.EndSpawnDisplay();
+			placed = GeneratorManager.Instance.EndSpawnDisplay();
 			break;
 		case CARD_TYPE.SCIENCE_AND_TECHNOLOGY:
-			flag = BattleSkillManager.Instance.EndSkillDisplay();
+			placed = BattleSkillManager.Instance.EndSkillDisplay();
 			break;
 		}
 		// A card is spent only when the placement succeeds; otherwise it reappears in the hand.
-		if (flag)
+		if (placed)
 		{
 			BattleUIMaster.Instance.UsedCard(cardIndex, cardData);
 			BattleUIMaster.Instance.CoreValue -= cardData.core;
@@ -220,9 +220,9 @@ public class DragCardItem : UIDragDropItem
 	/// </summary>
 	public bool SetCardFill(float coreValue)
 	{
-		float num = coreValue / cardData.core;
-		cardSprite.fillAmount = num;
-		return num >= 1f;
+		float fill = coreValue / cardData.core;
+		cardSprite.fillAmount = fill;
+		return fill >= 1f;
 	}
 
 	public void CardSetActive(bool flag)
