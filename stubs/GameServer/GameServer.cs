@@ -158,8 +158,13 @@ namespace GameServer
             }
         }
 
+        int inFlight;
+        DateTime lastArrival;
+
         void Serve(HttpListenerContext context)
         {
+            System.Threading.Interlocked.Increment(ref inFlight);
+            lastArrival = DateTime.UtcNow;
             try
             {
                 string path = context.Request.Url.AbsolutePath;
@@ -183,6 +188,7 @@ namespace GameServer
                 Console.Error.WriteLine("GameServer: " + e);
                 try { context.Response.StatusCode = 500; context.Response.Close(); } catch (Exception) { }
             }
+            finally { System.Threading.Interlocked.Decrement(ref inFlight); }
         }
 
         /// <summary>Answers one web call (form body as the scripts send it, not URL-encoded) with the WebResult JSON.</summary>
@@ -223,6 +229,10 @@ namespace GameServer
 
         public void Dispose()
         {
+            // Requests already sent are answered first (until none is open and none came for 50 ms): stopping under them
+            // would reset their connections, and their errors would be logged after the next start.
+            DateTime quietFrom = DateTime.UtcNow;
+            System.Threading.SpinWait.SpinUntil(() => inFlight == 0 && DateTime.UtcNow - (lastArrival > quietFrom ? lastArrival : quietFrom) > TimeSpan.FromMilliseconds(50), 2000);
             try { http?.Stop(); http?.Close(); } catch (Exception) { }
             chat?.Dispose();
         }
