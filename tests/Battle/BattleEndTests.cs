@@ -75,15 +75,9 @@ public class BattleEndTests
     {
         using (Servers s = Servers.Start("BattlePreparation"))
         {
-            StartStage1_2();
-            s.Server.Fail("/battle/stageClear", 1, 2);
-
-            Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
-            StageSelectTests.SkipStory();
-            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
+            Assert.Equal(new[] { 2, 1 }, WinWhileReportsFail(s, 1));
             lock (s.State.Sync)
             {
-                Assert.Equal(new[] { 2, 1 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
                 Assert.Equal(s.State.Accounts["10001"].Clears.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar,
                     GameData.userDataInfo.clearStageDataList.Single(c => c.chapterNumber == 1 && c.stageNumber == 2).acquiredStar);
             }
@@ -95,14 +89,19 @@ public class BattleEndTests
     {
         using (Servers s = Servers.Start("BattlePreparation"))
         {
-            StartStage1_2();
-            s.Server.Fail("/battle/stageClear", 3, 2);
-
-            Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
-            StageSelectTests.SkipStory();
-            Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
-            lock (s.State.Sync)
-                Assert.Equal(new[] { 2, 2, 2 }, s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode));
+            Assert.Equal(new[] { 2, 2, 2 }, WinWhileReportsFail(s, 3));
         }
+    }
+
+    /// <summary>Plays stage 1-2 to its win screen while the first stage-clear reports fail; the result codes the reports got.</summary>
+    static int[] WinWhileReportsFail(Servers s, int failures)
+    {
+        StartStage1_2();
+        s.Server.Fail("/battle/stageClear", failures, 2);
+
+        Assert.True(Game.Until(() => !Battle.isPlay, 40f), "the defence never ended");
+        StageSelectTests.SkipStory();
+        Assert.True(Game.Until(() => Hud.winResult.activeInHierarchy, 10f), "no win screen");
+        lock (s.State.Sync) return s.State.Requests.Where(r => r.Cmd == "req_stage_clear_result").Select(r => r.ResultCode).ToArray();
     }
 }

@@ -73,7 +73,7 @@ public class FriendTests
             // Mina became a friend elsewhere meanwhile: accepting her request answers code 6.
             lock (servers.State.Sync) { servers.State.Find("10001").Friends.Add("10002"); servers.State.Find("10002").Friends.Add("10001"); }
             Game.Click(Social.Rows<FriendAddPanel>(friends.addFriendListUIGrid)[0].addButton);
-            Assert.True(Game.Until(() => !GameData.isCheckWebMessage && servers.State.Requests.Any(r => r.Cmd == "req_add_friend_auth")), Game.LogText);
+            Assert.True(Game.Until(() => { lock (servers.State.Sync) return !GameData.isCheckWebMessage && servers.State.Requests.Any(r => r.Cmd == "req_add_friend_auth"); }), Game.LogText);
             Game.Click(Social.Rows<FriendAddPanel>(friends.addFriendListUIGrid)[1].deleteButton);
             Assert.True(Game.Until(() => Requests(friends.addFriendListUIGrid).Length == 0), Game.LogText);
             Assert.Equal(new[] { "Mina" }, Friends(friends.friendListUIGrid));
