@@ -42,11 +42,6 @@ public class BundleManager : MonoBehaviour
     private bool processEnd;
 
     /// <summary>
-    /// 번들 파일 저장 실패 여부
-    /// </summary>
-    private bool bundleSaveFailed;
-
-    /// <summary>
     /// 정보처리 시도 횟수
     /// </summary>
     private int processTryCount = 0;
@@ -416,12 +411,9 @@ public class BundleManager : MonoBehaviour
                 string filePath = Path.Combine(Application.persistentDataPath, bundleCheckResult.updateBundleList[index].bundlePath);
                 filePath = Path.Combine(filePath, bundleCheckResult.updateBundleList[index].bundleFileName);
 
-                SaveBundleFile(bundleData, filePath); // 데이터 파일 생성
-
-                if (bundleSaveFailed)
+                // 데이터 파일 생성
+                if (!SaveBundleFile(bundleData, filePath))
                 {
-                    bundleSaveFailed = false;
-
                     stringBuilder = stringBuilder.Remove(0, stringBuilder.Length);
                     stringBuilder.Append(NGUILocalization.GetValue("bundleDownloadError")).Append("\n").Append(NGUILocalization.GetValue("appRestart"));
                     Renvanex.PopupManager.Instance.OpenPopup("ConfirmPopup").GetComponent<Renvanex.ConfirmPopupManager>().ShowConfirmPopup(stringBuilder.ToString(), WebManager.Instance.EventCallbackApplicationQuit, false);
@@ -499,14 +491,15 @@ public class BundleManager : MonoBehaviour
     /// </summary>
     /// <param name="data">번들 데이터</param>
     /// <param name="filePath">번들 파일 경로</param>
-    private void SaveBundleFile(Byte[] data, string filePath)
+    /// <returns>false when writing the file failed, which stops the download</returns>
+    private bool SaveBundleFile(Byte[] data, string filePath)
     {
         // Writes only under persistentDataPath. A rejected path is logged and skipped without
         // stopping the download loop.
         if (!IsInsideDataPath(filePath))
         {
             Debug.LogError("invalid bundle path = " + filePath);
-            return;
+            return true;
         }
 
         if (!Directory.Exists(Path.GetDirectoryName(filePath)))
@@ -514,15 +507,16 @@ public class BundleManager : MonoBehaviour
             Directory.CreateDirectory(Path.GetDirectoryName(filePath));
         }
 
-        // Write failures are logged and flagged, so the download coroutine stops before the list is saved.
+        // Write failures are logged and reported, so the download coroutine stops before the list is saved.
         try
         {
             File.WriteAllBytes(filePath, data);
+            return true;
         }
         catch (Exception e)
         {
             Debug.LogError(filePath + "\n" + e.Message);
-            bundleSaveFailed = true;
+            return false;
         }
     }
 
