@@ -70,6 +70,7 @@ public class ChattingTcpClientManager : MonoBehaviour
 
     bool processNow = false;
     bool connectNow = false;
+    bool receiveNow = false; // a read on the secure stream is pending
 
     public bool ProcessNow { get { return processNow; } set { processNow = value; } }
 
@@ -120,6 +121,11 @@ public class ChattingTcpClientManager : MonoBehaviour
         if (serverConnectStatusIEnumerator == null)
         {
             DisconnetToServer();
+        }
+        else
+        {
+            // The pause stopped a connect check that is still running: it goes on where it was.
+            StartCoroutine(serverConnectStatusIEnumerator);
         }
         ConnectToTcpServer();
     }
@@ -230,6 +236,13 @@ public class ChattingTcpClientManager : MonoBehaviour
             { 
                 break;
             }
+            // The connect callbacks run on a worker thread and only mark a failed try; it is tried again here.
+            if(networkStat == NetworkStat.DISCONNECTED)
+            {
+                DisconnetToServer();
+                ConnectToTcpServer();
+                yield break;
+            }
             yield return waitForEndOfFrame;
         }
 
@@ -312,7 +325,7 @@ public class ChattingTcpClientManager : MonoBehaviour
                 try
                 {
                     tempData = JsonUtility.FromJson<ChattingSocketData>(tempDataStringArray[i]);
-                    receiveDataQueue.Enqueue(tempData);
+                    lock (receiveDataQueue) receiveDataQueue.Enqueue(tempData);
                 }
                 catch (Exception tempE)
                 {
@@ -328,7 +341,7 @@ public class ChattingTcpClientManager : MonoBehaviour
         {
             if (networkStat == NetworkStat.CONNECTED)
             {
-                if (networkStream != null && networkStream.DataAvailable)
+                if (networkStream != null && networkStream.DataAvailable && !receiveNow)
                 {
                     ReceiveMessageToTcpServer();
                 }
@@ -356,7 +369,7 @@ public class ChattingTcpClientManager : MonoBehaviour
             {
                 for (i = 0; i < tempQueueCount; i++)
                 {
-                    tempSocketData = receiveDataQueue.Dequeue();
+                    lock (receiveDataQueue) tempSocketData = receiveDataQueue.Dequeue();
 
                     switch(tempSocketData.protocol)
                     {
@@ -518,8 +531,6 @@ public class ChattingTcpClientManager : MonoBehaviour
         else
         {
             networkStat = NetworkStat.DISCONNECTED;
-            DisconnetToServer();
-            ConnectToTcpServer();
         }
     }
 
@@ -535,15 +546,22 @@ public class ChattingTcpClientManager : MonoBehaviour
             tcpClient.ReceiveTimeout = 2500;
             networkStream = tcpClient.GetStream(); //네트워크 스트림 획득
             sslStream = new SslStream(networkStream, false, CertificateValidationCallback, CertificateSelectionCallback); // 서버와 인증 후 서버와 SSL스트림 사용
-            sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true);
+            try
+            {
+                sslStream.AuthenticateAsClient(serverIP, x509Certificate2Collection, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, true);
+            }
+            catch (Exception)
+            {
+                // A rejected handshake is a failed try like a failed connect.
+                networkStat = NetworkStat.DISCONNECTED;
+                return;
+            }
             dataArray = new byte[BUFFER_SIZE];
             networkStat = NetworkStat.CONNECTED;
         }
         else
         {
             networkStat = NetworkStat.DISCONNECTED;
-            DisconnetToServer();
-            ConnectToTcpServer();
         }
     }
 
@@ -606,8 +624,12 @@ public class ChattingTcpClientManager : MonoBehaviour
         sslStream = null;
         networkStream = null;
         tcpClient = null;
+        // a read pending on the closed stream never finishes, and a new connection starts reading afresh
+        receiveNow = false;
+        receiveString = string.Empty;
 
         StopAllCoroutines();
+        serverConnectStatusIEnumerator = null;
     }
 
     //Send Message to Tcp Server
@@ -651,6 +673,7 @@ public class ChattingTcpClientManager : MonoBehaviour
         try
         {
             if(networkStat == NetworkStat.CONNECTED){
+                receiveNow = true;
                 sslStream.BeginRead(dataArray, 0, dataArray.Length, new AsyncCallback(CallBackReceiveMessageToTcpServer), sslStream);
             }
         }
@@ -662,14 +685,15 @@ public class ChattingTcpClientManager : MonoBehaviour
         }
     }
 
+    string receiveString = string.Empty; // text read until the stream has no more waiting
+
     //CallBack For Receive
     void CallBackReceiveMessageToTcpServer(IAsyncResult asyncResult)
     {
         SslStream tempStream = (SslStream)asyncResult.AsyncState;
-        string tempStr = string.Empty;
 
         int readLength = tempStream.EndRead(asyncResult);
-        tempStr += Encoding.UTF8.GetString(dataArray, 0, readLength);  //시간이 걸리므로
+        receiveString += Encoding.UTF8.GetString(dataArray, 0, readLength);  //시간이 걸리므로
         //대기중인 데이터가 있으면 받아들이고 없으면 종료(지연시간 단축)
         ResetDataArray();
         //read complete
@@ -682,7 +706,9 @@ public class ChattingTcpClientManager : MonoBehaviour
         //다 읽었을경우, 스트랑에 대기 중인 데이터가 없으면
         if (!networkStream.DataAvailable)
         {
-            AddReceiveDataToQueue(tempStr);
+            AddReceiveDataToQueue(receiveString);
+            receiveString = string.Empty;
+            receiveNow = false;
         }
     }
 

@@ -1,5 +1,8 @@
 // J42: the clan chat popup loads the history, connects to the chat server (TLS), sends a message and shows the ones that arrive.
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using Renvanex;
 using UnityEngine;
 using Xunit;
@@ -45,6 +48,37 @@ public class ClanChatTests
             Assert.True(Game.Until(() => Shown(chat).Length == 6, 10f), string.Join("\n", Shown(chat)));
             Assert.Equal(new[] { "Mina: see you there", "Jun: me too" }, Shown(chat).Skip(4));
             Assert.Equal("on my way", servers.State.FindClan("clan001").Chat[3].chat);
+            Assert.Empty(Servers.Errors);
+        }
+    }
+
+    [Fact]
+    public void ClanChat_ConnectFailuresAreTriedAgain()
+    {
+        using (Servers servers = Social.LogIn("10001", s => { }))
+        {
+            ChattingTcpClientManager client = ChattingTcpClientManager.Instance;
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Servers.Set(client, "serverPort", closedPort);
+            Game.Click(ClanPopupManager.Instance.clanOpenButton);
+            Game.Frames(30);
+
+            // The app goes to the background while the chat server can't be reached, and comes back once it can.
+            Engine.Pause(true);
+            Servers.Set(client, "serverPort", servers.Server.ChatPort);
+            Servers.Set(client, "trustedServerCertificate", new X509Certificate2(Servers.MakeCertificate().Export(X509ContentType.Cert)));
+            Engine.Pause(false);
+            // Handshakes against a certificate the client doesn't trust take real time to fail.
+            var handshakes = System.Diagnostics.Stopwatch.StartNew();
+            while (handshakes.ElapsedMilliseconds < 1000) Game.Frames(1);
+            Assert.Null(servers.State.Find("10001").ClientAddress);
+
+            Servers.Set(client, "trustedServerCertificate", new X509Certificate2(servers.Certificate.Export(X509ContentType.Cert)));
+            Social.ChatLoggedIn(servers, "10001");
+            Assert.Equal(NetworkStat.CONNECTED, client.NetworkStat);
             Assert.Empty(Servers.Errors);
         }
     }

@@ -67,7 +67,7 @@ public sealed class Servers : IDisposable
         get { return Game.Errors.Where(e => !e.Contains("WebManager.Awake") && !e.Contains("ChattingTcpClientManager.Awake")).ToArray(); }
     }
 
-    static X509Certificate2 MakeCertificate()
+    public static X509Certificate2 MakeCertificate()
     {
         using (RSA rsa = RSA.Create(2048))
         {
@@ -94,7 +94,7 @@ public sealed class Servers : IDisposable
         Set(chat, "waitForSecondsBySendLife", new WaitForSeconds(300f));
     }
 
-    static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value)
     {
         Type type = target.GetType();
         FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
@@ -103,8 +103,7 @@ public sealed class Servers : IDisposable
 
     public void Dispose()
     {
-        // A chat handshake still running on its worker thread would fail against the stopped server, and an
-        // exception there ends the test run: let it finish first.
+        // A chat handshake still running on its worker thread is let finish before the server stops.
         ChattingTcpClientManager chat = UnityEngine.Object.FindObjectOfType<ChattingTcpClientManager>();
         if (chat != null) System.Threading.SpinWait.SpinUntil(() => chat.NetworkStat != NetworkStat.TRY_CONNECT, 5000);
         Server.Dispose();
