@@ -43,9 +43,6 @@ public class DamageEffect : IEffect
 
         if (damageType == DamageType.Damage || damageType == DamageType.Crit)
         {
-            // Hits add damageBounsPoint again. With attack 100, a roll of 1.0, a point bonus of 10
-            // and a percent bonus of 1.5, the result is (100+10)*1.5 = 165, then +10 = 175.
-            damageAmount += damageBounsPoint;
             target.OnDamage(damageAmount);
             if (caster != null)
             {

@@ -129,6 +129,20 @@ public class BattleTests
     }
 
     [Fact]
+    public void DamageEffect_APointBonus_CountsOnce()
+    {
+        using (Servers s = Servers.Start("BattleScene"))
+        {
+            WaitForStart();
+            // No caster: the base damage is 0 and there is no crit, so a hit lands exactly the point bonus.
+            Entity target = Battle.enemyBase;
+            int before = target.CurrentHealthPoint;
+            new DamageEffect { damageBounsPoint = 100 }.Apply(null, target);
+            Assert.Equal(before - 100, target.CurrentHealthPoint);
+        }
+    }
+
+    [Fact]
     public void Hurricane_CastAgainFromThePool_KeepsItsSize()
     {
         using (Servers s = Servers.Start("BattleScene"))
