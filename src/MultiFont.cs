@@ -9,6 +9,6 @@ public class MultiFont : MonoBehaviour
 		{
 			return;
 		}
-		component.trueTypeFont = new Font();
+		component.trueTypeFont = Resources.Load<Font>("Font/Korean");
 	}
 }
