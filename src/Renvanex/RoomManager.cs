@@ -153,13 +153,13 @@ namespace Renvanex
         /// </summary>
         public void ShowResource()
         {
-            //자원 생산이 완료된 경우
-            isResource = true;
-
-            // isResource is set whatever the camera mode. The effect is built and shown only in
-            // NORMAL mode.
+            // The resource is shown, and isResource set, only in NORMAL mode; in other modes the
+            // next tick tries again.
             if (ShelterCamera.Instance.cameraMode == ShelterCamera.SHELTER_CAMERA_MODE.NOMAL)
             {
+                //자원 생산이 완료된 경우
+                isResource = true;
+
                 if (roomResourcesObject == null)
                 {
                     // Loaded from Room/RoomEffect/{id}Effect the first time and reused after that.

@@ -197,4 +197,29 @@ public class ShelterTests
             ShelterPlay.NoFaults();
         }
     }
+
+    [Fact]
+    public void CollectRules_ProductionDueWhileObservingARoom_ShowsOnZoomOut_AndCollects()
+    {
+        using (Servers servers = ShelterPlay.LogIn())
+        {
+            ShelterPlay.ShowShelter();
+            RoomManager vault = ShelterPlay.Room("energyStorage"), workshop = ShelterPlay.Room("coinProduction");
+            ShelterPlay.Tap(vault);
+            ShelterPlay.Tap(vault);                          // zoomed in on the vault
+            Game.Seconds(1.5f);
+            Assert.Equal(ShelterCamera.SHELTER_CAMERA_MODE.OBSERVE, ShelterCamera.Instance.cameraMode);
+            ShelterPlay.Away(servers, TimeSpan.FromMinutes(10));   // the workshop's production comes due meanwhile
+            ShelterPlay.NoFaults();
+
+            ShelterPlay.Tap(vault);                          // back out: the workshop shows its coins
+            Game.Seconds(4);
+            Assert.True(workshop.roomResourcesObject.activeSelf);
+            Assert.Equal("100", workshop.resourceLabel.text);
+            ShelterPlay.Tap(workshop);
+            Assert.True(Game.Until(() => !workshop.isResource && !GameData.isCheckWebMessage, 5f));
+            Assert.Equal(3100, servers.State.Accounts["10001"].Res.coin);
+            ShelterPlay.NoFaults();
+        }
+    }
 }
