@@ -55,7 +55,7 @@ public class ClanChatTests
     [Fact]
     public void ClanChat_ConnectFailuresAreTriedAgain()
     {
-        using (Servers servers = Social.LogIn("10001", s => { }))
+        using (Servers servers = Social.LogIn("10001"))
         {
             ChattingTcpClientManager client = ChattingTcpClientManager.Instance;
             var closed = new TcpListener(IPAddress.Loopback, 0);
@@ -69,7 +69,7 @@ public class ClanChatTests
             // The app goes to the background while the chat server can't be reached, and comes back once it can.
             Engine.Pause(true);
             Servers.Set(client, "serverPort", servers.Server.ChatPort);
-            Servers.Set(client, "trustedServerCertificate", new X509Certificate2(Servers.MakeCertificate().Export(X509ContentType.Cert)));
+            Servers.Set(client, "trustedServerCertificate", Servers.MakeCertificate());
             Engine.Pause(false);
             // Handshakes against a certificate the client doesn't trust take real time to fail.
             var handshakes = System.Diagnostics.Stopwatch.StartNew();
